@@ -1,0 +1,196 @@
+namespace MovieMan.Model.Monitoring
+{
+	using System.Collections.Generic;
+	using System.ComponentModel;
+	using System.Diagnostics;
+	using System.IO;
+	using System.Linq;
+	using System.Threading;
+
+	using MovieMan.Settings;
+
+	/// <summary>
+	/// Scans the monitored folders once on a background worker and, when continuous, watches them
+	/// for created files. Found items are appended to NewFiles and announced as a "NewFiles"
+	/// property change.
+	/// </summary>
+	public class DirectoryMonitor : INotifyPropertyChanged
+	{
+		private readonly BackgroundWorker worker;
+
+		private List<MediaFileSuggestion> newFiles = new List<MediaFileSuggestion>();
+
+		public DirectoryMonitor()
+		{
+			// Every settings change cancels the current run and reloads.
+			ProgramSettings.Current.SettingsChanged += (sender, args) => this.ReloadSettings();
+			this.worker = new BackgroundWorker { WorkerSupportsCancellation = true, WorkerReportsProgress = true };
+			this.worker.DoWork += (s, a) => this.MonitorDirectories();
+			// UserState carries the property name, and it is raised on the context that started
+			// the worker.
+			this.worker.ProgressChanged += (s, a) => this.OnPropertyChanged((string)a.UserState);
+		}
+
+		public event PropertyChangedEventHandler PropertyChanged;
+
+		public List<MediaFileStructure> ExistingFiles { get; set; }
+
+		public List<MediaFileSuggestion> NewFiles
+		{
+			get
+			{
+				lock (this.newFiles)
+				{
+					return this.newFiles;
+				}
+			}
+
+			set
+			{
+				lock (this.newFiles)
+				{
+					this.newFiles = value;
+				}
+			}
+		}
+
+		private bool IsContinuousMonitoring { get; set; }
+
+		private List<string> ValidExtensions { get; set; }
+
+		private List<MonitoredDirectory> Directories { get; set; }
+
+		/// <summary>
+		/// ExistingFiles should be set first. If it is null, an empty list is used, so every
+		/// scanned item counts as new.
+		/// </summary>
+		public void BeginWorking()
+		{
+			if (this.ExistingFiles == null)
+			{
+				Debug.WriteLine("Set existingfiles on directorymonitor please.");
+				this.ExistingFiles = new List<MediaFileStructure>();
+			}
+
+			this.ReloadSettings();
+		}
+
+		public void Cancel()
+		{
+			if (this.worker.IsBusy)
+			{
+				this.worker.CancelAsync();
+			}
+		}
+
+		/// <summary>
+		/// CancelAsync only requests a stop. If the previous run has not ended by the IsBusy check,
+		/// no new run starts here.
+		/// </summary>
+		public void ReloadSettings()
+		{
+			if (this.worker.IsBusy)
+			{
+				this.worker.CancelAsync();
+			}
+
+			this.Directories = ProgramSettings.Current.MonitoredDirectories.ToList();
+			this.ValidExtensions = ProgramSettings.Current.MediaFileExtensions;
+			this.IsContinuousMonitoring = ProgramSettings.Current.IsMonitoringContinuous;
+			// Suggestions from earlier settings are dropped.
+			this.NewFiles.Clear();
+			Thread.Sleep(0);
+			if (ProgramSettings.Current.IsMonitoringEnabled && !this.worker.IsBusy)
+			{
+				this.worker.RunWorkerAsync();
+			}
+		}
+
+		private void MonitorDirectories()
+		{
+			foreach (MonitoredDirectory directory in this.Directories)
+			{
+				// Folders that do not exist are skipped in both passes.
+				if (Directory.Exists(directory.Directory))
+				{
+					var existingFinal = MovieMan.Extensions.FileSystemHelper.Helper.SearchMediaFilesRecursive(directory.Directory, true, true);
+					var diff = existingFinal.Except(this.ExistingFiles);
+					if (diff.Count() > 0)
+					{
+						this.AccumulateNewFiles(diff, directory.AssociatedType);
+						this.PropagateMonitorStatus();
+					}
+				}
+			}
+			
+			// The loop below keeps the worker busy until cancellation is requested.
+			if (this.IsContinuousMonitoring)
+			{
+				foreach (MonitoredDirectory directory in this.Directories)
+				{
+					if (Directory.Exists(directory.Directory))
+					{
+						var watcher = new FileSystemWatcher(directory.Directory);
+						watcher.BeginInit();
+						watcher.IncludeSubdirectories = true;
+						watcher.NotifyFilter = NotifyFilters.FileName;
+						watcher.EnableRaisingEvents = true;
+						watcher.Created +=
+							(sender, args) => this.NewFileNoticed(args, directory.AssociatedType);
+						watcher.EndInit();
+					}
+				}
+
+				while (!this.worker.CancellationPending)
+				{
+					Thread.Sleep(10);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Appends without checking for duplicates.
+		/// </summary>
+		private void AccumulateNewFiles(
+			IEnumerable<MediaFileStructure> files, MovieType type)
+		{
+			foreach (MediaFileStructure file in files)
+			{
+				this.NewFiles.Add(new MediaFileSuggestion(file, type));
+			}
+		}
+
+		/// <summary>
+		/// Runs on watcher threads. Path.GetExtension includes the leading dot, and the extension
+		/// lookup is case-sensitive.
+		/// </summary>
+		private void NewFileNoticed(FileSystemEventArgs args, MovieType fileType)
+		{
+			if (Directory.Exists(args.FullPath) && args.FullPath.ToLower().EndsWith("video_ts"))
+			{
+				AccumulateNewFiles(new[] { MediaFileStructure.FromVideoTsFolder(args.FullPath) }, fileType);
+			}
+			else if (
+				this.ValidExtensions.Contains(Path.GetExtension(args.FullPath))
+				&& !this.ExistingFiles.Any(x => x.Contains(args.FullPath)))
+			{
+				AccumulateNewFiles(new[] { new MediaFileStructure(args.FullPath) }, fileType);
+				this.PropagateMonitorStatus();
+			}
+		}
+
+		private void PropagateMonitorStatus()
+		{
+			// Only the state string matters; it names the property to raise.
+			this.worker.ReportProgress(0, "NewFiles");
+		}
+
+		private void OnPropertyChanged(string propertyName)
+		{
+			if (this.PropertyChanged != null)
+			{
+				this.PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
+			}
+		}
+	}
+}
