@@ -1,0 +1,13 @@
+namespace MovieMan.Model.Updater
+{
+    /// <summary>
+    /// The step an update worker does.
+    /// </summary>
+    public enum UpdateAction
+    {
+        Analyze,
+        MovieWebsearch,
+        SeriesWebsearch,
+        ImageDownload
+    }
+}
