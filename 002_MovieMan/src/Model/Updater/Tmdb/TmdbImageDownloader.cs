@@ -373,7 +373,7 @@ namespace MovieMan.Model.Updater.Tmdb
 
         /// <summary>
         /// The fallback goes Original to Mid to Small and stops there, because a Thumb fallback is
-        /// never followed. Thumb itself yields an empty string. For example, with Original
+        /// never followed. Thumb itself yields ThumbUrl. For example, with Original
         /// requested, an empty OriginalUrl and fallback on, MidUrl is returned, or SmallUrl if
         /// MidUrl is also empty.
         /// </summary>
@@ -396,7 +396,7 @@ namespace MovieMan.Model.Updater.Tmdb
                     fallbackSize = ImageSize.Thumb;
                     break;
                 case ImageSize.Thumb:
-                    ret = string.Empty;
+                    ret = webImage.ThumbUrl;
                     fallbackSize = ImageSize.Thumb;
                     break;
                 default:
