@@ -1,5 +1,5 @@
+using FenraNix.Mvvm;
 using System;
-using MovieMan.Helper;
 
 namespace MovieMan.Model
 {

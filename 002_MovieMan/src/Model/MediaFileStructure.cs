@@ -58,7 +58,7 @@ namespace MovieMan.Model
 
 		/// <summary>
 		/// Both operators go through object.Equals, which handles nulls and then calls
-		/// Equals(object), which uses reference equality.
+		/// Equals(object), which compares the main and additional files.
 		/// </summary>
 		public static bool operator ==(MediaFileStructure left, MediaFileStructure right)
 		{
@@ -85,7 +85,7 @@ namespace MovieMan.Model
 
 		public override bool Equals(object obj)
 		{
-			return base.Equals(obj);
+			return this.Equals(obj as MediaFileStructure);
 		}
 
 		/// <summary>
@@ -107,20 +107,22 @@ namespace MovieMan.Model
 				return true;
 			}
 
-			// AdditionalFiles is compared by list reference, so two equal but separate lists make
-			// the structures differ.
+			// AdditionalFiles is compared item by item, so separate lists with the same files are
+			// equal.
 			return object.Equals(other.MainFile, this.MainFile)
-				&& object.Equals(other.AdditionalFiles, this.AdditionalFiles);
+				&& (object.Equals(other.AdditionalFiles, this.AdditionalFiles)
+					|| (other.AdditionalFiles != null && this.AdditionalFiles != null
+						&& other.AdditionalFiles.SequenceEqual(this.AdditionalFiles)));
 		}
 
 		public override int GetHashCode()
 		{
 			unchecked
 			{
-				// A null member hashes as 0. The list contributes its reference hash, in line with
+				// A null member hashes as 0. The list contributes its files' hashes, in line with
 				// the typed Equals.
 				return ((this.MainFile != null ? this.MainFile.GetHashCode() : 0) * 397)
-					^ (this.AdditionalFiles != null ? this.AdditionalFiles.GetHashCode() : 0);
+					^ (this.AdditionalFiles != null ? this.AdditionalFiles.Aggregate(0, (h, x) => (h * 31) ^ (x != null ? x.GetHashCode() : 0)) : 0);
 			}
 		}
 	}

@@ -1,3 +1,4 @@
+using FenraNix.Mvvm;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -7,7 +8,6 @@ using System.Windows;
 using System.Xml.Serialization;
 using log4net;
 using MovieMan.Extensions;
-using MovieMan.Helpers;
 using MovieMan.Model;
 using MovieMan.Model.Monitoring;
 using MovieMan.Model.Updater;

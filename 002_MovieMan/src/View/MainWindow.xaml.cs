@@ -1,3 +1,4 @@
+using FenraNix.Mvvm;
 using System.Windows;
 
 namespace MovieMan.View

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using MovieMan.Extensions;
-using MovieMan.Interop;
 using MovieMan.Model;
 using MovieMan.ViewModel;
 using MovieMan.ViewModel.Updater;

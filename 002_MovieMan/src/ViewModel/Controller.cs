@@ -1,3 +1,4 @@
+using FenraNix.Mvvm;
 using FenraNix.Interop;
 using log4net;
 using MovieMan.Model;

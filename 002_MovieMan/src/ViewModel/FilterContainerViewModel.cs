@@ -1,3 +1,4 @@
+using FenraNix.Mvvm;
 namespace MovieMan.ViewModel
 {
     using FenraNix.Collections;

@@ -1,3 +1,4 @@
+using FenraNix.Mvvm;
 using FenraNix.Collections;
 using GongSolutions.Wpf.DragDrop;
 using MovieMan.Model;

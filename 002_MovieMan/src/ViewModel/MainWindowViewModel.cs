@@ -1,3 +1,4 @@
+using FenraNix.Mvvm;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -8,7 +9,6 @@ using System.Windows;
 using FenraNix.Interop;
 using MovieMan.Extensions;
 using MovieMan.Model;
-using MovieMan.Model.LoadingManagement;
 using MovieMan.Model.Monitoring;
 using MovieMan.Model.Updater;
 using MovieMan.Properties;

@@ -1,3 +1,4 @@
+using FenraNix.Mvvm;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -7,7 +8,6 @@ using System.Reflection;
 using System.Windows;
 using System.Windows.Documents;
 using Microsoft.VisualBasic.FileIO;
-using FenraNix.Extensions;
 using log4net;
 using MovieMan.Model;
 using MovieMan.View;

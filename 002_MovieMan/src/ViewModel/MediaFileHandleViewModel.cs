@@ -1,4 +1,4 @@
-using FenraNix.Extensions;
+using FenraNix.Mvvm;
 using MovieMan.Model;
 
 namespace MovieMan.ViewModel

@@ -1,3 +1,4 @@
+using FenraNix.Mvvm;
 using FenraNix.Collections;
 using MovieMan.Extensions;
 using MovieMan.Model;

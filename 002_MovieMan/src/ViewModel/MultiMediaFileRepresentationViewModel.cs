@@ -1,3 +1,4 @@
+using FenraNix.Mvvm;
 using System.Collections.Generic;
 using MovieMan.Model;
 using System;

@@ -1,3 +1,4 @@
+using FenraNix.Mvvm;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -13,7 +14,6 @@ using MovieMan.Model.Monitoring;
 using MovieMan.Model.Updater;
 using MovieMan.Model.Updater.Thetvdb;
 using MovieMan.Settings;
-using MovieMan.Util;
 using Ookii.Dialogs.Wpf;
 using MovieMan.View;
 

@@ -1,3 +1,4 @@
+using FenraNix.Mvvm;
 using System;
 using MovieMan.Model.Rating;
 using MovieMan.Settings;

@@ -1,3 +1,4 @@
+using FenraNix.Mvvm;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using log4net;
-using MovieMan.Interop;
 using MovieMan.View;
 
 namespace MovieMan.Model.Output

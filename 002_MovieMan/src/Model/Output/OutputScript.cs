@@ -4,9 +4,6 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using log4net;
-using MovieMan.Compare;
-using MovieMan.Core;
-using MovieMan.Interop;
 
 namespace MovieMan.Model.Output
 {

@@ -4,8 +4,6 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows;
-using MovieMan.Common;
-using MovieMan.Model.Updater.FileRenameJob;
 using MovieMan.Model.Updater.Thetvdb;
 using MovieMan.Settings;
 using TMDbLib.Client;

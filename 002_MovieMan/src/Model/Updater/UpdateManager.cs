@@ -1,12 +1,10 @@
 using FenraNix;
 using FenraNix.Collections;
 using log4net;
-using MovieMan.Extensions.FileSystemHelper;
+using MovieMan.Extensions;
 using MovieMan.Model.Updater.Tmdb;
 using MovieMan.Properties;
 using MovieMan.Settings;
-using MovieMan.Settings.ReadonlyData;
-using MovieMan.Utils;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -1,5 +1,5 @@
 using log4net;
-using MovieMan.Settings.ReadonlyData;
+using MovieMan.Settings;
 using System;
 using System.ComponentModel;
 using System.Drawing;

@@ -1,3 +1,4 @@
+using FenraNix.Mvvm;
 using System;
 using FenraNix.Collections;
 using MovieMan.Model.Output;

@@ -1,3 +1,4 @@
+using FenraNix.Mvvm;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -9,7 +10,6 @@ using MovieMan.Model.Output;
 using MovieMan.Model.Updater;
 using MovieMan.Model.Updater.Thetvdb;
 using MovieMan.Settings;
-using MovieMan.Util;
 using FenraNix.Collections;
 using MovieMan.View;
 using System.Windows;

@@ -1,3 +1,4 @@
+using FenraNix.Mvvm;
 using FenraNix.Collections;
 using MovieMan.Model.Updater;
 using MovieMan.Model.Updater.Thetvdb;

@@ -9,7 +9,7 @@ using System.Xml;
 using System.Xml.Serialization;
 using log4net;
 using MovieMan.Settings;
-using MovieMan.Settings.ReadonlyData;
+using static MovieMan.Settings.ReadonlyData;
 using TMDbLib.Client;
 using TMDbLib.Objects.General;
 

@@ -1,0 +1,10 @@
+namespace MovieMan.Settings
+{
+   /// <summary>
+   /// Where a substitute image is shown.
+   /// </summary>
+   public enum DefaultImageKind
+   {
+      Detail
+   }
+}
