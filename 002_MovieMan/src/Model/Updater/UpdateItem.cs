@@ -9,7 +9,6 @@ using MovieMan.Settings;
 using TMDbLib.Client;
 using TMDbLib.Objects.General;
 using TMDbLib.Objects.Movies;
-using TMDbLib.Objects.TvShows;
 
 namespace MovieMan.Model.Updater
 {
