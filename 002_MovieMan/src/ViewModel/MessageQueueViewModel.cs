@@ -153,13 +153,13 @@ namespace MovieMan.ViewModel
             // A newly added notice always becomes the current one.
             MessageIndex = Messages.Count - 1;
 
-            // A zero AutoDeleteTime means the notice stays until removed by the user or by id.
-            if (message.AutoDeleteTime != TimeSpan.Zero)
+            // A zero or missing AutoDeleteTime means the notice stays until removed by the user or by id.
+            if (message.AutoDeleteTime.GetValueOrDefault() != TimeSpan.Zero)
             {
                 var timer = new Timer
                 {
                     AutoReset = false,
-                    Interval = message.AutoDeleteTime.TotalMilliseconds
+                    Interval = message.AutoDeleteTime.Value.TotalMilliseconds
                 };
                 // Each notice gets its own one-shot timer, which disposes itself after firing.
                 timer.Elapsed += (s, a) =>
