@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using MovieMan.WebSearcher.SearchEntities;
 using MovieMan.Model;
 
 namespace MovieMan.Updater.WebSearch
