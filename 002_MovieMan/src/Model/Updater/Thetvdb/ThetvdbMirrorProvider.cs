@@ -80,7 +80,7 @@ namespace MovieMan.Model.Updater.Thetvdb
             bool result;
             try
             {
-                string url = "http://www.thetvdb.com/api/<apikey>/mirrors.xml".Replace("<apikey>", "YOUR_API_KEY");
+                string url = ThetvdbConstants.MirrorsUrl.Replace("<apikey>", ThetvdbConstants.ApiKey);
                 var client = new WebClient();
                 using (Stream response = client.OpenRead(url))
                 {
