@@ -6,6 +6,7 @@ using System.Text.RegularExpressions;
 using MovieMan.Model;
 using MovieMan.Settings;
 using MovieMan.View;
+using MovieMan.ViewModel;
 
 namespace MovieMan.Extensions
 {
@@ -80,7 +81,9 @@ namespace MovieMan.Extensions
 
          if (candidates.Count > 0)
          {
-            result.AddRange(candidates.GroupBy(x => x.Group).Select(x => new MediaFileStructure(x.First().Value) { AdditionalFiles = x.Skip(1).Select(y => y.Value).ToList() }));
+            // The monitor scans in a BackgroundWorker, and the prompt is a window, so it runs on the
+            // UI thread.
+            result.AddRange(Controller.Current.UiDispatcher.Invoke(() => UserPromtHelper.Current.PromptDeflateCanidates(candidates)));
          }
 
          return result;
