@@ -162,10 +162,11 @@ namespace MovieMan.Model
                 {
                     foreach (var item in property)
                     {
+                        // As with Any, a null name compares the list item itself.
                         if (!CompareInformation(
                                 item,
                                 innerComparsions.First(),
-                                innerPropertyNames.First(),
+                                innerPropertyNames.FirstOrDefault(),
                                 innerComparsions.Skip(1),
                                 innerPropertyNames.Skip(1),
                                 comparsionValue))

@@ -1,0 +1,119 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using MovieMan.Extensions;
+using MovieMan.Model;
+using Xunit;
+
+namespace MovieMan.Tests
+{
+    /// <summary>Model core: several files edited at once (J25), the comparison engine on MediaFile data (J21), the folder scan (J41) and structure equality.</summary>
+    public class ModelTests
+    {
+        private static MediaFile File(string path, string plot, string name)
+        {
+            return new MediaFile(path) { Plot = plot, FilmName = name, Type = MovieType.Cinema };
+        }
+
+        [Fact]
+        public void MultiEditShowsCommonValuesAndAppliesOnlyTickedProperties()
+        {
+            var media = Path.Combine(Path.GetTempPath(), "media");
+            var a = File(Path.Combine(media, "x", "a.mkv"), "same", "A");
+            var b = File(Path.Combine(media, "y", "b.mkv"), "same", "B");
+            var rep = new MultiMediaFileRepresentation(new[] { a, b });
+
+            Assert.Equal("same", rep.Plot);
+            Assert.Null(rep.FilmName);
+            Assert.Equal(media, rep.CommonFile);
+
+            rep.Plot = "new plot";
+            rep.CastActors = new List<string> { "Someone" };
+            Assert.True(rep.ChangePlot);
+            Assert.True(rep.ChangeCastActors);
+            Assert.False(rep.ChangeFilmName);
+
+            rep.Apply();
+            Assert.All(new[] { a, b }, f => Assert.Equal("new plot", f.Plot));
+            Assert.All(new[] { a, b }, f => Assert.Equal(new[] { "Someone" }, f.Cast.Actors));
+            Assert.Equal("A", a.FilmName);
+            Assert.Equal("B", b.FilmName);
+        }
+
+        [Fact]
+        public void ComparsionHelperWalksMediaFilePropertyPaths()
+        {
+            var file = new MediaFile("movie.mkv") { FilmName = "The Long Night", Width = 1920, Genres = new[] { "Drama", "Crime" } };
+            file.Cast.Actors.Add("Jane Doe");
+            Func<ComparsionMethod[], string[], object, bool> compare = (c, p, v) =>
+                ComparsionHelper.CompareInformation(file, c[0], p[0], c.Skip(1), p.Skip(1), v);
+
+            Assert.True(compare(new[] { ComparsionMethod.Contains }, new[] { "FilmName" }, "long"));
+            Assert.False(compare(new[] { ComparsionMethod.StartsWith }, new[] { "FilmName" }, "long"));
+            Assert.True(compare(new[] { ComparsionMethod.BiggerThan }, new[] { "Width" }, 1280));
+            Assert.True(compare(new[] { ComparsionMethod.Any, ComparsionMethod.StringIs }, new[] { "Genres" }, "crime"));
+            Assert.False(compare(new[] { ComparsionMethod.All, ComparsionMethod.StringIs }, new[] { "Genres" }, "crime"));
+            Assert.True(compare(new[] { ComparsionMethod.Any, ComparsionMethod.Any, ComparsionMethod.Contains }, new[] { "Cast", "Actors" }, "jane"));
+            Assert.True(compare(new[] { ComparsionMethod.Equals }, new[] { "Type" }, MovieType.Unspecified));
+            Assert.Contains("Cast.Actors", MediaDataProvider.GetPropertyTargets());
+        }
+
+        [Fact]
+        public void FolderScanFindsMediaFilesDvdFoldersAndMultiPartMovies()
+        {
+            var root = Path.Combine(Path.GetTempPath(), "mm-scan-" + Guid.NewGuid());
+            var dvd = Path.Combine(root, "Dvd", "VIDEO_TS");
+            Directory.CreateDirectory(dvd);
+            Directory.CreateDirectory(Path.Combine(root, "Sub"));
+            foreach (var f in new[] { "a.mkv", "notes.txt", Path.Combine("Sub", "b.AVI"), Path.Combine("Sub", "Film CD1.avi"), Path.Combine("Sub", "Film CD2.avi"),
+                                      Path.Combine("Dvd", "VIDEO_TS", "VIDEO_TS.IFO"), Path.Combine("Dvd", "VIDEO_TS", "VTS_01_1.VOB") })
+            {
+                System.IO.File.WriteAllText(Path.Combine(root, f), "x");
+            }
+
+            try
+            {
+                var found = FileSystemHelper.Helper.SearchMediaFilesRecursive(root, new List<string> { ".mkv", ".avi" }, true, true).ToList();
+
+                Assert.Equal(4, found.Count);
+                Assert.Contains(new MediaFileStructure(Path.Combine(root, "a.mkv")), found);
+                Assert.Contains(new MediaFileStructure(Path.Combine(root, "Sub", "b.AVI")), found);
+                var film = found.Single(x => x.MainFile.EndsWith("Film CD1.avi"));
+                Assert.Equal(new[] { Path.Combine(root, "Sub", "Film CD2.avi") }, film.AdditionalFiles);
+                var disc = found.Single(x => x.MainFile.EndsWith("VIDEO_TS.IFO"));
+                Assert.Single(disc.AdditionalFiles);
+
+                var plain = FileSystemHelper.Helper.SearchMediaFilesRecursive(root, new List<string> { ".avi" }, false, false).ToList();
+                Assert.Equal(3, plain.Count);
+                Assert.All(plain, x => Assert.Empty(x.AdditionalFiles));
+            }
+            finally
+            {
+                Directory.Delete(root, true);
+            }
+        }
+
+        [Fact]
+        public void StructuresWithTheSameFilesAreEqual()
+        {
+            var a = new MediaFileStructure("m.avi") { AdditionalFiles = new List<string> { "m2.avi" } };
+            var b = new MediaFileStructure("m.avi") { AdditionalFiles = new List<string> { "m2.avi" } };
+            var c = new MediaFileStructure("m.avi");
+
+            Assert.True(a == b);
+            Assert.Equal(a.GetHashCode(), b.GetHashCode());
+            Assert.False(a == c);
+            Assert.Single(new[] { a }.Except(new[] { b }).Concat(new[] { c }));
+        }
+
+        [Fact]
+        public void FileNamesAreMendedAndChecked()
+        {
+            Assert.Equal("Who_ Me_", FileSystemHelper.Helper.ValidatePath("Who: Me?"));
+            Assert.True(FileSystemHelper.Helper.IsValidFileNameOrPath(Path.Combine("a", "b.txt")));
+            Assert.False(FileSystemHelper.Helper.IsValidFileNameOrPath("a|b"));
+            Assert.False(FileSystemHelper.Helper.IsValidFileNameOrPath(" "));
+        }
+    }
+}
