@@ -294,8 +294,7 @@ namespace MovieMan.Model.Updater
                     // the cache provider's RecordFile for this series.
                     ThetvdbCachedSeries series = cachedSeriesProvider.CachedSeries.FirstOrDefault(x => x.RecordFile == selectedRecordFile);
 
-                    worker.ReportProgress(SeriesSelectionProgress, 
-                        new KeyValuePair<UpdateItem, ThetvdbCachedSeries>(item, series));
+                    SetSeries(item, series);
 
                     item.Data.SeriesId = selection.Id;
                     item.SeriesWebsearchStatus = SeriesWebsearchState.InformationDownload;
