@@ -4,7 +4,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using MovieMan.Model.Updater;
 using MovieMan.Model.Updater.Thetvdb;
-using MovieMan.Model.Updater.MultiEpisodeDataSuggestor;
+using static MovieMan.Model.Updater.MultiEpisodeDataSuggestor;
 using System.Windows;
 using System.IO;
 
