@@ -1,0 +1,101 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Text;
+using MovieMan.Model.Extern;
+using MovieMan.Model.Updater.Thetvdb;
+using Xunit;
+
+namespace MovieMan.Tests
+{
+    /// <summary>J31: series and episode data from TheTVDB's zipped full record.</summary>
+    public class SeriesTests
+    {
+        private const string Record =
+            "<?xml version=\"1.0\" encoding=\"UTF-8\" ?>\n<Data>\n" +
+            "<Series><id>80348</id><Actors>|Zachary Levi||Yvonne Strahovski|</Actors><ContentRating>TV-PG</ContentRating>" +
+            "<FirstAired>2007-09-24</FirstAired><Genre>|Action|Comedy|</Genre><IMDB_ID>tt0934814</IMDB_ID><Language>en</Language>" +
+            "<Network>NBC</Network><Overview>A computer geek.</Overview><Rating>85</Rating><Runtime>60</Runtime>" +
+            "<SeriesName>Chuck</SeriesName><Status>Ended</Status><lastupdated>1300000000</lastupdated></Series>\n" +
+            "<Episode><id>1</id><EpisodeName>Special</EpisodeName><EpisodeNumber>1</EpisodeNumber><SeasonNumber>0</SeasonNumber></Episode>\n" +
+            "<Episode><id>332179</id><Director>|Joseph McGinty Nichol|</Director><EpisodeName>Pilot</EpisodeName><EpisodeNumber>1</EpisodeNumber>" +
+            "<FirstAired>2007-09-24</FirstAired><Rating>8.1</Rating><SeasonNumber>1</SeasonNumber><Writer>|Chris Fedak|Josh Schwartz|</Writer>" +
+            "<filename>episodes/80348/332179.jpg</filename><seasonid>27985</seasonid><seriesid>80348</seriesid></Episode>\n" +
+            "<Episode><id>332180</id><EpisodeName>Chuck Versus the Sizzling Shrimp</EpisodeName><EpisodeNumber>3</EpisodeNumber><SeasonNumber>1</SeasonNumber></Episode>\n" +
+            "<Episode><id>400000</id><EpisodeName>Chuck Versus the First Date</EpisodeName><EpisodeNumber>1</EpisodeNumber><SeasonNumber>2</SeasonNumber></Episode>\n" +
+            "</Data>";
+
+        private static byte[] SeriesZip()
+        {
+            using (var ms = new MemoryStream())
+            {
+                using (var zip = new ZipArchive(ms, ZipArchiveMode.Create, true))
+                {
+                    Add(zip, "en.xml", Record);
+                    Add(zip, "banners.xml", "<?xml version=\"1.0\" encoding=\"UTF-8\" ?><Banners><Banner><id>1</id><BannerPath>fanart/original/80348-1.jpg</BannerPath><BannerType>fanart</BannerType></Banner></Banners>");
+                    Add(zip, "actors.xml", "<?xml version=\"1.0\" encoding=\"UTF-8\" ?><Actors><Actor><id>1</id><Name>Zachary Levi</Name><Role>Chuck</Role></Actor></Actors>");
+                }
+
+                return ms.ToArray();
+            }
+        }
+
+        private static void Add(ZipArchive zip, string name, string content)
+        {
+            using (var writer = new StreamWriter(zip.CreateEntry(name).Open(), new UTF8Encoding(false)))
+            {
+                writer.Write(content);
+            }
+        }
+
+        [Fact]
+        public void ZippedRecordUnpacksAndParsesIntoSeriesAndEpisodes()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "MovieManTests", Guid.NewGuid().ToString(), "Chuck");
+            var cached = new ThetvdbCachedSeries { RecordFile = Path.Combine(dir, "en.FullRecord.xml"), BannersFile = Path.Combine(dir, "banners.xml") };
+            try
+            {
+                // As the worker does: the download is copied into a memory stream left at its end.
+                using (var ms = new MemoryStream())
+                {
+                    new MemoryStream(SeriesZip()).CopyTo(ms);
+                    ZipStorer storer = ZipStorer.Open(ms, FileAccess.Read);
+                    var entries = storer.ReadCentralDir();
+                    Assert.Equal(new[] { "en.xml", "banners.xml", "actors.xml" }, entries.Select(x => x.FilenameInZip));
+                    Assert.True(storer.ExtractFile(entries[0], cached.RecordFile));
+                    Assert.True(storer.ExtractFile(entries[1], cached.BannersFile));
+                    storer.Close();
+                }
+
+                Assert.Contains("Fedak", File.ReadAllText(cached.RecordFile));
+                var parser = ThetvdbCachedSeriesParser.FromCachedSeries(cached);
+
+                var series = parser.Series;
+                Assert.Equal(80348, series.Id);
+                Assert.Equal("Chuck", series.Name);
+                Assert.Equal(new[] { "Zachary Levi", "Yvonne Strahovski" }, series.Actors);
+                Assert.Equal(new[] { "Action", "Comedy" }, series.Genres);
+                Assert.Equal(new DateTime(2007, 9, 24), series.FirstAired);
+                Assert.Equal(8.5, series.Rating, 6);
+                Assert.Equal("NBC", series.NetworkAired);
+
+                Assert.Equal(new[] { 1, 3, 1 }, parser.Episodes.Select(x => x.Length));
+                var pilot = parser.Episodes[1][0];
+                Assert.Equal("Pilot", pilot.EpisodeName);
+                Assert.Equal(new[] { "Chris Fedak", "Josh Schwartz" }, pilot.Writers);
+                Assert.Equal("episodes/80348/332179.jpg", pilot.ImagePath);
+                Assert.Null(parser.Episodes[1][1]);
+                Assert.Equal("Chuck Versus the Sizzling Shrimp", parser.Episodes[1][2].EpisodeName);
+                Assert.Equal("Chuck Versus the First Date", parser.Episodes[2][0].EpisodeName);
+            }
+            finally
+            {
+                if (Directory.Exists(dir))
+                {
+                    Directory.Delete(Path.GetDirectoryName(dir), true);
+                }
+            }
+        }
+    }
+}
