@@ -1,7 +1,8 @@
 namespace MovieMan.Model.Updater
 {
     /// <summary>
-    /// The steps of the series web search, in the order an item goes through them.
+    /// Where an item's series search on TheTVDB stands, in the order SeriesWebsearcherWorker goes
+    /// through it.
     /// </summary>
     public enum SeriesWebsearchState
     {
