@@ -4,12 +4,13 @@ using System.IO.Compression;
 using System.Linq;
 using System.Text;
 using MovieMan.Model.Extern;
+using MovieMan.Model.Updater;
 using MovieMan.Model.Updater.Thetvdb;
 using Xunit;
 
 namespace MovieMan.Tests
 {
-    /// <summary>J31: series and episode data from TheTVDB's zipped full record.</summary>
+    /// <summary>J31/J32: season and episode suggestions, and series and episode data from TheTVDB's zipped full record.</summary>
     public class SeriesTests
     {
         private const string Record =
@@ -47,6 +48,43 @@ namespace MovieMan.Tests
             {
                 writer.Write(content);
             }
+        }
+
+        private static readonly string Show = Path.Combine(Path.GetTempPath(), "Series", "Lost");
+
+        [Fact]
+        public void SeasonEpisodeAndNameComeFromFileNameAndFolders()
+        {
+            var suggestor = new EpisodeDataSuggestor();
+            Func<string, string> numbers = x => suggestor.SuggestSeason(x) + "/" + suggestor.SuggestEpisode(x);
+
+            Assert.Equal("2/5", numbers(Path.Combine(Show, "Lost.S02E05.720p.mkv")));
+            Assert.Equal("3/7", numbers(Path.Combine(Show, "Season 1", "lost - 3x07 - Title.avi")));
+            Assert.Equal("1/4", numbers(Path.Combine(Show, "Season 1", "Episode 4.avi")));
+            Assert.Equal("4/12", numbers(Path.Combine(Show, "Staffel 4", "Folge 12.avi")));
+            Assert.Equal("-1/-1", numbers(Path.Combine(Show, "Extras", "1920x1080 clip.avi")));
+
+            Assert.Equal("Lost", suggestor.SuggestSeriesName(Path.Combine(Show, "Season 1", "Episode 4.avi")).First().Suggestion);
+            Assert.Equal(new[] { "The Big Bang Theory", "Downloads" },
+                suggestor.SuggestSeriesName(Path.Combine(Show, "Downloads", "The.Big.Bang.Theory.s01e02.[720p].mkv")).Select(x => x.Suggestion));
+        }
+
+        [Fact]
+        public void FolderOfEpisodesIsNumberedByComparedNamesAndChosenStructure()
+        {
+            string[] files =
+            {
+                Path.Combine(Show, "Season 2", "Lost - 10 - Ten.avi"), Path.Combine(Show, "Season 2", "Lost - 09 - Nine.avi"),
+                Path.Combine(Show, "Extras", "b.avi"), Path.Combine(Show, "Extras", "a.avi")
+            };
+            var suggestor = new MultiEpisodeDataSuggestor();
+            Func<string, string> numbers = x => suggestor.SuggestSeason(x) + "/" + suggestor.SuggestEpisode(x);
+
+            suggestor.InputForAccuracy(files, MultiEpisodeDataSuggestor.AdditionalParseInformation.None);
+            Assert.Equal(new[] { "2/10", "2/9", "-1/-1", "-1/-1" }, files.Select(numbers));
+
+            suggestor.InputForAccuracy(files, MultiEpisodeDataSuggestor.AdditionalParseInformation.SeasonFoldersSortedEpisodes);
+            Assert.Equal(new[] { "2/10", "2/9", "1/2", "1/1" }, files.Select(numbers));
         }
 
         [Fact]
