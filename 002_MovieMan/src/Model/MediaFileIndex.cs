@@ -514,7 +514,7 @@ namespace MovieMan.Model
         {
             // A removed file is taken out of every kind of playlist, so no playlist keeps an entry
             // that the library no longer holds.
-            foreach (object removedItem in removedItems)
+            foreach (MediaFile removedItem in removedItems)
             {
                 foreach (Playlists.FixedElementsPlaylist playlist in FixedPlaylists)
                 {

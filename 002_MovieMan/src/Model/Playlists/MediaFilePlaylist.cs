@@ -7,9 +7,9 @@ namespace MovieMan.Model.Playlists
         }
 
         /// <summary>
-        /// Shared by every playlist; null until a subclass assigns it.
+        /// Shared by every playlist; null until MediaFileIndex.SetRepositoryForAccess assigns it.
         /// </summary>
-        public static MediaFileIndex MediaFileRepository { get; protected set; }
+        public static MediaFileIndex MediaFileRepository { get; set; }
 
         public string Name { get; set; }
 
