@@ -165,7 +165,7 @@ namespace MovieMan.Model
                         if (!CompareInformation(
                                 item,
                                 innerComparsions.First(),
-                                innerPropertyNames.First(),
+                                innerPropertyNames.FirstOrDefault(),
                                 innerComparsions.Skip(1),
                                 innerPropertyNames.Skip(1),
                                 comparsionValue))
