@@ -264,6 +264,9 @@ namespace MovieMan.Model.Output
                         case OutputContext.NoContext:
                             break;
 
+                        // The artwork list variables mirror the media file list ones, so All
+                        // needs only these.
+                        case OutputContext.All:
                         case OutputContext.MediaFileList:
                             if (MediaFileListContextDictionary.ContainsKey(variable))
                                 input = input.Replace(variable, MediaFileListContextDictionary[variable].Invoke(items));
@@ -290,8 +293,7 @@ namespace MovieMan.Model.Output
         /// <returns></returns>
         protected virtual string ReplaceSingleInputVariables(object item, string input, OutputContext context)
         {
-            // Tokens are replaced in the order they first appear, so an earlier, shorter token can
-            // consume the prefix of a later, longer one.
+            // Tokens come longest first, so "$file" cannot consume the start of "$fileName".
             var variables = FindVariables(input);
 
             foreach (var variable in variables)
@@ -331,8 +333,9 @@ namespace MovieMan.Model.Output
         }
 
         /// <summary>
-        /// Returns every '$' token in order of appearance, with duplicates. Repeating a replacement
-        /// is harmless because the second pass finds nothing to replace.
+        /// Returns each '$' token with every leading part of it, longest first and without
+        /// duplicates, so a caller that replaces the known ones in this order replaces the longest
+        /// known variable at each '$': "S$seasonE$episode" yields "$season" and "$episode".
         /// </summary>
         protected IEnumerable<string> FindVariables(string input)
         {
@@ -341,17 +344,15 @@ namespace MovieMan.Model.Output
             while (input.Contains("$"))
             {
                 var index = input.IndexOf("$");
-                // A token runs from '$' up to the next whitespace. Trailing punctuation such as
-                // "$file," becomes part of the token, and the token then matches no key. "$a$b" is
-                // read as a single token.
-                var name = new string(input.Skip(index).TakeWhile(x => !char.IsWhiteSpace(x)).ToArray());
-                foundVariables.Add(name);
+                // A token is '$' and the letters after it, so "$rootdir\$file," gives two tokens.
+                var name = "$" + new string(input.Skip(index + 1).TakeWhile(char.IsLetter).ToArray());
+                foundVariables.AddRange(Enumerable.Range(2, name.Length - 1).Select(length => name.Substring(0, length)));
                 // Cutting through the end of the token removes at least the '$', so the loop
                 // always ends.
                 input = input.Remove(0, index + name.Length);
             }
 
-            return foundVariables;
+            return foundVariables.Distinct().OrderByDescending(x => x.Length).ToList();
         }
 
         protected virtual void ProcessingStarted(IEnumerable<object> generalInput, string configuration) {}
