@@ -122,6 +122,7 @@ namespace MovieMan.Model.Output
                                 EnsureDirectoryExists(Path.GetDirectoryName(destinationAfterReplacement));
                                 File.Copy(nameOfSourceFile, destinationAfterReplacement, true);
                             }
+                            else return true; // declined: nothing was transferred, so nothing is adjusted
                         }
                         else
                         {
@@ -142,10 +143,12 @@ namespace MovieMan.Model.Output
                             {
                                 EnsureDirectoryExists(destinationAfterReplacement);
                                 // File.Move throws when the target exists, so the old file must be
-                                // removed first once overwriting is agreed.
-                                File.Delete(nameOfFileAfterOperation);
+                                // removed first once overwriting is agreed, unless it is the
+                                // source itself (same path, or one differing only in case).
+                                if (!string.Equals(Path.GetFullPath(nameOfFileAfterOperation), Path.GetFullPath(nameOfSourceFile), StringComparison.OrdinalIgnoreCase)) File.Delete(nameOfFileAfterOperation);
                                 File.Move(nameOfSourceFile, nameOfFileAfterOperation);
                             }
+                            else return true;
                         }
                         else
                         {
@@ -168,9 +171,10 @@ namespace MovieMan.Model.Output
                             //destination file exists, check if we should override
                             if (OverwriteWithoutPrompt || UserPromtHelper.Current.PromptOverwriteFile(nameOfFileAfterOperation, nameOfSourceFile, false) == FileExistsBehaviour.Overwrite)
                             {
-                                File.Delete(nameOfFileAfterOperation);
+                                if (!string.Equals(Path.GetFullPath(nameOfFileAfterOperation), Path.GetFullPath(nameOfSourceFile), StringComparison.OrdinalIgnoreCase)) File.Delete(nameOfFileAfterOperation);
                                 File.Move(nameOfSourceFile, nameOfFileAfterOperation);
                             }
+                            else return true;
                         }
                         else
                         {

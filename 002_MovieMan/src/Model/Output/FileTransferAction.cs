@@ -184,6 +184,7 @@ namespace MovieMan.Model.Output
                             // accepted above.
                             File.Copy(file.File, configurationToUse, true);
                         }
+                        else return true; // declined: nothing was transferred, so nothing is adjusted
 
                         break;
                     case FileTransferManner.Move:
@@ -194,8 +195,13 @@ namespace MovieMan.Model.Output
                         {
                             // The folder is only created after the overwrite check has passed.
                             this.EnsureDirectoryExists(configurationToUse);
+                            // File.Move throws when the target exists, so an accepted target is
+                            // deleted first, unless it is the source itself (same path, or one
+                            // differing only in case).
+                            if (!string.Equals(Path.GetFullPath(destinationFile), Path.GetFullPath(file.File), StringComparison.OrdinalIgnoreCase)) File.Delete(destinationFile);
                             File.Move(file.File, destinationFile);
                         }
+                        else return true;
  
                         break;
                     case FileTransferManner.Rename:
@@ -208,8 +214,10 @@ namespace MovieMan.Model.Output
                         destinationFile = Path.Combine(file.FileFolderPath, newName);
                         if (!File.Exists(destinationFile) || this.overwriteWithoutPrompt || UserPromtHelper.Current.PromptOverwriteFile(destinationFile, file.File, false) == FileExistsBehaviour.Overwrite)
                         {
+                            if (!string.Equals(Path.GetFullPath(destinationFile), Path.GetFullPath(file.File), StringComparison.OrdinalIgnoreCase)) File.Delete(destinationFile);
                             File.Move(file.File, destinationFile);
                         }
+                        else return true;
 
                         break;
                     case FileTransferManner.Delete:
