@@ -75,6 +75,7 @@ namespace MovieMan.Model.Output
         private double executionProgress;
         private int executionCount;
         private BackgroundWorker worker;
+        private EventHandler<AdjustmentEventArgs> adjustmentListener;
 
         public OutputScript()
         {
@@ -192,11 +193,15 @@ namespace MovieMan.Model.Output
             this.ExecutionProgress = 0.0;
 
             // Actions in any container may ask to drop library entries or to change artwork paths
-            // of the movies being processed.
-            this.CoverContainer.ListenOnRequestAdjustments((sender, args) => this.Adjustment(args, files));
-            this.FanartContainer.ListenOnRequestAdjustments((sender, args) => this.Adjustment(args, files));
-            this.MediaFileContainer.ListenOnRequestAdjustments((sender, args) => this.Adjustment(args, files));
-            this.WriteTextFileContainer.ListenOnRequestAdjustments((sender, args) => this.Adjustment(args, files));
+            // of the movies being processed. The listener of an earlier run is removed first, so
+            // each request is applied once, to this run's movies.
+            foreach (OutputContainer container in new[] { this.CoverContainer, this.FanartContainer, this.MediaFileContainer, this.WriteTextFileContainer })
+                container.UnListenOnRequestAdjustments(this.adjustmentListener);
+            this.adjustmentListener = (sender, args) => this.Adjustment(args, files);
+            this.CoverContainer.ListenOnRequestAdjustments(this.adjustmentListener);
+            this.FanartContainer.ListenOnRequestAdjustments(this.adjustmentListener);
+            this.MediaFileContainer.ListenOnRequestAdjustments(this.adjustmentListener);
+            this.WriteTextFileContainer.ListenOnRequestAdjustments(this.adjustmentListener);
 
             // Media files go first, so moves and renames have updated each file's path before the
             // artwork and text steps read it.
