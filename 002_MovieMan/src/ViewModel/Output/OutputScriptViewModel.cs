@@ -72,7 +72,7 @@ namespace MovieMan.ViewModel.Output
     /// </summary>
     public double ExecutionProgress
     {
-      // Progress is compared against exactly 1.0 in InnerChanged to detect completion.
+      // The script reports 0 to 100; InnerChanged treats 100 as completion.
       get { return this.Inner.ExecutionProgress; }
       set
       {
@@ -224,13 +224,15 @@ namespace MovieMan.ViewModel.Output
 
     /// <summary>
     /// Relays a model property change, closing or dismissing the execution UI once progress hits
-    /// 1.0 with auto-close on.
+    /// 100 with auto-close on.
     /// </summary>
     private void InnerChanged(string propertyName)
     {
-      // Completion is checked only on progress changes, and only when progress equals 1.0 exactly;
-      // a final value slightly below 1.0 never triggers auto-close.
-      if (propertyName == "ExecutionProgress" && this.ExecutionProgress == 1.0 && this.ExecutionAutoClose)
+      // The script reports from its worker thread, while windows and the message queue belong to
+      // the UI thread, so the change is handled there (synchronously, so progress is still current).
+      if (!Controller.Current.UiDispatcher.CheckAccess()) { Controller.Current.UiDispatcher.Invoke(() => this.InnerChanged(propertyName)); return; }
+      // Completion is checked only on progress changes; the script's last step sets exactly 100.
+      if (propertyName == "ExecutionProgress" && this.ExecutionProgress == 100 && this.ExecutionAutoClose)
       {
         // When the window is open it is closed; otherwise the script runs in the background and
         // its "click to bring to front" message is removed instead.
