@@ -37,17 +37,10 @@ namespace MovieMan.Model.Updater
             RegexOptions.IgnoreCase);
 
         private readonly BackgroundWorker worker;
-        private readonly TMDbClient tmdbClient;
+        private readonly TMDbClient tmdbClient = new TMDbClient("YOUR_TMDB_API_KEY", true, "api.themoviedb.org");
 
         public MovieWebsearcherWorker()
-            : this(new TMDbClient("YOUR_TMDB_API_KEY", true, "api.themoviedb.org"))
         {
-        }
-
-        /// <param name="tmdbClient">The client the searches and detail downloads go through.</param>
-        public MovieWebsearcherWorker(TMDbClient tmdbClient)
-        {
-            this.tmdbClient = tmdbClient;
             worker = new BackgroundWorker();
             worker.DoWork += (sender, args) => DoWork(args);
             worker.RunWorkerCompleted += (sender, args) => OnQueryNextItem(args);
