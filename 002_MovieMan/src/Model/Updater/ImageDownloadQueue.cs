@@ -63,7 +63,7 @@ namespace MovieMan.Model.Updater
 
         /// <summary>
         /// A text for the user: the image being downloaded, or "Image download completed." once
-        /// the queue is empty. Empty before anything was processed.
+        /// the queue is empty. Null before anything was processed.
         /// </summary>
         public string DownloadStatus
         {
