@@ -22,8 +22,9 @@ namespace MovieMan.ViewModel
             // subratings.
             handler = (s, a) => RecalculateScore();
             InitSubratings();
-            // The display starts at 5, while FinalScore stays 0 until the first subrating change.
-            CalculatedScore = 5;
+            // Both scores start from the items' initial values (5 each), so OK without any change
+            // writes that score rather than 0.
+            RecalculateScore();
         }
 
         public Subrating Story { get; set; }
