@@ -326,11 +326,18 @@ namespace MovieMan.Settings
                                       SeriesWebsearchLocale = SeriesWebsearchLocale,
                                       WebsearchImageLocale = WebsearchImageLocale,
                                       WebsearchLocale = WebsearchLocale,
-                                      MonitoredDirectories = MonitoredDirectories,
+                                      MonitoredDirectories = new ObservableCollection<MonitoredDirectory>(MonitoredDirectories),
                                       IsMonitoringContinuous = IsMonitoringContinuous,
                                       IsMonitoringEnabled = IsMonitoringEnabled,
                                       MediaFileActivationAction = MediaFileActivationAction,
-                                      MediaIndexFileLocation = MediaIndexFileLocation
+                                      MediaIndexFileLocation = MediaIndexFileLocation,
+                                      VlcPath = VlcPath,
+                                      LastAllMediaView = LastAllMediaView,
+                                      FastTileViewDrawing = FastTileViewDrawing,
+                                      MainWindowLocation = MainWindowLocation,
+                                      MainWindowState = MainWindowState,
+                                      HideRatingHelpTexts = HideRatingHelpTexts,
+                                      IndexInReadonlyMode = IndexInReadonlyMode
                                   };
             return ret;
         }

@@ -450,7 +450,10 @@ namespace MovieMan.ViewModel
 
       this.SaveAndExitCommand = new InjectionCommand((param) =>
       {
+        // The fresh snapshot makes the revert that follows the closed dialog restore the saved
+        // state.
         this.EndEdit(false);
+        this.BeginEdit();
         Controller.Current.RequestCloseTopLevelWindow();
       });
 
