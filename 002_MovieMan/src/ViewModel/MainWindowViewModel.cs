@@ -465,9 +465,9 @@ namespace MovieMan.ViewModel
 			select x.MainFile;
 			int num = 0;
 			// Except compares paths as exact strings, so a used path written with different casing
-			// or separators counts as unused. The result is lazy and is enumerated again by each
-			// Count call below.
-			IEnumerable<string> enumerable = existingPaths.Except(usedPaths);
+			// or separators counts as unused. The list is taken before deleting, so the counts
+			// below still see the deleted files.
+			IEnumerable<string> enumerable = existingPaths.Except(usedPaths).ToList();
 			foreach (string current in enumerable)
 			{
 				try
