@@ -350,7 +350,8 @@ namespace MovieMan.Settings
         /// <returns></returns>
         public string GetSubstituteImage(DefaultImageKind kind, bool isCover)
         {
-            return @"E:\Bilder\Internet\MC Icons\Movie_Reel_by_SampleArtist.jpg";
+            // One blank placeholder, shipped beside the executable, stands in for every kind.
+            return Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "substitute.png");
         }
 
         /// <summary>
