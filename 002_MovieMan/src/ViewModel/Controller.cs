@@ -347,10 +347,9 @@ namespace MovieMan.ViewModel
         {
           viewModel = Activator.CreateInstance(viewModelType) as ViewModelBase;
         }
-        searchResult.DataContext = viewModel;
-        // DataContext is set before InitShell, so bindings may see the model before it is
-        // initialised.
+        // InitShell runs first, so bindings find the commands it builds.
         viewModel.InitShell();
+        searchResult.DataContext = viewModel;
 
         // The first view model of each kind becomes the shared instance for the app; binding a
         // later view of that kind replaces it.
