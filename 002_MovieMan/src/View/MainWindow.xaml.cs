@@ -1,5 +1,6 @@
 using FenraNix.Mvvm;
 using System.Windows;
+using MovieMan.ViewModel;
 
 namespace MovieMan.View
 {
@@ -15,6 +16,19 @@ namespace MovieMan.View
       {
          // Builds the XAML layout; MainContent exists only after this call.
          InitializeComponent();
+      }
+
+      /// <summary>
+      /// Starts the tasks that need the shown window (monitor, update check, download messages).
+      /// </summary>
+      private void MainWindowLoaded(object sender, RoutedEventArgs e)
+      {
+         ((MainWindowViewModel)DataContext).ApplicationStartupCommand.Execute(null);
+      }
+
+      private void ExitClick(object sender, RoutedEventArgs e)
+      {
+         Close();
       }
    }
 }
