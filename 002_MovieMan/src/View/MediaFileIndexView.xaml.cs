@@ -7,6 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
 using MovieMan.ViewModel;
+using Controller = MovieMan.ViewModel.Controller;
 
 namespace MovieMan.View
 {

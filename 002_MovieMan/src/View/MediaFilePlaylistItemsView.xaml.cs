@@ -3,6 +3,7 @@ using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Input;
 using MovieMan.ViewModel;
+using Controller = MovieMan.ViewModel.Controller;
 
 namespace MovieMan.View
 {

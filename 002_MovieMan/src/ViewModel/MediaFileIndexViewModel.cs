@@ -242,8 +242,8 @@ namespace MovieMan.ViewModel
       }
 
       /// <summary>
-      /// Writes the playlist's files, with the further parts of multi-part files, into an M3U list
-      /// the user chooses.
+      /// Writes the paths of the playlist's files, with the further parts of multi-part files, one
+      /// a line into a UTF-8 M3U list the user chooses.
       /// </summary>
       private void ExportPlaylist(MediaFilePlaylist playlist)
       {
@@ -254,7 +254,7 @@ namespace MovieMan.ViewModel
          string target;
          if (UserPromtHelper.Current.PromptFileSave(out target, string.Format("Export playlist {0}", playlist.Name), new Dictionary<string, string>
          {
-            { "M3U playlists", "*.m3u" },
+            { "M3U playlists (UTF-8)", "*.m3u8" },
             { "All files", "*.*" }
          }))
          {
