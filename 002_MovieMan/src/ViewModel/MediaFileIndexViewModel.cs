@@ -12,7 +12,6 @@ using MovieMan.Model;
 using MovieMan.Model.Interop;
 using MovieMan.Model.Monitoring;
 using MovieMan.Model.Playlists;
-using MovieMan.Model.Playlists.SmartPlaylist;
 using MovieMan.Model.Updater;
 using MovieMan.Settings;
 using MovieMan.View;
@@ -41,9 +40,8 @@ namespace MovieMan.ViewModel
       {
          Inner = inner;
          // The hardcoded playlists are not stored with the index; they are attached here, before
-         // anything can add or remove files, and filled from the index.
+         // anything can add or remove files.
          Inner.ApplyHardcodedPlaylists();
-         AutoElementsPlaylist.RefreshPlaylists();
 
          AllFiles = new WrapperObservableCollection<MediaFileListViewModel, MediaFile>(Inner.AllFiles, new MediaFileListViewModelFactory());
          HardcodedPlaylists = new ObservableCollection<MediaFilePlaylistViewModelBase>(
@@ -190,7 +188,7 @@ namespace MovieMan.ViewModel
       /// </summary>
       private void CreateSmartPlaylist()
       {
-         var playlist = new AutoElementsPlaylist { Name = "New smart playlist", Filter = new FilterContainer(true) };
+         var playlist = new AutoElementsPlaylist { Name = "New smart playlist" };
          Inner.DynamicPlaylists.Add(playlist);
 
          AutoElementsPlaylistViewModel viewModel = DynamicPlaylists.First(x => x.IsWrapping(playlist));
@@ -237,7 +235,6 @@ namespace MovieMan.ViewModel
             AutoElementsPlaylist copy = ((AutoElementsPlaylistViewModel)source).Inner.DeepClone();
             copy.Name += " (copy)";
             Inner.DynamicPlaylists.Add(copy);
-            copy.Refresh();
          }
       }
 
