@@ -267,8 +267,8 @@ namespace MovieMan.ViewModel
             BeginEdit();
             var window = Controller.Current.InitRegisteredWindowKind(WindowKind.SeriesEditingWindow);
             window.DataContext = this;
-            // Only an accepted dialog (true) keeps the edits; false or a null result reverts them.
-            EndEdit(!(window.ShowDialog() ?? false));
+            // OK (dialog result true) keeps the edits; Cancel or closing the window reverts them.
+            EndEdit(window.ShowDialog() != true);
         }
     }
 }
