@@ -13,7 +13,6 @@ using MovieMan.Model.Interop;
 using MovieMan.Model.Monitoring;
 using MovieMan.Model.Playlists;
 using MovieMan.Model.Updater;
-using MovieMan.Settings;
 using MovieMan.View;
 using MovieMan.ViewModel.Factories;
 
