@@ -14,7 +14,7 @@ namespace MovieMan.ViewModel
     /// <summary>
     /// Exposes a MediaFile for binding and passes validation and equality through to it.
     /// </summary>
-    public class MediaFileViewModel : ViewModelBase, IDataErrorInfo, IWrapper<MediaFile>
+    public class MediaFileViewModel : ViewModelBase, IDataErrorInfo, IWrapper<MediaFile>, IEditable
     {
         // Fields
         private MediaFile _Inner;
@@ -981,7 +981,7 @@ namespace MovieMan.ViewModel
         /// Ends the edit.
         /// </summary>
         /// <param name="revertChanges">if set to <c>true</c> [revert changes].</param>
-        protected void EndEdit(bool revertChanges)
+        public void EndEdit(bool revertChanges)
         {
             if (revertChanges)
             {
@@ -1048,7 +1048,7 @@ namespace MovieMan.ViewModel
         /// <summary>
         /// Begins the edit.
         /// </summary>
-        protected void BeginEdit()
+        public void BeginEdit()
         {
             // Must be called before EndEdit(true); otherwise the clone field is still null or out
             // of date when it is restored.
