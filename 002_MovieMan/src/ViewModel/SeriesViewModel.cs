@@ -267,9 +267,8 @@ namespace MovieMan.ViewModel
             BeginEdit();
             var window = Controller.Current.InitRegisteredWindowKind(WindowKind.SeriesEditingWindow);
             window.DataContext = this;
-            // The dialog result is passed as revertChanges: true reverts, while false or a null
-            // result keeps the edits.
-            EndEdit(window.ShowDialog() ?? false);
+            // OK (dialog result true) keeps the edits; Cancel or closing the window reverts them.
+            EndEdit(window.ShowDialog() != true);
         }
     }
 }
