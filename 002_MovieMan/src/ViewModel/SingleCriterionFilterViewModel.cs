@@ -190,6 +190,12 @@ namespace MovieMan.ViewModel
                             // rebuilt.
                             ComparsionListBackEnd = PossibleComparsions.First();
                         }
+                        else
+                        {
+                            // Rebuilt for a kept one too: the new path may need another number
+                            // of front entries (e.g. File to Genres).
+                            OnPropertyChanged("ComparsionListBackEnd");
+                        }
                     }
                     OnPropertyChanged("PossibleComparsions");
                     OnPropertyChanged("CurrentComparsionType");
