@@ -326,11 +326,18 @@ namespace MovieMan.Settings
                                       SeriesWebsearchLocale = SeriesWebsearchLocale,
                                       WebsearchImageLocale = WebsearchImageLocale,
                                       WebsearchLocale = WebsearchLocale,
-                                      MonitoredDirectories = MonitoredDirectories,
+                                      MonitoredDirectories = new ObservableCollection<MonitoredDirectory>(MonitoredDirectories),
                                       IsMonitoringContinuous = IsMonitoringContinuous,
                                       IsMonitoringEnabled = IsMonitoringEnabled,
                                       MediaFileActivationAction = MediaFileActivationAction,
-                                      MediaIndexFileLocation = MediaIndexFileLocation
+                                      MediaIndexFileLocation = MediaIndexFileLocation,
+                                      VlcPath = VlcPath,
+                                      LastAllMediaView = LastAllMediaView,
+                                      FastTileViewDrawing = FastTileViewDrawing,
+                                      MainWindowLocation = MainWindowLocation,
+                                      MainWindowState = MainWindowState,
+                                      HideRatingHelpTexts = HideRatingHelpTexts,
+                                      IndexInReadonlyMode = IndexInReadonlyMode
                                   };
             return ret;
         }
@@ -343,7 +350,8 @@ namespace MovieMan.Settings
         /// <returns></returns>
         public string GetSubstituteImage(DefaultImageKind kind, bool isCover)
         {
-            return @"E:\Bilder\Internet\MC Icons\Movie_Reel_by_SampleArtist.jpg";
+            // One blank placeholder, shipped beside the executable, stands in for every kind.
+            return Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "substitute.png");
         }
 
         /// <summary>
