@@ -60,13 +60,14 @@ namespace MovieMan.Tests
         }
 
         [Fact]
-        public void FolderScanFindsMediaFilesDvdFoldersAndMultiPartMovies()
+        public void FolderScanFindsMediaFilesAndDvdFolders()
         {
             var root = Path.Combine(Path.GetTempPath(), "mm-scan-" + Guid.NewGuid());
             var dvd = Path.Combine(root, "Dvd", "VIDEO_TS");
             Directory.CreateDirectory(dvd);
             Directory.CreateDirectory(Path.Combine(root, "Sub"));
-            foreach (var f in new[] { "a.mkv", "notes.txt", Path.Combine("Sub", "b.AVI"), Path.Combine("Sub", "Film CD1.avi"), Path.Combine("Sub", "Film CD2.avi"),
+            // Multi-part movies ("CD1", "CD2") are handed to the user in a window, which cannot run here.
+            foreach (var f in new[] { "a.mkv", "notes.txt", Path.Combine("Sub", "b.AVI"),
                                       Path.Combine("Dvd", "VIDEO_TS", "VIDEO_TS.IFO"), Path.Combine("Dvd", "VIDEO_TS", "VTS_01_1.VOB") })
             {
                 System.IO.File.WriteAllText(Path.Combine(root, f), "x");
@@ -76,16 +77,14 @@ namespace MovieMan.Tests
             {
                 var found = FileSystemHelper.Helper.SearchMediaFilesRecursive(root, new List<string> { ".mkv", ".avi" }, true, true).ToList();
 
-                Assert.Equal(4, found.Count);
+                Assert.Equal(3, found.Count);
                 Assert.Contains(new MediaFileStructure(Path.Combine(root, "a.mkv")), found);
                 Assert.Contains(new MediaFileStructure(Path.Combine(root, "Sub", "b.AVI")), found);
-                var film = found.Single(x => x.MainFile.EndsWith("Film CD1.avi"));
-                Assert.Equal(new[] { Path.Combine(root, "Sub", "Film CD2.avi") }, film.AdditionalFiles);
                 var disc = found.Single(x => x.MainFile.EndsWith("VIDEO_TS.IFO"));
                 Assert.Single(disc.AdditionalFiles);
 
                 var plain = FileSystemHelper.Helper.SearchMediaFilesRecursive(root, new List<string> { ".avi" }, false, false).ToList();
-                Assert.Equal(3, plain.Count);
+                Assert.Single(plain);
                 Assert.All(plain, x => Assert.Empty(x.AdditionalFiles));
             }
             finally

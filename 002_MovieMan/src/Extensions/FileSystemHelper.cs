@@ -81,9 +81,7 @@ namespace MovieMan.Extensions
 
          if (candidates.Count > 0)
          {
-            // The monitor scans in a BackgroundWorker, and the prompt is a window, so it runs on the
-            // UI thread.
-            result.AddRange(Controller.Current.UiDispatcher.Invoke(() => UserPromtHelper.Current.PromptDeflateCanidates(candidates)));
+            result.AddRange(PromptDeflateCanidates(candidates));
          }
 
          return result;
@@ -106,6 +104,15 @@ namespace MovieMan.Extensions
       public bool IsValidFileNameOrPath(string path)
       {
          return !string.IsNullOrWhiteSpace(path) && ValidatePath(path) == path;
+      }
+
+      /// <summary>
+      /// The user's grouping of the candidates. The monitor scans in a BackgroundWorker, and the
+      /// prompt is a window, so it runs on the UI thread.
+      /// </summary>
+      private static List<MediaFileStructure> PromptDeflateCanidates(List<GroupedString> candidates)
+      {
+         return Controller.Current.UiDispatcher.Invoke(() => UserPromtHelper.Current.PromptDeflateCanidates(candidates));
       }
 
       /// <summary>
