@@ -165,13 +165,15 @@ namespace MovieMan.ViewModel.Updater
       }
 
       /// <summary>
-      /// Adds files of the index for another update; the manager works on copies of them.
+      /// Adds files for another update; the manager works on copies of them. A file that is not in
+      /// the index yet (the monitor's new files come this way) is added to it as a new item.
       /// </summary>
       public void AddExistingFiles(IEnumerable<MediaFileListViewModel> files, bool doAnalyze, bool doWebsearch, bool doImageSearch)
       {
          foreach (var file in files)
          {
             Manager.AddOldItem(file.Inner, doAnalyze, doWebsearch, doImageSearch);
+            Manager.AllItems.Last().IsNew = !Controller.Current.IndexViewModel.AllFiles.Any(x => x.Id == file.Id);
          }
       }
 
