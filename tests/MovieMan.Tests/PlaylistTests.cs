@@ -8,6 +8,7 @@ using Xunit;
 namespace MovieMan.Tests
 {
     /// <summary>J18/J20: smart and hard-coded playlists kept current by MediaFileIndex.</summary>
+    [Collection("Index")]
     public class PlaylistTests
     {
         [Fact]
