@@ -9,6 +9,7 @@ using Xunit;
 namespace MovieMan.Tests
 {
     /// <summary>Model core: several files edited at once (J25), the comparison engine on MediaFile data (J21), the folder scan (J41) and structure equality.</summary>
+    [Collection("Index")]
     public class ModelTests
     {
         private static MediaFile File(string path, string plot, string name)
@@ -60,14 +61,19 @@ namespace MovieMan.Tests
         }
 
         [Fact]
-        public void FolderScanFindsMediaFilesAndDvdFolders()
+        public void FolderScanFindsMediaFilesDvdFoldersAndKnownMultiPartMovies()
         {
             var root = Path.Combine(Path.GetTempPath(), "mm-scan-" + Guid.NewGuid());
             var dvd = Path.Combine(root, "Dvd", "VIDEO_TS");
             Directory.CreateDirectory(dvd);
             Directory.CreateDirectory(Path.Combine(root, "Sub"));
-            // Multi-part movies ("CD1", "CD2") are handed to the user in a window, which cannot run here.
-            foreach (var f in new[] { "a.mkv", "notes.txt", Path.Combine("Sub", "b.AVI"),
+            // New multi-part movies are handed to the user in a window, which cannot run here; the
+            // parts of one the index holds come back as the index holds them, without asking.
+            var film = new MediaFile(Path.Combine(root, "Sub", "Film CD1.avi")) { AdditionalFiles = new List<string> { Path.Combine(root, "Sub", "Film CD2.avi") } };
+            var index = MediaFileIndex.Load(Path.Combine(root, "none.xml"));
+            index.ApplyHardcodedPlaylists();
+            index.AllFiles.Add(film);
+            foreach (var f in new[] { "a.mkv", "notes.txt", Path.Combine("Sub", "b.AVI"), Path.Combine("Sub", "Film CD1.avi"), Path.Combine("Sub", "Film CD2.avi"),
                                       Path.Combine("Dvd", "VIDEO_TS", "VIDEO_TS.IFO"), Path.Combine("Dvd", "VIDEO_TS", "VTS_01_1.VOB") })
             {
                 System.IO.File.WriteAllText(Path.Combine(root, f), "x");
@@ -77,14 +83,15 @@ namespace MovieMan.Tests
             {
                 var found = FileSystemHelper.Helper.SearchMediaFilesRecursive(root, new List<string> { ".mkv", ".avi" }, true, true).ToList();
 
-                Assert.Equal(3, found.Count);
+                Assert.Equal(4, found.Count);
+                Assert.Contains(MediaFileStructure.FromMediaFile(film), found);
                 Assert.Contains(new MediaFileStructure(Path.Combine(root, "a.mkv")), found);
                 Assert.Contains(new MediaFileStructure(Path.Combine(root, "Sub", "b.AVI")), found);
                 var disc = found.Single(x => x.MainFile.EndsWith("VIDEO_TS.IFO"));
                 Assert.Single(disc.AdditionalFiles);
 
                 var plain = FileSystemHelper.Helper.SearchMediaFilesRecursive(root, new List<string> { ".avi" }, false, false).ToList();
-                Assert.Single(plain);
+                Assert.Equal(3, plain.Count);
                 Assert.All(plain, x => Assert.Empty(x.AdditionalFiles));
             }
             finally

@@ -79,6 +79,14 @@ namespace MovieMan.Extensions
             }
          }
 
+         // Parts the index holds already come back as the index holds them, so a rescan asks
+         // only about new ones.
+         var known = MediaFileIndex.CurrentlyUsed == null || candidates.Count == 0
+            ? new List<MediaFileStructure>()
+            : MediaFileIndex.CurrentlyUsed.AllFiles.Select(MediaFileStructure.FromMediaFile)
+               .Where(x => candidates.Any(c => x.Contains(c.Value))).ToList();
+         result.AddRange(known);
+         candidates.RemoveAll(c => known.Any(x => x.Contains(c.Value)));
          if (candidates.Count > 0)
          {
             result.AddRange(PromptDeflateCanidates(candidates));
