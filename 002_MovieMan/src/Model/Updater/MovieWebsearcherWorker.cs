@@ -246,6 +246,8 @@ namespace MovieMan.Model.Updater
                 return;
             }
 
+            // The artwork step starts afresh for this movie, also after a new search.
+            item.MovieImageWebsearchStatus = ImageDownloadState.Initializing;
             item.MovieWebsearchStatus = MovieWebsearchState.Finished;
             item.IsMovieWebsearchDone = true;
         }
