@@ -114,6 +114,8 @@ namespace MovieMan.ViewModel
     /// </summary>
     public void DoStartup()
     {
+      // Known before the views bind: their command listeners marshal through it.
+      this.UiDispatcher = Application.Current.Dispatcher;
       Window mainWindow = this.GetInitializedWindow(WindowKind.MainWindow);
       // IndexViewModel and MessageQueue are only set once the main window's views have been bound,
       // which GetInitializedWindow has just done.
@@ -255,7 +257,6 @@ namespace MovieMan.ViewModel
     {
       // With this mode, closing the main window ends the app even if other windows stay open.
       Application.Current.ShutdownMode = ShutdownMode.OnMainWindowClose;
-      this.UiDispatcher = mainWindow.Dispatcher;
 
       mainWindow.Width = ProgramSettings.Current.MainWindowSize.Width;
       mainWindow.Height = ProgramSettings.Current.MainWindowSize.Height;
