@@ -23,7 +23,7 @@ namespace MovieMan.View
       {
          InitializeComponent();
 
-         VersionText.Text = "Version " + Assembly.GetExecutingAssembly().GetName().Version;
+         VersionText.Text = "Version " + MovieMan.ViewModel.ProgramUpdater.CurrentVersion;
       }
 
       /// <summary>
