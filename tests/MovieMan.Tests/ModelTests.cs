@@ -121,5 +121,17 @@ namespace MovieMan.Tests
             Assert.False(FileSystemHelper.Helper.IsValidFileNameOrPath("a|b"));
             Assert.False(FileSystemHelper.Helper.IsValidFileNameOrPath(" "));
         }
+
+        [Fact]
+        public void ClearLogEmptiesTheFileTheLogMenuOpens()
+        {
+            var log = Path.Combine(Settings.ReadonlyData.Data.AppDataDirectory, Settings.ReadonlyData.Data.LogFileLocation);
+            Directory.CreateDirectory(Path.GetDirectoryName(log));
+            System.IO.File.WriteAllText(log, "old entries");
+
+            new ShellHelper().ClearLogfile();
+
+            Assert.Equal(0, new FileInfo(log).Length);
+        }
     }
 }

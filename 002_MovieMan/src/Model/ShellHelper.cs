@@ -29,8 +29,15 @@ namespace MovieMan.Model
 
 		public void ClearLogfile()
 		{
-			Debug.Print("You still can not delete logfiles...\n");
-
+			// Empties the file OpenLogfile opens; the log appender holds it only while writing.
+			try
+			{
+				File.WriteAllText(Path.Combine(ReadonlyData.Data.AppDataDirectory, ReadonlyData.Data.LogFileLocation), string.Empty);
+			}
+			catch (Exception e)
+			{
+				Logger.Error("Cannot clear Log File\n\n" + e);
+			}
 		}
 
 		public void OpenLogfile()

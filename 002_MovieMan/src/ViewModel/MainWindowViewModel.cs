@@ -316,9 +316,7 @@ namespace MovieMan.ViewModel
 			});
 			this.ShowLogCommand = new InjectionCommand(new Action<object>(this.ShowLog));
 			this.ShowSettingsCommand = new InjectionCommand(new Action<object>(this.ShowSettings));
-			// The can-execute check always returns false, so this command is never enabled from
-			// the UI.
-			this.ClearLogCommand = new InjectionCommand(new Action<object>(this.EmptyLog), (object p) => false);
+			this.ClearLogCommand = new InjectionCommand(new Action<object>(this.EmptyLog));
 			this.ExportIndexCommand = new InjectionCommand(new Action<object>(this.ExportIndex));
 			this.ImportIndexCommand = new InjectionCommand(new Action<object>(this.ImportIndex));
 			this.SetPlaylistViewCommand = new InjectionCommand(delegate(object param)
