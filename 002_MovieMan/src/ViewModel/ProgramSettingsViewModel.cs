@@ -697,6 +697,10 @@ namespace MovieMan.ViewModel
       {
         this.BrowseVlc();
       }
+      else
+      {
+        this.OnPropertyChanged("VlcPath");
+      }
     }
     #endregion
   }
