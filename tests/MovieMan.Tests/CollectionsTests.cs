@@ -74,5 +74,18 @@ namespace MovieMan.Tests
             Assert.Equal("p2", col["b"].Parent);
             Assert.Equal("a", col["a"].Inner);
         }
+
+        [Fact]
+        public void ReplacedInItemsGetTheCollectionsParent()
+        {
+            var inner = new ObservableCollection<string> { "a" };
+            var col = new ParentedObservableWrapperCollection<Wrap, string, object>("p", inner, new Factory());
+            inner[0] = "b";
+            Assert.Equal("p", col["b"].Parent);
+
+            var items = new ParentedObservableCollection<Wrap, object>("q") { new Wrap("a") };
+            items[0] = new Wrap("b");
+            Assert.Equal("q", items[0].Parent);
+        }
     }
 }

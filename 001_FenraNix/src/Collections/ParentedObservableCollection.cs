@@ -5,8 +5,8 @@ using System.Collections.Generic;
 namespace FenraNix.Collections
 {
     /// <summary>
-    /// Keeps every item's Parent equal to this collection's Parent, both on insert and whenever
-    /// Parent is reassigned.
+    /// Keeps every item's Parent equal to this collection's Parent, on insert, on replace and
+    /// whenever Parent is reassigned.
     /// </summary>
     public class ParentedObservableCollection<TItem, TParent> : ObservableCollection<TItem>, IParented<TParent>
         where TItem : IParented<TParent>
@@ -64,6 +64,15 @@ namespace FenraNix.Collections
             // see it set.
             item.Parent = Parent;
             base.InsertItem(index, item);
+        }
+
+        /// <summary>
+        /// A replacing item is parented as an inserted one.
+        /// </summary>
+        protected override void SetItem(int index, TItem item)
+        {
+            item.Parent = Parent;
+            base.SetItem(index, item);
         }
     }
 }

@@ -31,7 +31,7 @@ namespace FenraNix.Collections
             set
             {
                 // Stored first, then pushed to every wrapper currently held. Wrappers inserted
-                // later get it in InsertItem.
+                // or replaced later get it in InsertItem or SetItem.
                 parent = value;
                 foreach (TItem item in this)
                 {
@@ -87,6 +87,15 @@ namespace FenraNix.Collections
             // it is in the collection.
             item.Parent = Parent;
             base.InsertItem(index, item);
+        }
+
+        /// <summary>
+        /// <see cref="Collection{TItem}.SetItem"/>: a replacing wrapper is parented as an inserted one.
+        /// </summary>
+        protected override void SetItem(int index, TItem item)
+        {
+            item.Parent = Parent;
+            base.SetItem(index, item);
         }
 
         #endregion
