@@ -21,7 +21,7 @@ namespace FenraNix.Visual
         /// <summary>
         /// Property for current horizontal offset. The animation changes this.
         /// </summary>
-        public static readonly DependencyProperty CurrentHorizontalOffsetProperty = DependencyProperty.Register("CurrentHorizontalOffsetOffset", typeof(double), typeof(AnimatedScrollViewer), new PropertyMetadata(OnHorizontalChanged));
+        public static readonly DependencyProperty CurrentHorizontalOffsetProperty = DependencyProperty.Register("CurrentHorizontalOffset", typeof(double), typeof(AnimatedScrollViewer), new PropertyMetadata(OnHorizontalChanged));
         /// <summary>
         /// Property for current vertical offset. The animation changes this.
         /// </summary>
@@ -120,26 +120,24 @@ namespace FenraNix.Visual
             // The first call starts the animation on CurrentHorizontalOffset. Each animated value
             // re-enters through OnHorizontalChanged, finds animating set, and takes the base
             // branch, which moves the actual scroll. This method hides rather than overrides the
-            // base one, so calls through a ScrollViewer reference do not animate.
-            if (!animating)
+            // base one, so calls through a ScrollViewer reference do not animate. Without an
+            // animation the scroll moves at once.
+            var animation = HorizontalAnimation;
+            if (!animating && animation != null)
             {
                 // Must be set before BeginAnimation, or the first tick would start another
                 // animation instead of scrolling.
                 animating = true;
-                var animation = HorizontalAnimation;
-                if (animation != null)
+                // Starts from the offset last recorded while idle, not from the live offset.
+                animation.From = lastHOffset;
+                animation.To = offset;
+                if (animation.Duration == Duration.Automatic)
                 {
-                    // Starts from the offset last recorded while idle, not from the live offset.
-                    animation.From = lastHOffset;
-                    animation.To = offset;
-                    if (animation.Duration == Duration.Automatic)
-                    {
-                        // Duration is distance over speed: scrolling from 100 to 400 at 150 units
-                        // per second takes 2 seconds.
-                        animation.Duration = TimeSpan.FromSeconds((offset - lastHOffset) / UnitsPerSecond);
-                    }
-                    BeginAnimation(CurrentHorizontalOffsetProperty, animation);
+                    // Duration is distance over speed: scrolling from 100 to 400, or back, at
+                    // 150 units per second takes 2 seconds.
+                    animation.Duration = TimeSpan.FromSeconds(Math.Abs(offset - lastHOffset) / UnitsPerSecond);
                 }
+                BeginAnimation(CurrentHorizontalOffsetProperty, animation);
             }
             else
             {
@@ -154,20 +152,17 @@ namespace FenraNix.Visual
         public void ScrollToVerticalOffset(double offset)
         {
             // Same flow as the horizontal method, driving CurrentVerticalOffset.
-            if (!animating)
+            var animation = VerticalAnimation;
+            if (!animating && animation != null)
             {
                 animating = true;
-                var animation = VerticalAnimation;
-                if (animation != null)
+                animation.From = lastVOffset;
+                animation.To = offset;
+                if (animation.Duration == Duration.Automatic)
                 {
-                    animation.From = lastVOffset;
-                    animation.To = offset;
-                    if (animation.Duration == Duration.Automatic)
-                    {
-                        animation.Duration = TimeSpan.FromSeconds((offset - lastVOffset) / UnitsPerSecond);
-                    }
-                    BeginAnimation(CurrentVerticalOffsetProperty, animation);
+                    animation.Duration = TimeSpan.FromSeconds(Math.Abs(offset - lastVOffset) / UnitsPerSecond);
                 }
+                BeginAnimation(CurrentVerticalOffsetProperty, animation);
             }
             else
             {
