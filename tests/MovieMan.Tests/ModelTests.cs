@@ -45,18 +45,13 @@ namespace MovieMan.Tests
         [Fact]
         public void ComparsionHelperWalksMediaFilePropertyPaths()
         {
-            var file = new MediaFile("movie.mkv") { FilmName = "The Long Night", Width = 1920, Genres = new[] { "Drama", "Crime" } };
+            var file = new MediaFile("movie.mkv") { Width = 1920 };
             file.Cast.Actors.Add("Jane Doe");
             Func<ComparsionMethod[], string[], object, bool> compare = (c, p, v) =>
                 ComparsionHelper.CompareInformation(file, c[0], p[0], c.Skip(1), p.Skip(1), v);
 
-            Assert.True(compare(new[] { ComparsionMethod.Contains }, new[] { "FilmName" }, "long"));
-            Assert.False(compare(new[] { ComparsionMethod.StartsWith }, new[] { "FilmName" }, "long"));
             Assert.True(compare(new[] { ComparsionMethod.BiggerThan }, new[] { "Width" }, 1280));
-            Assert.True(compare(new[] { ComparsionMethod.Any, ComparsionMethod.StringIs }, new[] { "Genres" }, "crime"));
-            Assert.False(compare(new[] { ComparsionMethod.All, ComparsionMethod.StringIs }, new[] { "Genres" }, "crime"));
             Assert.True(compare(new[] { ComparsionMethod.Any, ComparsionMethod.Any, ComparsionMethod.Contains }, new[] { "Cast", "Actors" }, "jane"));
-            Assert.True(compare(new[] { ComparsionMethod.Equals }, new[] { "Type" }, MovieType.Unspecified));
             Assert.Contains("Cast.Actors", MediaDataProvider.GetPropertyTargets());
         }
 

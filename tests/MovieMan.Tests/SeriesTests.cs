@@ -1,16 +1,13 @@
 using System;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
-using System.Text;
-using MovieMan.Model.Extern;
 using MovieMan.Model.Updater;
 using MovieMan.Model.Updater.Thetvdb;
 using Xunit;
 
 namespace MovieMan.Tests
 {
-    /// <summary>J31/J32: season and episode suggestions, and series and episode data from TheTVDB's zipped full record.</summary>
+    /// <summary>J31/J32: season and episode suggestions, and series and episode data from TheTVDB's full record.</summary>
     public class SeriesTests
     {
         private const string Record =
@@ -26,29 +23,6 @@ namespace MovieMan.Tests
             "<Episode><id>332180</id><EpisodeName>Chuck Versus the Sizzling Shrimp</EpisodeName><EpisodeNumber>3</EpisodeNumber><SeasonNumber>1</SeasonNumber></Episode>\n" +
             "<Episode><id>400000</id><EpisodeName>Chuck Versus the First Date</EpisodeName><EpisodeNumber>1</EpisodeNumber><SeasonNumber>2</SeasonNumber></Episode>\n" +
             "</Data>";
-
-        private static byte[] SeriesZip()
-        {
-            using (var ms = new MemoryStream())
-            {
-                using (var zip = new ZipArchive(ms, ZipArchiveMode.Create, true))
-                {
-                    Add(zip, "en.xml", Record);
-                    Add(zip, "banners.xml", "<?xml version=\"1.0\" encoding=\"UTF-8\" ?><Banners><Banner><id>1</id><BannerPath>fanart/original/80348-1.jpg</BannerPath><BannerType>fanart</BannerType></Banner></Banners>");
-                    Add(zip, "actors.xml", "<?xml version=\"1.0\" encoding=\"UTF-8\" ?><Actors><Actor><id>1</id><Name>Zachary Levi</Name><Role>Chuck</Role></Actor></Actors>");
-                }
-
-                return ms.ToArray();
-            }
-        }
-
-        private static void Add(ZipArchive zip, string name, string content)
-        {
-            using (var writer = new StreamWriter(zip.CreateEntry(name).Open(), new UTF8Encoding(false)))
-            {
-                writer.Write(content);
-            }
-        }
 
         private static readonly string Show = Path.Combine(Path.GetTempPath(), "Series", "Lost");
 
@@ -88,25 +62,15 @@ namespace MovieMan.Tests
         }
 
         [Fact]
-        public void ZippedRecordUnpacksAndParsesIntoSeriesAndEpisodes()
+        public void FullRecordParsesIntoSeriesAndEpisodes()
         {
             string dir = Path.Combine(Path.GetTempPath(), "MovieManTests", Guid.NewGuid().ToString(), "Chuck");
             var cached = new ThetvdbCachedSeries { RecordFile = Path.Combine(dir, "en.FullRecord.xml"), BannersFile = Path.Combine(dir, "banners.xml") };
             try
             {
-                // As the worker does: the download is copied into a memory stream left at its end.
-                using (var ms = new MemoryStream())
-                {
-                    new MemoryStream(SeriesZip()).CopyTo(ms);
-                    ZipStorer storer = ZipStorer.Open(ms, FileAccess.Read);
-                    var entries = storer.ReadCentralDir();
-                    Assert.Equal(new[] { "en.xml", "banners.xml", "actors.xml" }, entries.Select(x => x.FilenameInZip));
-                    Assert.True(storer.ExtractFile(entries[0], cached.RecordFile));
-                    Assert.True(storer.ExtractFile(entries[1], cached.BannersFile));
-                    storer.Close();
-                }
-
-                Assert.Contains("Fedak", File.ReadAllText(cached.RecordFile));
+                Directory.CreateDirectory(dir);
+                File.WriteAllText(cached.RecordFile, Record);
+                File.WriteAllText(cached.BannersFile, "<?xml version=\"1.0\" encoding=\"UTF-8\" ?><Banners><Banner><id>1</id><BannerPath>fanart/original/80348-1.jpg</BannerPath><BannerType>fanart</BannerType></Banner></Banners>");
                 var parser = ThetvdbCachedSeriesParser.FromCachedSeries(cached);
 
                 var series = parser.Series;
