@@ -1,8 +1,11 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Text;
+using System.Threading;
+using System.Xml;
 using MovieMan.Model.Extern;
 using MovieMan.Model.Updater;
 using MovieMan.Model.Updater.Thetvdb;
@@ -133,6 +136,23 @@ namespace MovieMan.Tests
                 {
                     Directory.Delete(Path.GetDirectoryName(dir), true);
                 }
+            }
+        }
+
+        [Fact]
+        public void EpisodeRatingReadsTheSameUnderGermanCulture()
+        {
+            var culture = Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                var document = new XmlDocument();
+                document.LoadXml("<Episode><Rating>8.3</Rating></Episode>");
+                Assert.Equal(8.3, XmlEpisode.FromXml(document.DocumentElement).Rating, 6);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
             }
         }
     }

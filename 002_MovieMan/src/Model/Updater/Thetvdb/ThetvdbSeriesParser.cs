@@ -2,6 +2,7 @@ namespace MovieMan.Model.Updater.Thetvdb
 {
     using System;
     using System.Diagnostics;
+    using System.Globalization;
     using System.Xml;
 
     /// <summary>
@@ -83,7 +84,7 @@ namespace MovieMan.Model.Updater.Thetvdb
                             break;
                         }
 
-                        double rating = Convert.ToDouble(property.InnerText);
+                        double rating = Convert.ToDouble(property.InnerText, CultureInfo.InvariantCulture);
                         // Values above 10 are shifted back into range one decimal place at a time:
                         // 85 becomes 8.5 and 100 becomes 10. Values of 10 or less are kept.
                         while(rating > 10)

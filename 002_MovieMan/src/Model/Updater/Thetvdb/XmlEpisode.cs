@@ -2,6 +2,7 @@ namespace MovieMan.Model.Updater.Thetvdb
 {
     using System;
     using System.Collections.Generic;
+    using System.Globalization;
     using System.Xml;
 
     /// <summary>
@@ -158,7 +159,7 @@ namespace MovieMan.Model.Updater.Thetvdb
                     case "rating":
                         // A missing episode rating is stored as -1.0, whereas the series parser
                         // uses NaN for the same case.
-                        episode.Rating = !string.IsNullOrEmpty(serieElement.InnerText) ? Convert.ToDouble(serieElement.InnerText) : -1.0d;
+                        episode.Rating = !string.IsNullOrEmpty(serieElement.InnerText) ? Convert.ToDouble(serieElement.InnerText, CultureInfo.InvariantCulture) : -1.0d;
                         break;
 
                     case "seasonnumber":
