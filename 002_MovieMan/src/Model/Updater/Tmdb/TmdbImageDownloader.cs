@@ -92,8 +92,10 @@ namespace MovieMan.Model.Updater.Tmdb
         public bool AcceptsItem(UpdateItem item)
         {
             // An item qualifies only while cover download is enabled, not yet done, and movie
-            // artwork is allowed for it.
-            return item.IsCoverDownloadEnabled && !item.IsCoverDownloadDone && item.CanDoMovieArtworkDownload;
+            // artwork is allowed for it. A movie search still to run (also a new one) comes first,
+            // so the artwork is that of the film it finds.
+            return item.IsCoverDownloadEnabled && !item.IsCoverDownloadDone && item.CanDoMovieArtworkDownload
+                   && (!item.IsMovieWebsearchEnabled || item.IsMovieWebsearchDone);
         }
 
         protected virtual void OnQueryNextItem(RunWorkerCompletedEventArgs args)
@@ -116,8 +118,8 @@ namespace MovieMan.Model.Updater.Tmdb
             UpdateItem item = (UpdateItem) args.Argument;
             item.IsBusy = true;
             // Each run moves the item through at most one or two states. The caller starts another
-            // run for the next step. ImageSelection waits for the user, and Finished has nothing
-            // left to do.
+            // run for the next step. An item in ImageSelection comes back only when the user
+            // continues, which downloads the selected artwork. Finished has nothing left to do.
             switch (item.MovieImageWebsearchStatus)
             {
                 case ImageDownloadState.Initializing:
@@ -143,7 +145,6 @@ namespace MovieMan.Model.Updater.Tmdb
                     }
                     break;
                 case ImageDownloadState.ImageSelection:
-                    break;
                 case ImageDownloadState.ImageDownload:
                     DoImageDownload(item);
                     break;
@@ -239,6 +240,12 @@ namespace MovieMan.Model.Updater.Tmdb
 
         private void SelectCoversBySettings(UpdateItem item)
         {
+            // A movie TMDb has no images for finishes without artwork.
+            if (item.ImageData.Count == 0)
+            {
+                return;
+            }
+
             switch (ProgramSettings.Current.ImageQuantityDownloadBehaviour)
             {
                 case AutomaticArtworkQuantityDownloadBehaviour.First:
