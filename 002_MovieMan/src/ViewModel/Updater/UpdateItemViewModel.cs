@@ -474,9 +474,12 @@ namespace MovieMan.ViewModel.Updater
 			/* Original web search was not good - try another serch name. */
 			ResearchMovieCommand = new InjectionCommand(param =>
 			{
-				// The results are cleared and the done flags reset before the status changes.
-				// Anything reacting to NameSearch then sees an item with no old results.
+				// The results, the offered artwork and the queued images are cleared and the done
+				// flags reset before the status changes. Anything reacting to NameSearch then sees
+				// an item with nothing of the previous film.
 				MovieWebsearchResults.Clear();
+				ImageData.Clear();
+				Images.Clear();
 				IsMovieWebsearchDone = false;
 				IsCoverDownloadDone = false;
 
