@@ -112,7 +112,20 @@ namespace MovieMan.Model.Updater
                     ParseSelection(item);
                     break;
                 case SeriesWebsearchState.InformationDownload:
-                    DoInformationDownload(item);
+                    try
+                    {
+                        DoInformationDownload(item);
+                    }
+                    catch (Exception ex)
+                    {
+                        // A record that cannot be read or transferred makes the item wait for the
+                        // user instead of failing on the UI thread.
+                        item.Error = "Information download error: " + ex.Message;
+                        item.UiActionRequired = "Select a season and episode, or another series";
+                        item.HasIssue = true;
+                        item.Issue = IssueKind.SelectEpisode;
+                        Logger.Error("Information download error: ", ex);
+                    }
                     break;
                 case SeriesWebsearchState.Finished:
                     break;
@@ -302,7 +315,12 @@ namespace MovieMan.Model.Updater
             }
             catch (Exception ex)
             {
+                // The item waits for the user to choose again, rather than retrying the download
+                // at once.
                 item.Error = "Parsing error: " + ex.Message;
+                item.UiActionRequired = "Select a series.";
+                item.HasIssue = true;
+                item.Issue = IssueKind.ChooseSeries;
                 Logger.Error("Parsing error: ", ex);
             }
         }
