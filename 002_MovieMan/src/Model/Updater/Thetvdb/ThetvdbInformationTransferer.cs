@@ -50,7 +50,9 @@ namespace MovieMan.Model.Updater.Thetvdb
                 targetItem.Data.SeriesId = information.SeriesId;
             }
 
-            if (targetItem.IsCoverDownloadEnabled)
+            // Without a banner mirror the episode image has no address, so no job is queued.
+            ThetvdbMirror mirror = ThetvdbMirrorProvider.Current.GetMirror(ThetvdbMirrorType.Banner);
+            if (targetItem.IsCoverDownloadEnabled && mirror != null)
             {
                 // The file is named series_episode. When the episode has no name, the item's own
                 // file name is used instead.
@@ -67,8 +69,7 @@ namespace MovieMan.Model.Updater.Thetvdb
                     targetItem.Data.FavouriteFanart = targetItem.Data.FanartPaths.Count - 1;
                 };
 
-                string url = ThetvdbConstants.ImagePathFront
-                    .Replace("<mirrorpath>", ThetvdbMirrorProvider.Current.GetMirror(ThetvdbMirrorType.Banner).Path);
+                string url = ThetvdbConstants.ImagePathFront.Replace("<mirrorpath>", mirror.Path);
                 // ImagePath is relative to the banner mirror's "/banners/" base.
                 url += information.ImagePath;
                 string folder;

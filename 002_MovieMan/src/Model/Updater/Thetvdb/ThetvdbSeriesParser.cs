@@ -116,18 +116,15 @@ namespace MovieMan.Model.Updater.Thetvdb
                     case "banner":
                         // The mirror lookup runs once per image element, and the first lookup may
                         // start a network request for the mirror list.
-                        string banner = ("<mirrorpath>/banners/" + property.InnerText).Replace("<mirrorpath>", ThetvdbMirrorProvider.Current.GetMirror(ThetvdbMirrorType.Banner).Path);
-                        show.BannerWebPath = banner;
+                        show.BannerWebPath = GetBannerPath(property.InnerText);
                         break;
 
                     case "fanart":
-                        string fanart = ("<mirrorpath>/banners/" + property.InnerText).Replace("<mirrorpath>", ThetvdbMirrorProvider.Current.GetMirror(ThetvdbMirrorType.Banner).Path);
-                        show.FanartWebPath = fanart;
+                        show.FanartWebPath = GetBannerPath(property.InnerText);
                         break;
 
                     case "poster":
-                        string poster = ("<mirrorpath>/banners/" + property.InnerText).Replace("<mirrorpath>", ThetvdbMirrorProvider.Current.GetMirror(ThetvdbMirrorType.Banner).Path);
-                        show.PosterWebPath = poster;
+                        show.PosterWebPath = GetBannerPath(property.InnerText);
                         break;
 
                     default:
@@ -141,5 +138,15 @@ namespace MovieMan.Model.Updater.Thetvdb
         }
 
         #endregion
+
+        /// <summary>
+        /// Gives the image's address on the banner mirror, or null without a mirror list, so a
+        /// cached record still parses when TheTVDB is unreachable.
+        /// </summary>
+        private static string GetBannerPath(string path)
+        {
+            ThetvdbMirror mirror = ThetvdbMirrorProvider.Current.GetMirror(ThetvdbMirrorType.Banner);
+            return mirror == null ? null : mirror.Path + "/banners/" + path;
+        }
     }
 }
