@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Timers;
+using System.Windows.Threading;
 using MovieMan.Extensions;
 using MovieMan.ViewModel;
 
@@ -13,7 +13,7 @@ namespace MovieMan.Model.Updater
     public class MultiEpisodesSeriesWebsearcher
     {
         private readonly SeriesWebsearcherWorker worker;
-        private readonly Timer pokeHelper;
+        private readonly DispatcherTimer pokeHelper;
         private bool started;
         private event System.EventHandler<CompletedEventArgs> _Completed;
 
@@ -41,10 +41,10 @@ namespace MovieMan.Model.Updater
             ApplyNumberSuggestions = true;
             worker = new SeriesWebsearcherWorker { };
             AdditionalPathInformation = MultiEpisodeDataSuggestor.AdditionalParseInformation.None;
-            // The worker is re-triggered every 700 ms. Elapsed fires on a thread-pool thread, so
-            // Poke can run alongside UI-thread calls.
-            pokeHelper = new Timer(700) { AutoReset = true };
-            pokeHelper.Elapsed += (sender, args) => Poke();
+            // The worker is re-triggered every 700 ms. Tick runs on the UI thread that builds the
+            // searcher, so the worker starts there and adds its results to the bound lists there.
+            pokeHelper = new DispatcherTimer { Interval = System.TimeSpan.FromMilliseconds(700) };
+            pokeHelper.Tick += (sender, args) => Poke();
             pokeHelper.Start();
 
             // Registers this instance globally, so only the most recently built searcher stays
