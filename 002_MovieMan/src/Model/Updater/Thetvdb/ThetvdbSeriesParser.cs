@@ -2,6 +2,7 @@ namespace MovieMan.Model.Updater.Thetvdb
 {
     using System;
     using System.Diagnostics;
+    using System.Globalization;
     using System.Xml;
 
     /// <summary>
@@ -83,7 +84,7 @@ namespace MovieMan.Model.Updater.Thetvdb
                             break;
                         }
 
-                        double rating = Convert.ToDouble(property.InnerText);
+                        double rating = Convert.ToDouble(property.InnerText, CultureInfo.InvariantCulture);
                         // Values above 10 are shifted back into range one decimal place at a time:
                         // 85 becomes 8.5 and 100 becomes 10. Values of 10 or less are kept.
                         while(rating > 10)
@@ -115,18 +116,15 @@ namespace MovieMan.Model.Updater.Thetvdb
                     case "banner":
                         // The mirror lookup runs once per image element, and the first lookup may
                         // start a network request for the mirror list.
-                        string banner = ("<mirrorpath>/banners/" + property.InnerText).Replace("<mirrorpath>", ThetvdbMirrorProvider.Current.GetMirror(ThetvdbMirrorType.Banner).Path);
-                        show.BannerWebPath = banner;
+                        show.BannerWebPath = GetBannerPath(property.InnerText);
                         break;
 
                     case "fanart":
-                        string fanart = ("<mirrorpath>/banners/" + property.InnerText).Replace("<mirrorpath>", ThetvdbMirrorProvider.Current.GetMirror(ThetvdbMirrorType.Banner).Path);
-                        show.FanartWebPath = fanart;
+                        show.FanartWebPath = GetBannerPath(property.InnerText);
                         break;
 
                     case "poster":
-                        string poster = ("<mirrorpath>/banners/" + property.InnerText).Replace("<mirrorpath>", ThetvdbMirrorProvider.Current.GetMirror(ThetvdbMirrorType.Banner).Path);
-                        show.PosterWebPath = poster;
+                        show.PosterWebPath = GetBannerPath(property.InnerText);
                         break;
 
                     default:
@@ -140,5 +138,15 @@ namespace MovieMan.Model.Updater.Thetvdb
         }
 
         #endregion
+
+        /// <summary>
+        /// Gives the image's address on the banner mirror, or null without a mirror list, so a
+        /// cached record still parses when TheTVDB is unreachable.
+        /// </summary>
+        private static string GetBannerPath(string path)
+        {
+            ThetvdbMirror mirror = ThetvdbMirrorProvider.Current.GetMirror(ThetvdbMirrorType.Banner);
+            return mirror == null ? null : mirror.Path + "/banners/" + path;
+        }
     }
 }
