@@ -217,6 +217,8 @@ namespace MovieMan.ViewModel
       // half-built index.
       MediaFileIndexViewModel newIndexViewModel = new MediaFileIndexViewModel();
       newIndexViewModel.InitShell();
+      // The previous index's series view models go, so each one wraps the new index's series.
+      SeriesViewModelCache.Current.Clear();
 
       this.IndexViewModel = newIndexViewModel;
       this.OnPropertyChanged("IndexViewModel");

@@ -21,12 +21,17 @@ namespace MovieMan.ViewModel
             {
                 if (!cachedViewModels.ContainsKey(id))
                 {
-                    // Built from SeriesHelper on the first request for an id and reused for every
-                    // later request.
+                    // Built from SeriesHelper on the first request for an id and reused until the
+                    // index is reloaded.
                     cachedViewModels.Add(id, new SeriesViewModel(SeriesHelper.Instance.GetSeries(id)));
                 }
                 return cachedViewModels[id];
             }
+        }
+
+        public void Clear()
+        {
+            cachedViewModels.Clear();
         }
     }
 }
