@@ -523,7 +523,7 @@ namespace MovieMan.ViewModel
 				DirectoryMonitor monitor = Controller.Current.IndexViewModel.Monitor;
 				monitor.PropertyChanged += delegate(object s, PropertyChangedEventArgs a)
 				{
-					this.MonitorChanged(Controller.Current.IndexViewModel.Monitor.NewFiles);
+					this.MonitorChanged(monitor.NewFiles);
 				};
 				Controller.Current.IndexViewModel.Monitor.BeginWorking();
 			}
