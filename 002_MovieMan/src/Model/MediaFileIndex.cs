@@ -433,7 +433,7 @@ namespace MovieMan.Model
         /// <param name="mediaFiles">The list of media files</param>
         public void ImportFiles(IEnumerable<MediaFile> mediaFiles)
         {
-            // The shared Imported playlist is added only once, matched by name, so repeated
+            // This index's own Imported playlist is added only once, matched by name, so repeated
             // imports collect into the same list.
             if (!FixedPlaylists.Any(x => x.Name == Playlists.SemiHardcodedPlaylists.Imported.Name))
             {

@@ -5,14 +5,10 @@ namespace MovieMan.Model.Playlists
    /// </summary>
    public static class SemiHardcodedPlaylists
    {
-      static SemiHardcodedPlaylists()
-      {
-         Imported = new FixedElementsPlaylist { Name = "Imported" };
-      }
-
       /// <summary>
-      /// Collects imported files; MediaFileIndex.ImportFiles finds it in the index by its name.
+      /// A new playlist for an index's imported files on each call; MediaFileIndex.ImportFiles
+      /// finds it in the index by its name.
       /// </summary>
-      public static FixedElementsPlaylist Imported { get; private set; }
+      public static FixedElementsPlaylist Imported { get { return new FixedElementsPlaylist { Name = "Imported" }; } }
    }
 }
