@@ -10,7 +10,7 @@ using Xunit;
 
 namespace MovieMan.Tests
 {
-    /// <summary>J09/J10: the index saved and loaded with files, series and both kinds of playlist; J06: the message queue.</summary>
+    /// <summary>J09/J10: the index saved and loaded with files, series and both kinds of playlist; J12: import from another index; J06: the message queue.</summary>
     [Collection("Index")]
     public class IndexTests
     {
@@ -44,6 +44,34 @@ namespace MovieMan.Tests
             Assert.Equal(new[] { "Al Pacino" }, loaded.AllFiles[1].Cast.Actors);
             Assert.Same(loaded.AllFiles[1], loaded.FixedPlaylists.Single().Files.Single());
             Assert.Equal(new[] { loadedPilot }, loaded.DynamicPlaylists.Single().Files);
+        }
+
+        [Fact]
+        public void ImportedEpisodeBringsItsSeries()
+        {
+            var index = MediaFileIndex.Load(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml"));
+            index.ApplyHardcodedPlaylists();
+            var pilot = new MediaFile("/tv/show/s01e01.mkv") { Type = MovieType.Series, SeriesId = "7" };
+
+            index.ImportFiles(new[] { pilot }, new[] { new Series { Id = 7, Name = "Show" }, new Series { Id = 8, Name = "Other" } });
+
+            Assert.Equal("Show", pilot.Series.Name);
+            Assert.Equal(new[] { 7 }, index.Series.Select(x => x.Id));
+        }
+
+        [Fact]
+        public void EachIndexImportsIntoItsOwnImportedPlaylist()
+        {
+            var first = MediaFileIndex.Load(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml"));
+            first.ApplyHardcodedPlaylists();
+            first.ImportFiles(new[] { new MediaFile("/m/heat.mkv") }, new Series[0]);
+            var second = MediaFileIndex.Load(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml"));
+            second.ApplyHardcodedPlaylists();
+            var alien = new MediaFile("/m/alien.mkv");
+
+            second.ImportFiles(new[] { alien }, new Series[0]);
+
+            Assert.Equal(new[] { alien }, second.FixedPlaylists.Single(x => x.Name == "Imported").Files);
         }
 
         [Fact]

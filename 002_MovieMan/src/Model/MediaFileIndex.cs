@@ -431,8 +431,16 @@ namespace MovieMan.Model
         /// Imports a bunch of files, adds them to the library and the imported playlist
         /// </summary>
         /// <param name="mediaFiles">The list of media files</param>
-        public void ImportFiles(IEnumerable<MediaFile> mediaFiles)
+        /// <param name="series">The series of the index the files come from</param>
+        /// <returns>The imported playlist</returns>
+        public Playlists.FixedElementsPlaylist ImportFiles(IEnumerable<MediaFile> mediaFiles, IEnumerable<Series> series)
         {
+            // The series the files refer to come with them where this index lacks them.
+            foreach (Series copy in series.Where(x => mediaFiles.Any(f => f.SeriesId == x.Id.ToString()) && !Series.Any(y => y.Id == x.Id)))
+            {
+                Series.Add(copy);
+            }
+
             // This index's own Imported playlist is added only once, matched by name, so repeated
             // imports collect into the same list.
             if (!FixedPlaylists.Any(x => x.Name == Playlists.SemiHardcodedPlaylists.Imported.Name))
@@ -449,11 +457,7 @@ namespace MovieMan.Model
                 list.Files.Add(file);
             }
 
-            // The view model holds its own playlist objects. The one that wraps the Imported list
-            // is selected, so the imported files are shown right away.
-            Controller.Current.ItemsViewModel.CurrentPlaylist =
-                Controller.Current.IndexViewModel.FixedPlaylists.First(
-                    x => x.IsWrapping(list));
+            return list;
         }
 
         private void SeriesRequested(SeriesRequestedEventArgs args)

@@ -621,7 +621,7 @@ namespace MovieMan.ViewModel
 					chooseMediaFilesViewModel
 				}))
 				{
-					Controller.Current.IndexViewModel.SupplyNewMediaFilesViaViewModel(chooseMediaFilesViewModel.SelectedItems);
+					Controller.Current.IndexViewModel.SupplyNewMediaFilesViaViewModel(chooseMediaFilesViewModel.SelectedItems, mediaFileIndex.Series);
 				}
 			}
 		}

@@ -167,12 +167,15 @@ namespace MovieMan.ViewModel
       }
 
       /// <summary>
-      /// Adds the files (e.g. chosen from another index) to the index and to its Imported
-      /// playlist.
+      /// Adds the files (e.g. chosen from another index), with the series they refer to, to the
+      /// index and to its Imported playlist, and shows that playlist.
       /// </summary>
-      public void SupplyNewMediaFilesViaViewModel(IEnumerable<MediaFileViewModel> files)
+      public void SupplyNewMediaFilesViaViewModel(IEnumerable<MediaFileViewModel> files, IEnumerable<Series> series)
       {
-         Inner.ImportFiles(files.Select(x => x.Inner).ToList());
+         FixedElementsPlaylist list = Inner.ImportFiles(files.Select(x => x.Inner).ToList(), series);
+         // The view model holds its own playlist objects. The one that wraps the Imported list is
+         // selected, so the imported files are shown right away.
+         Controller.Current.ItemsViewModel.CurrentPlaylist = FixedPlaylists.First(x => x.IsWrapping(list));
       }
 
       private void CreateDumbPlaylist()
