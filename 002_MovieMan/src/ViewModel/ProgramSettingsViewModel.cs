@@ -42,7 +42,7 @@ namespace MovieMan.ViewModel
       // Lists every ActivationAction value in enum order for a selection list.
       this.activationActions = (from x in Enum.GetValues(typeof(ActivationAction)).Cast<ActivationAction>() select x).ToList();
       // The snapshot is taken before the commands exist; Cancel restores to the state at
-      // construction or at the last Save.
+      // construction or at the last Save, but for a changed or moved main index file.
       this.BeginEdit();
       this.InitShell();
     }
@@ -540,8 +540,10 @@ namespace MovieMan.ViewModel
 
       if (UserPromtHelper.Current.PromptOpenFile(out locations, false, "Search your new (old) main index file", extensionFilter))
       {
-        // Only the first selected file is used, since multiple selection is off.
+        // Only the first selected file is used, since multiple selection is off. The snapshot
+        // takes it too, so cancelling the settings keeps the index file now in use.
         this.MediaIndexFileLocation = locations[0];
+        this.revertChangesClone.MediaIndexFileLocation = locations[0];
 
         bool dialogResult;
 
@@ -648,8 +650,9 @@ namespace MovieMan.ViewModel
         if (success)
         {
           // The stored location changes only after a successful move, so the setting never points
-          // at a file that was not moved.
+          // at a file that was not moved. The snapshot takes it too, as the old path is gone.
           this.MediaIndexFileLocation = dest;
+          this.revertChangesClone.MediaIndexFileLocation = dest;
         }
       }
     }
