@@ -188,19 +188,21 @@ namespace MovieMan.Model
             Save(Settings.ProgramSettings.Current.MediaIndexFileLocation);
         }
 
-        public void Save(string filename)
+        /// <returns>false if the save failed; the error is logged</returns>
+        public bool Save(string filename)
         {
             Stream stream = null;
             try
             {
-                // FileMode.Create overwrites an existing file. Errors are logged and not rethrown,
-                // so a failed save leaves no sign for the caller.
+                // FileMode.Create overwrites an existing file.
                 stream = File.Open(filename, FileMode.Create);
                 Serializer.Serialize(stream, this);
+                return true;
             }
             catch (Exception e)
             {
                 Logger.Error("Error saving media index:", e);
+                return false;
             }
             finally
             {

@@ -391,7 +391,7 @@ namespace MovieMan.ViewModel
 		}
 		/// <summary>
 		/// The message is shown before the worker starts, and the completion handler replaces it
-		/// with a five-second confirmation.
+		/// with a five-second confirmation, or with a lasting notice if the save failed.
 		/// </summary>
 		private void SaveIndexAsync()
 		{
@@ -402,16 +402,15 @@ namespace MovieMan.ViewModel
 			}, false);
 			backgroundWorker.DoWork += delegate(object s, DoWorkEventArgs a)
 			{
-				Controller.Current.IndexViewModel.Save(ProgramSettings.Current.MediaIndexFileLocation);
+				a.Result = Controller.Current.IndexViewModel.Save(ProgramSettings.Current.MediaIndexFileLocation);
 			};
-			// The completion handler does not read a.Error, so the success message also appears
-			// when Save threw.
 			backgroundWorker.RunWorkerCompleted += delegate(object s, RunWorkerCompletedEventArgs a)
 			{
+				bool saved = a.Error == null && (bool)a.Result;
 				Controller.Current.MessageQueue.RemoveByGuid(MainWindowViewModel.SaveMessageGuid);
-				Controller.Current.MessageQueue.AddMessage(new Message("The index was sucessfully saved.")
+				Controller.Current.MessageQueue.AddMessage(new Message(saved ? "The index was sucessfully saved." : "The index could not be saved. See the log for details.")
 				{
-					AutoDeleteTime = new TimeSpan?(TimeSpan.FromSeconds(5.0))
+					AutoDeleteTime = saved ? new TimeSpan?(TimeSpan.FromSeconds(5.0)) : null
 				}, false);
 			};
 			backgroundWorker.RunWorkerAsync();

@@ -155,9 +155,9 @@ namespace MovieMan.ViewModel
          Controller.Current.ItemsViewModel.CurrentPlaylist = playlist;
       }
 
-      public void Save(string file)
+      public bool Save(string file)
       {
-         Inner.Save(file);
+         return Inner.Save(file);
       }
 
       public void StartupMonitor()
