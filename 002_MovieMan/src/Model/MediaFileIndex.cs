@@ -365,15 +365,12 @@ namespace MovieMan.Model
         public void StartupMonitor()
         {
             // The monitor starts with a snapshot of the current files. Files added later are not
-            // in this list.
+            // in this list. The monitor reloads itself after a settings change.
             Monitor = new Monitoring.DirectoryMonitor
                       {
                           ExistingFiles =
                               AllFiles.Select(MediaFileStructure.FromMediaFile).ToList()
                       };
-            
-            // After any settings change the monitor reloads its settings.
-            Settings.ProgramSettings.Current.SettingsChanged += (s, a) => Monitor.ReloadSettings();
         }
 
         /// <summary>

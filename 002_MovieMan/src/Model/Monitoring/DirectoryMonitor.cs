@@ -20,6 +20,8 @@ namespace MovieMan.Model.Monitoring
 
 		private List<MediaFileSuggestion> newFiles = new List<MediaFileSuggestion>();
 
+		private bool reloadPending;
+
 		public DirectoryMonitor()
 		{
 			// Every settings change cancels the current run and reloads.
@@ -29,6 +31,15 @@ namespace MovieMan.Model.Monitoring
 			// UserState carries the property name, and it is raised on the context that started
 			// the worker.
 			this.worker.ProgressChanged += (s, a) => this.OnPropertyChanged((string)a.UserState);
+			// A reload asked for while the worker was busy runs once the cancelled run has completed.
+			this.worker.RunWorkerCompleted += (s, a) =>
+			{
+				if (this.reloadPending)
+				{
+					this.reloadPending = false;
+					this.ReloadSettings();
+				}
+			};
 		}
 
 		public event PropertyChangedEventHandler PropertyChanged;
@@ -84,14 +95,16 @@ namespace MovieMan.Model.Monitoring
 		}
 
 		/// <summary>
-		/// CancelAsync only requests a stop. If the previous run has not ended by the IsBusy check,
-		/// no new run starts here.
+		/// CancelAsync only requests a stop, so a busy run is cancelled and the reload runs again
+		/// once it has completed.
 		/// </summary>
 		public void ReloadSettings()
 		{
 			if (this.worker.IsBusy)
 			{
+				this.reloadPending = true;
 				this.worker.CancelAsync();
+				return;
 			}
 
 			this.Directories = ProgramSettings.Current.MonitoredDirectories.ToList();
@@ -99,8 +112,7 @@ namespace MovieMan.Model.Monitoring
 			this.IsContinuousMonitoring = ProgramSettings.Current.IsMonitoringContinuous;
 			// Suggestions from earlier settings are dropped.
 			this.NewFiles.Clear();
-			Thread.Sleep(0);
-			if (ProgramSettings.Current.IsMonitoringEnabled && !this.worker.IsBusy)
+			if (ProgramSettings.Current.IsMonitoringEnabled)
 			{
 				this.worker.RunWorkerAsync();
 			}
@@ -126,6 +138,7 @@ namespace MovieMan.Model.Monitoring
 			// The loop below keeps the worker busy until cancellation is requested.
 			if (this.IsContinuousMonitoring)
 			{
+				var watchers = new List<FileSystemWatcher>();
 				foreach (MonitoredDirectory directory in this.Directories)
 				{
 					if (Directory.Exists(directory.Directory))
@@ -138,6 +151,7 @@ namespace MovieMan.Model.Monitoring
 						watcher.Created +=
 							(sender, args) => this.NewFileNoticed(args, directory.AssociatedType);
 						watcher.EndInit();
+						watchers.Add(watcher);
 					}
 				}
 
@@ -145,6 +159,8 @@ namespace MovieMan.Model.Monitoring
 				{
 					Thread.Sleep(10);
 				}
+
+				watchers.ForEach(x => x.Dispose());
 			}
 		}
 
