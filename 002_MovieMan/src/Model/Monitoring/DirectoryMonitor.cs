@@ -178,7 +178,7 @@ namespace MovieMan.Model.Monitoring
 
 		/// <summary>
 		/// Runs on watcher threads. Path.GetExtension includes the leading dot, and the extension
-		/// lookup is case-sensitive.
+		/// lookup ignores case, as the scan's does.
 		/// </summary>
 		private void NewFileNoticed(FileSystemEventArgs args, MovieType fileType)
 		{
@@ -187,7 +187,7 @@ namespace MovieMan.Model.Monitoring
 				AccumulateNewFiles(new[] { MediaFileStructure.FromVideoTsFolder(args.FullPath) }, fileType);
 			}
 			else if (
-				this.ValidExtensions.Contains(Path.GetExtension(args.FullPath))
+				this.ValidExtensions.Any(x => x.Equals(Path.GetExtension(args.FullPath), System.StringComparison.OrdinalIgnoreCase))
 				&& !this.ExistingFiles.Any(x => x.Contains(args.FullPath)))
 			{
 				AccumulateNewFiles(new[] { new MediaFileStructure(args.FullPath) }, fileType);
