@@ -364,12 +364,13 @@ namespace MovieMan.Model
 
         public void StartupMonitor()
         {
-            // The monitor starts with a snapshot of the current files. Files added later are not
-            // in this list. The monitor reloads itself after a settings change.
+            // The monitor reads the files the index holds when it needs them, on the UI thread that
+            // changes them, so files added later count as well. It reloads itself after a settings
+            // change.
             Monitor = new Monitoring.DirectoryMonitor
                       {
-                          ExistingFiles =
-                              AllFiles.Select(MediaFileStructure.FromMediaFile).ToList()
+                          ExistingFiles = () => Controller.Current.UiDispatcher.Invoke(() =>
+                              AllFiles.Select(MediaFileStructure.FromMediaFile).ToList())
                       };
         }
 

@@ -44,7 +44,10 @@ namespace MovieMan.Model.Monitoring
 
 		public event PropertyChangedEventHandler PropertyChanged;
 
-		public List<MediaFileStructure> ExistingFiles { get; set; }
+		/// <summary>
+		/// The files the index holds as they stand when called; read on every scan and new file.
+		/// </summary>
+		public System.Func<List<MediaFileStructure>> ExistingFiles { get; set; }
 
 		public List<MediaFileSuggestion> NewFiles
 		{
@@ -80,7 +83,7 @@ namespace MovieMan.Model.Monitoring
 			if (this.ExistingFiles == null)
 			{
 				Debug.WriteLine("Set existingfiles on directorymonitor please.");
-				this.ExistingFiles = new List<MediaFileStructure>();
+				this.ExistingFiles = () => new List<MediaFileStructure>();
 			}
 
 			this.ReloadSettings();
@@ -126,7 +129,7 @@ namespace MovieMan.Model.Monitoring
 				if (Directory.Exists(directory.Directory))
 				{
 					var existingFinal = MovieMan.Extensions.FileSystemHelper.Helper.SearchMediaFilesRecursive(directory.Directory, true, true);
-					var diff = existingFinal.Except(this.ExistingFiles);
+					var diff = existingFinal.Except(this.ExistingFiles());
 					if (diff.Count() > 0)
 					{
 						this.AccumulateNewFiles(diff, directory.AssociatedType);
@@ -178,7 +181,8 @@ namespace MovieMan.Model.Monitoring
 
 		/// <summary>
 		/// Runs on watcher threads. Path.GetExtension includes the leading dot, and the extension
-		/// lookup ignores case, as the scan's does.
+		/// lookup ignores case, as the scan's does. Suggestions the index has taken in since are
+		/// dropped, so they are not offered again.
 		/// </summary>
 		private void NewFileNoticed(FileSystemEventArgs args, MovieType fileType)
 		{
@@ -188,8 +192,10 @@ namespace MovieMan.Model.Monitoring
 			}
 			else if (
 				this.ValidExtensions.Any(x => x.Equals(Path.GetExtension(args.FullPath), System.StringComparison.OrdinalIgnoreCase))
-				&& !this.ExistingFiles.Any(x => x.Contains(args.FullPath)))
+				&& !this.ExistingFiles().Any(x => x.Contains(args.FullPath)))
 			{
+				var existing = this.ExistingFiles();
+				this.NewFiles.RemoveAll(x => existing.Any(e => e.Contains(x.MainFile)));
 				AccumulateNewFiles(new[] { new MediaFileStructure(args.FullPath) }, fileType);
 				this.PropagateMonitorStatus();
 			}
