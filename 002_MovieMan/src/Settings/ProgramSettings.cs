@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows;
 using System.Xml.Serialization;
@@ -326,7 +327,7 @@ namespace MovieMan.Settings
                                       SeriesWebsearchLocale = SeriesWebsearchLocale,
                                       WebsearchImageLocale = WebsearchImageLocale,
                                       WebsearchLocale = WebsearchLocale,
-                                      MonitoredDirectories = new ObservableCollection<MonitoredDirectory>(MonitoredDirectories),
+                                      MonitoredDirectories = new ObservableCollection<MonitoredDirectory>(MonitoredDirectories.Select(x => new MonitoredDirectory(x.Directory, x.AssociatedType))),
                                       IsMonitoringContinuous = IsMonitoringContinuous,
                                       IsMonitoringEnabled = IsMonitoringEnabled,
                                       MediaFileActivationAction = MediaFileActivationAction,

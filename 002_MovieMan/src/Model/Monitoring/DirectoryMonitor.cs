@@ -110,7 +110,8 @@ namespace MovieMan.Model.Monitoring
 				return;
 			}
 
-			this.Directories = ProgramSettings.Current.MonitoredDirectories.ToList();
+			// Copies, so a Type changed in the settings grid and then cancelled does not reach the monitor.
+			this.Directories = ProgramSettings.Current.MonitoredDirectories.Select(x => new MonitoredDirectory(x.Directory, x.AssociatedType)).ToList();
 			this.ValidExtensions = ProgramSettings.Current.MediaFileExtensions;
 			this.IsContinuousMonitoring = ProgramSettings.Current.IsMonitoringContinuous;
 			// Suggestions from earlier settings are dropped.
