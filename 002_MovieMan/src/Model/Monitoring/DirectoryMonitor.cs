@@ -20,6 +20,8 @@ namespace MovieMan.Model.Monitoring
 
 		private List<MediaFileSuggestion> newFiles = new List<MediaFileSuggestion>();
 
+		private bool reloadPending;
+
 		public DirectoryMonitor()
 		{
 			// Every settings change cancels the current run and reloads.
@@ -29,11 +31,23 @@ namespace MovieMan.Model.Monitoring
 			// UserState carries the property name, and it is raised on the context that started
 			// the worker.
 			this.worker.ProgressChanged += (s, a) => this.OnPropertyChanged((string)a.UserState);
+			// A reload asked for while the worker was busy runs once the cancelled run has completed.
+			this.worker.RunWorkerCompleted += (s, a) =>
+			{
+				if (this.reloadPending)
+				{
+					this.reloadPending = false;
+					this.ReloadSettings();
+				}
+			};
 		}
 
 		public event PropertyChangedEventHandler PropertyChanged;
 
-		public List<MediaFileStructure> ExistingFiles { get; set; }
+		/// <summary>
+		/// The files the index holds as they stand when called; read on every scan and new file.
+		/// </summary>
+		public System.Func<List<MediaFileStructure>> ExistingFiles { get; set; }
 
 		public List<MediaFileSuggestion> NewFiles
 		{
@@ -69,7 +83,7 @@ namespace MovieMan.Model.Monitoring
 			if (this.ExistingFiles == null)
 			{
 				Debug.WriteLine("Set existingfiles on directorymonitor please.");
-				this.ExistingFiles = new List<MediaFileStructure>();
+				this.ExistingFiles = () => new List<MediaFileStructure>();
 			}
 
 			this.ReloadSettings();
@@ -84,23 +98,25 @@ namespace MovieMan.Model.Monitoring
 		}
 
 		/// <summary>
-		/// CancelAsync only requests a stop. If the previous run has not ended by the IsBusy check,
-		/// no new run starts here.
+		/// CancelAsync only requests a stop, so a busy run is cancelled and the reload runs again
+		/// once it has completed.
 		/// </summary>
 		public void ReloadSettings()
 		{
 			if (this.worker.IsBusy)
 			{
+				this.reloadPending = true;
 				this.worker.CancelAsync();
+				return;
 			}
 
-			this.Directories = ProgramSettings.Current.MonitoredDirectories.ToList();
+			// Copies, so a Type changed in the settings grid and then cancelled does not reach the monitor.
+			this.Directories = ProgramSettings.Current.MonitoredDirectories.Select(x => new MonitoredDirectory(x.Directory, x.AssociatedType)).ToList();
 			this.ValidExtensions = ProgramSettings.Current.MediaFileExtensions;
 			this.IsContinuousMonitoring = ProgramSettings.Current.IsMonitoringContinuous;
 			// Suggestions from earlier settings are dropped.
 			this.NewFiles.Clear();
-			Thread.Sleep(0);
-			if (ProgramSettings.Current.IsMonitoringEnabled && !this.worker.IsBusy)
+			if (ProgramSettings.Current.IsMonitoringEnabled)
 			{
 				this.worker.RunWorkerAsync();
 			}
@@ -114,7 +130,7 @@ namespace MovieMan.Model.Monitoring
 				if (Directory.Exists(directory.Directory))
 				{
 					var existingFinal = MovieMan.Extensions.FileSystemHelper.Helper.SearchMediaFilesRecursive(directory.Directory, true, true);
-					var diff = existingFinal.Except(this.ExistingFiles);
+					var diff = existingFinal.Except(this.ExistingFiles());
 					if (diff.Count() > 0)
 					{
 						this.AccumulateNewFiles(diff, directory.AssociatedType);
@@ -126,6 +142,7 @@ namespace MovieMan.Model.Monitoring
 			// The loop below keeps the worker busy until cancellation is requested.
 			if (this.IsContinuousMonitoring)
 			{
+				var watchers = new List<FileSystemWatcher>();
 				foreach (MonitoredDirectory directory in this.Directories)
 				{
 					if (Directory.Exists(directory.Directory))
@@ -138,6 +155,7 @@ namespace MovieMan.Model.Monitoring
 						watcher.Created +=
 							(sender, args) => this.NewFileNoticed(args, directory.AssociatedType);
 						watcher.EndInit();
+						watchers.Add(watcher);
 					}
 				}
 
@@ -145,6 +163,8 @@ namespace MovieMan.Model.Monitoring
 				{
 					Thread.Sleep(10);
 				}
+
+				watchers.ForEach(x => x.Dispose());
 			}
 		}
 
@@ -162,7 +182,8 @@ namespace MovieMan.Model.Monitoring
 
 		/// <summary>
 		/// Runs on watcher threads. Path.GetExtension includes the leading dot, and the extension
-		/// lookup is case-sensitive.
+		/// lookup ignores case, as the scan's does. Suggestions the index has taken in since are
+		/// dropped, so they are not offered again.
 		/// </summary>
 		private void NewFileNoticed(FileSystemEventArgs args, MovieType fileType)
 		{
@@ -171,9 +192,11 @@ namespace MovieMan.Model.Monitoring
 				AccumulateNewFiles(new[] { MediaFileStructure.FromVideoTsFolder(args.FullPath) }, fileType);
 			}
 			else if (
-				this.ValidExtensions.Contains(Path.GetExtension(args.FullPath))
-				&& !this.ExistingFiles.Any(x => x.Contains(args.FullPath)))
+				this.ValidExtensions.Any(x => x.Equals(Path.GetExtension(args.FullPath), System.StringComparison.OrdinalIgnoreCase))
+				&& !this.ExistingFiles().Any(x => x.Contains(args.FullPath)))
 			{
+				var existing = this.ExistingFiles();
+				this.NewFiles.RemoveAll(x => existing.Any(e => e.Contains(x.MainFile)));
 				AccumulateNewFiles(new[] { new MediaFileStructure(args.FullPath) }, fileType);
 				this.PropagateMonitorStatus();
 			}
