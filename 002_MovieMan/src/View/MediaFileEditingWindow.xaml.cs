@@ -10,7 +10,7 @@ namespace MovieMan.View
    /// MediaFileEditingViewModel as DataContext; the window takes the edit snapshot when it is
    /// loaded and reverts the changes on Cancel only. OK and any other close keep them, as in the
    /// other editing dialogs (DeleteFileCommand closes the window and then removes the entry it
-   /// wraps, which a revert would have swapped for the snapshot).
+   /// wraps).
    /// </summary>
    public partial class MediaFileEditingWindow : Window
    {

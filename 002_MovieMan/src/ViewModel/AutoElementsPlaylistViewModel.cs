@@ -199,8 +199,8 @@ namespace MovieMan.ViewModel
 
         /// <summary>
         /// Called with true to discard the edit: a new playlist marked for deletion is removed,
-        /// otherwise the clone from BeginEdit becomes Inner. Called with false, the edited rules
-        /// are kept and the playlist refreshed.
+        /// otherwise the clone from BeginEdit gives Inner back its name and rules. Called with
+        /// false, the edited rules are kept and the playlist refreshed.
         /// </summary>
         public void EndEdit(bool revertChanges)
         {
@@ -212,10 +212,11 @@ namespace MovieMan.ViewModel
                 }
                 else
                 {
-                    // The event handlers from the constructor stay attached to the previous Inner
-                    // and are not hooked to the clone.
-                    this.Inner = this.revertChangesClone;
-                    this.OnPropertyChanged("Files");
+                    // Inner stays the playlist the index holds; the editor changes only its name
+                    // and rules, so those are put back and the files chosen by them again.
+                    this.Inner.Name = this.revertChangesClone.Name;
+                    this.Inner.Filter = this.revertChangesClone.Filter;
+                    this.Inner.Refresh();
                     this.OnPropertyChanged("Filter");
                     this.OnPropertyChanged("Name");
                 }

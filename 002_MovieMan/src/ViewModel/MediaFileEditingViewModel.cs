@@ -242,8 +242,10 @@ namespace MovieMan.ViewModel
                     if (a.Result == null)
                     {
                         // RunWorkerCompleted runs on the thread that started the worker. Here that
-                        // is the UI thread, so File can be set directly.
+                        // is the UI thread, so File can be set directly. The snapshot takes the new
+                        // path too, so a Cancel of the editor keeps the move.
                         File = file;
+                        revertChangesClone.File = file;
                     }
                 };
                 worker.RunWorkerAsync();

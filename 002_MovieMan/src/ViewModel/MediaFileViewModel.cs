@@ -8,6 +8,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 
 namespace MovieMan.ViewModel
 {
@@ -19,9 +20,10 @@ namespace MovieMan.ViewModel
         // Fields
         private MediaFile _Inner;
         /// <summary>
-        /// Deep copy taken by BeginEdit; EndEdit(true) makes it the new Inner.
+        /// Deep copy taken by BeginEdit; EndEdit(true) copies its values back into Inner. A Move
+        /// sets its File too, as the file has really moved.
         /// </summary>
-        private MediaFile revertChangesClone;
+        protected MediaFile revertChangesClone;
 
         /// <summary>
         /// Created in InitShell, which the constructor calls, so it is set as soon as construction
@@ -985,11 +987,14 @@ namespace MovieMan.ViewModel
         {
             if (revertChanges)
             {
-                // Replaces the model with the clone taken in BeginEdit. The event handler from the
-                // constructor was attached only to the original model, so changes made on the
-                // clone are not passed on automatically.
-                this.Inner = this.revertChangesClone;
-                // Raises every bound property by hand, because the whole model has been swapped.
+                // Copies the values of the clone taken in BeginEdit back into the model, so the
+                // index keeps its own object and the model passes each change on. FileInfo is left
+                // out, as it would only set File again as a full path.
+                foreach (PropertyInfo pi in typeof(MediaFile).GetProperties().Where(x => x.CanWrite && x.Name != "FileInfo"))
+                {
+                    pi.SetValue(this.Inner, pi.GetValue(this.revertChangesClone, null), null);
+                }
+                // Raises every bound property by hand, also those worked out from the model.
                 this.OnPropertyChanged("AlternativeName");
                 this.OnPropertyChanged("AspectRatio");
                 this.OnPropertyChanged("AudioStreams");

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using System.Windows;
 using MovieMan.Model;
 using MovieMan.View;
@@ -185,16 +186,18 @@ namespace MovieMan.ViewModel
         }
 
         /// <summary>
-        /// On revert, Inner is swapped for the BeginEdit snapshot and every property is
-        /// re-announced so bindings reread it. Otherwise the edited Inner is kept.
+        /// On revert, the BeginEdit snapshot's values are copied back into Inner and every property
+        /// is re-announced so bindings reread it. Otherwise the edited Inner is kept.
         /// </summary>
         public void EndEdit(bool revertChanges)
         {
             if (revertChanges)
             {
-                // The snapshot object itself becomes Inner, so a later revert needs a fresh
-                // BeginEdit.
-                Inner = revertChangesClone;
+                // Inner stays the object the index holds; only its values are put back.
+                foreach (PropertyInfo pi in typeof(Series).GetProperties())
+                {
+                    pi.SetValue(Inner, pi.GetValue(revertChangesClone, null), null);
+                }
                 // This list must name every wrapped property. One left out would keep showing the
                 // edited value after a revert.
                 OnPropertyChanged("Actors");
