@@ -162,6 +162,10 @@ namespace MovieMan.Model.Playlists.SmartPlaylist
          return IsInverted ? !result : result;
       }
 
+      /// <summary>
+      /// The copy does not bypass validation: a duplicated hard-coded playlist is the user's to
+      /// edit.
+      /// </summary>
       public SingleCriterionFilter DeepClone()
       {
          return new SingleCriterionFilter
@@ -169,8 +173,7 @@ namespace MovieMan.Model.Playlists.SmartPlaylist
             PropertyList = new ObservableCollection<string>(PropertyList),
             ComparsionList = new ObservableCollection<ComparsionMethod>(ComparsionList),
             Value = Value,
-            IsInverted = IsInverted,
-            BypassValidation = BypassValidation
+            IsInverted = IsInverted
          };
       }
 
