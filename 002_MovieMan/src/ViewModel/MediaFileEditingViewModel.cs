@@ -336,10 +336,11 @@ namespace MovieMan.ViewModel
             {
                 // Removing a path not in the list changes nothing. The notifications below are
                 // still raised.
+                int index = CoverPaths.IndexOf((string)imagePath);
                 CoverPaths.Remove((string)imagePath);
 
-                // Reset default cover if necessary.
-                if (FavouriteCover >= CoverPaths.Count)
+                // The favourite moves down with the images after a removed one, or off the end.
+                if ((index != -1 && index < FavouriteCover) || FavouriteCover >= CoverPaths.Count)
                 {
                     FavouriteCover--;
 
@@ -352,10 +353,11 @@ namespace MovieMan.ViewModel
             }
             else
             {
+                int index = FanartPaths.IndexOf((string)imagePath);
                 FanartPaths.Remove((string)imagePath);
 
                 // Reset default fanart if necessary.
-                if (FavouriteFanart >= FanartPaths.Count)
+                if ((index != -1 && index < FavouriteFanart) || FavouriteFanart >= FanartPaths.Count)
                 {
                     FavouriteFanart--;
 
