@@ -36,7 +36,7 @@ namespace MovieMan.Model
         private List<string> castProducers;
         private List<string> castSound;
         private List<string> castWriters;
-        private Certifications certification;
+        private string certification;
         private string popularity;
         private bool changePopularity;
         private bool changeAlternativeName;
@@ -296,7 +296,7 @@ namespace MovieMan.Model
             }
         }
 
-        public Certifications Certification
+        public string Certification
         {
             get { return certification; }
             set
@@ -1015,9 +1015,13 @@ namespace MovieMan.Model
                 if ((bool)pair.Value.ChangeProperty.GetValue(this, null))
                 {
                     var value = pair.Value.Property.GetValue(this, null);
+                    var list = value as IEnumerable<string>;
                     foreach (var file in RepresentedFiles)
                     {
-                        pair.Value.SetMediaFileValue(file, value);
+                        // Each file gets its own copy of a list, so a later edit of one file's list
+                        // leaves the others alone.
+                        pair.Value.SetMediaFileValue(file, list == null ? value
+                            : value is string[] ? list.ToArray() : Activator.CreateInstance(value.GetType(), list));
                     }
                 }
             }

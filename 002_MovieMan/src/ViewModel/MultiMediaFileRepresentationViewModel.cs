@@ -228,7 +228,7 @@ namespace MovieMan.ViewModel
             }
         }
 
-        public Certifications Certification
+        public string Certification
         {
             get { return Inner.Certification; }
             set
