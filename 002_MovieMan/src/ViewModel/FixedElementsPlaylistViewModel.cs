@@ -162,9 +162,11 @@ namespace MovieMan.ViewModel
             this.RaiseExportPlaylist = new InjectionCommand(param => Controller.Current.IndexViewModel.ExportPlaylistCommand.Execute(this.Inner));
             this.RaiseRenamePlaylist = new InjectionCommand(param => Controller.Current.IndexViewModel.RenamePlaylistCommand.Execute(this));
             this.RaiseDuplicatePlaylist = new InjectionCommand(param => Controller.Current.IndexViewModel.DuplicatePlaylistCommand.Execute(this));
-            // Reads the browser selection when the command runs, not when it is created, so the
-            // current selection is always used.
-            this.AddMediaFileCollectionCommand = new InjectionCommand(x => this.AddMediaFileCollection(Controller.Current.ItemsViewModel.SelectedItems));
+            // Reads the browser selection when the command runs, not when it is created. The
+            // right-click on this playlist shows it and clears the selection; then the selection
+            // from before is taken.
+            this.AddMediaFileCollectionCommand = new InjectionCommand(x => this.AddMediaFileCollection(Controller.Current.ItemsViewModel.SelectedItems.Count > 0
+                ? Controller.Current.ItemsViewModel.SelectedItems.ToList() : Controller.Current.ItemsViewModel.SelectedBefore));
             // The command parameter is cast directly, so a parameter of another type throws
             // InvalidCastException when the command runs.
             this.AddElementCollectionCommand = new InjectionCommand(param => this.AddElementsToPlaylist((IEnumerable<MediaFileListViewModel>)param));

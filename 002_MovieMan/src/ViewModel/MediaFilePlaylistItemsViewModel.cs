@@ -1,5 +1,6 @@
 using FenraNix.Mvvm;
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Diagnostics;
 using System.Linq;
@@ -32,6 +33,9 @@ namespace MovieMan.ViewModel
          get { return currentPlaylist; }
          set
          {
+            // The right-click that opens a fixed playlist's "Add selected files" shows that
+            // playlist first, so the selection left behind is kept for it.
+            SelectedBefore = SelectedItems.ToList();
             currentPlaylist = value;
             SelectedItems.Clear();
             OnPropertyChanged("CurrentPlaylist");
@@ -42,6 +46,11 @@ namespace MovieMan.ViewModel
       /// Gets the selected items of the current playlist; the view keeps it in step with its list.
       /// </summary>
       public ObservableCollection<MediaFileListViewModel> SelectedItems { get; private set; }
+
+      /// <summary>
+      /// Gets the items that were selected when the current playlist was shown.
+      /// </summary>
+      public List<MediaFileListViewModel> SelectedBefore { get; private set; }
 
       /// <summary>
       /// Edits or plays the item (parameter), as the media file activation setting says.
