@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using MovieMan.Extensions;
@@ -40,6 +41,22 @@ namespace MovieMan.Tests
             Assert.All(new[] { a, b }, f => Assert.Equal(new[] { "Someone" }, f.Cast.Actors));
             Assert.Equal("A", a.FilmName);
             Assert.Equal("B", b.FilmName);
+        }
+
+        [Fact]
+        public void MultiEditGivesEachFileItsOwnLists()
+        {
+            var a = File("/m/a.mkv", null, "A");
+            var b = File("/m/b.mkv", null, "B");
+            var rep = new MultiMediaFileRepresentation(new[] { a, b });
+            rep.CoverPaths = new ObservableCollection<string> { "c0", "c1" };
+            rep.Genres = new[] { "Drama" };
+            rep.Apply();
+
+            a.CoverPaths.Remove("c0");
+            a.Genres[0] = "Crime";
+            Assert.Equal(new[] { "c0", "c1" }, b.CoverPaths);
+            Assert.Equal(new[] { "Drama" }, b.Genres);
         }
 
         [Fact]

@@ -1,8 +1,11 @@
 using System;
+using System.Collections.ObjectModel;
 using System.IO;
+using System.Linq;
 using MovieMan.Model;
 using MovieMan.Model.Playlists;
 using MovieMan.Model.Playlists.SmartPlaylist;
+using MovieMan.ViewModel;
 using Xunit;
 
 namespace MovieMan.Tests
@@ -50,6 +53,20 @@ namespace MovieMan.Tests
             AutoElementsPlaylist.RefreshPlaylists();
             Assert.Single(HardcodedPlaylists.Series.Files);
             Assert.Single(HardcodedPlaylists.Everything.Files);
+        }
+
+        [Fact]
+        public void DuplicatedHardcodedPlaylistKeepsItsComparisonsAndTakesAnotherProperty()
+        {
+            var criterion = HardcodedPlaylists.Movies.DeepClone().Filter.Criteria[0];
+            var editor = new SingleCriterionFilterViewModel(criterion);
+            Assert.Contains(ComparsionMethod.Equals, editor.PossibleComparsions);
+
+            editor.PropertyList = new ObservableCollection<string> { "Genres" };
+            Assert.Equal(new[] { ComparsionMethod.Any, editor.PossibleComparsions[0] }, criterion.ComparsionList.ToArray());
+            Assert.True(criterion.IsValid);
+            criterion.ComparsionList.RemoveAt(0);
+            Assert.False(criterion.IsValid);
         }
     }
 }
