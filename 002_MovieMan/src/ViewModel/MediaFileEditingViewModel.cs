@@ -242,8 +242,10 @@ namespace MovieMan.ViewModel
                     if (a.Result == null)
                     {
                         // RunWorkerCompleted runs on the thread that started the worker. Here that
-                        // is the UI thread, so File can be set directly.
+                        // is the UI thread, so File can be set directly. The snapshot takes the new
+                        // path too, so a Cancel of the editor keeps the move.
                         File = file;
+                        revertChangesClone.File = file;
                     }
                 };
                 worker.RunWorkerAsync();
@@ -334,10 +336,11 @@ namespace MovieMan.ViewModel
             {
                 // Removing a path not in the list changes nothing. The notifications below are
                 // still raised.
+                int index = CoverPaths.IndexOf((string)imagePath);
                 CoverPaths.Remove((string)imagePath);
 
-                // Reset default cover if necessary.
-                if (FavouriteCover >= CoverPaths.Count)
+                // The favourite moves down with the images after a removed one, or off the end.
+                if ((index != -1 && index < FavouriteCover) || FavouriteCover >= CoverPaths.Count)
                 {
                     FavouriteCover--;
 
@@ -350,10 +353,11 @@ namespace MovieMan.ViewModel
             }
             else
             {
+                int index = FanartPaths.IndexOf((string)imagePath);
                 FanartPaths.Remove((string)imagePath);
 
                 // Reset default fanart if necessary.
-                if (FavouriteFanart >= FanartPaths.Count)
+                if ((index != -1 && index < FavouriteFanart) || FavouriteFanart >= FanartPaths.Count)
                 {
                     FavouriteFanart--;
 
