@@ -54,7 +54,7 @@ namespace MovieMan.Model.Output
                 { "$codecUrl", input => ((MediaFile)input).CodecUrl },
                 { "$countries", input => string.Join(", ", ((MediaFile)input).Countries) },
                 { "$coverPaths", input => string.Join(", ", ((MediaFile)input).CoverPaths) },
-                { "$duration", input => $"{ ((MediaFile)input).Duration:h:mm:ss}" },
+                { "$duration", input => ((MediaFile)input).Duration.ToString(@"h\:mm\:ss") },
                 { "$durationMinutes", input => $"{(int)((MediaFile)input).Duration.TotalMinutes}" },
                 { "$episode", input => $"{((MediaFile)input).Episode:00}" },
                 { "$fanartPaths", input => string.Join(", ", ((MediaFile)input).FanartPaths) },
@@ -296,7 +296,9 @@ namespace MovieMan.Model.Output
             // Tokens come longest first, so "$file" cannot consume the start of "$fileName".
             var variables = FindVariables(input);
 
-            foreach (var variable in variables)
+            // A leading part the text no longer holds ("$duration" once "$durationMinutes" is
+            // replaced) is skipped, so only the variables the template holds are evaluated.
+            foreach (var variable in variables.Where(x => input.Contains(x)))
                 if (AdditionalSingleInputVariableDictionary.ContainsKey(variable))
                     input = input.Replace(variable, AdditionalSingleInputVariableDictionary[variable].Invoke(item));
                 else
