@@ -216,6 +216,8 @@ namespace MovieMan.Model.Output
         {
             // The additional dictionaries must exist before the replacement steps below read them.
             EnsureDictionariesInitialized();
+            // Each run lists only its own errors.
+            Errors.Clear();
 
             // "$rootdir" and "$count" are resolved here. Each item therefore starts from text that
             // already holds the list-level values.

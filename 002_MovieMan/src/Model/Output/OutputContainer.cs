@@ -165,8 +165,7 @@ namespace MovieMan.Model.Output
                 }
 
 
-                // Errors are appended, not replaced, so repeated runs keep adding to this
-                // container's list.
+                // Each child starts a run with an empty list, so only this run's errors are copied.
                 if (singleOutput.Errors.Count > 0)
                     foreach (var error in singleOutput.Errors)
                         Errors.Add(error);
