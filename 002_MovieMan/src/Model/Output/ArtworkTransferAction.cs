@@ -102,8 +102,9 @@ namespace MovieMan.Model.Output
                 return true;
             }
 
-            // NewFileName is a template; its variables are filled in from the source path.
-            var destinationAfterReplacement = ReplaceSingleInputVariables(singleInput, NewFileName, Context);
+            // NewFileName is a template; its variables are filled in from the source path. A Delete
+            // needs no name.
+            var destinationAfterReplacement = ReplaceSingleInputVariables(singleInput, NewFileName ?? string.Empty, Context);
             // Placeholder shown in error messages when no target was set; Delete never sets one.
             string nameOfFileAfterOperation = "/";
             try

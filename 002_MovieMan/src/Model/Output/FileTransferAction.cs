@@ -162,8 +162,8 @@ namespace MovieMan.Model.Output
                 return true;
             }
 
-            // The actual configuration is ignored in this class
-            string configurationToUse = this.ReplaceSingleInputVariables(singleInput, this.NewFileName, this.Context);
+            // The actual configuration is ignored in this class; a Delete needs no name.
+            string configurationToUse = this.ReplaceSingleInputVariables(singleInput, this.NewFileName ?? string.Empty, this.Context);
             // Stays "/" for Delete and for failures that happen before a destination is built; it
             // only appears in the error text.
             string destinationFile = "/";
