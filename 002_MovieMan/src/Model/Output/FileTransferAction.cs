@@ -210,10 +210,12 @@ namespace MovieMan.Model.Output
                         // extension, so "Mr. Smith" is used as it is.
                         string newName = Path.HasExtension(configurationToUse) ? configurationToUse : Path.ChangeExtension(configurationToUse, file.FileExtension);
                         // The renamed file stays in its current folder, unless the name is an
-                        // absolute path, which Path.Combine then uses alone.
+                        // absolute path, which Path.Combine then uses alone; its folders are made
+                        // as needed.
                         destinationFile = Path.Combine(file.FileFolderPath, newName);
                         if (!File.Exists(destinationFile) || this.overwriteWithoutPrompt || UserPromtHelper.Current.PromptOverwriteFile(destinationFile, file.File, false) == FileExistsBehaviour.Overwrite)
                         {
+                            this.EnsureDirectoryExists(Path.GetDirectoryName(destinationFile));
                             if (!string.Equals(Path.GetFullPath(destinationFile), Path.GetFullPath(file.File), StringComparison.OrdinalIgnoreCase)) File.Delete(destinationFile);
                             File.Move(file.File, destinationFile);
                         }
@@ -255,7 +257,7 @@ namespace MovieMan.Model.Output
 
         /// <summary>
         /// Directory.CreateDirectory also creates missing parent folders. A null name, which
-        /// GetDirectoryName returns for a root path, throws, and both callers catch that as a
+        /// GetDirectoryName returns for a root path, throws, and the callers catch that as a
         /// failed transfer.
         /// </summary>
         private void EnsureDirectoryExists(string directoryName)

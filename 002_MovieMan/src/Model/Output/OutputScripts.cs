@@ -59,8 +59,8 @@ namespace MovieMan.Model.Output
                 },
                 Name = "Export to directory"
             };
-            // Moves each episode into a type/series/season folder tree under the root directory
-            // and updates the stored path.
+            // Renames each episode to a path in a type/series/season folder tree under the root
+            // directory and updates the stored path.
             RenameSeries = new OutputScript
             {
                 Name = "RenameSeries",
@@ -73,7 +73,7 @@ namespace MovieMan.Model.Output
                             // With OverwriteWithoutPrompt false, an existing file at the target
                             // path leads to a prompt instead of being overwritten.
                             AdjustMediaFilePathAfterExecution = true,
-                            Mode = FileTransferManner.Move,
+                            Mode = FileTransferManner.Rename,
                             OverwriteWithoutPrompt = false,
                             NewFileName = "$rootdir\\$type\\$seriesName\\Season $season\\$seriesName S$seasonE$episode - $filmName"
                         }
