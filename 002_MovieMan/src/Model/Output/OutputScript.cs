@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using log4net;
+using MovieMan.ViewModel;
 
 namespace MovieMan.Model.Output
 {
@@ -251,7 +252,8 @@ namespace MovieMan.Model.Output
                     // OldValue holds the entry's GUID as text; an unknown GUID is ignored.
                     if (MediaFileIndex.CurrentlyUsed.TryGetMediaFileByGuid(out mediaToRemove, args.OldValue))
                     {
-                        MediaFileIndex.CurrentlyUsed.RemoveMediaFile(mediaToRemove);
+                        // The lists show the index, and WPF lets only the UI thread change them.
+                        OnUiThread(() => MediaFileIndex.CurrentlyUsed.RemoveMediaFile(mediaToRemove));
                     }
 
                     break;
@@ -289,6 +291,15 @@ namespace MovieMan.Model.Output
                     // Unknown actions throw back into the action that raised the request.
                     throw new ArgumentOutOfRangeException();
             }
+        }
+
+        /// <summary>
+        /// Runs the action on the UI thread, as the script runs on a worker. A method of its own,
+        /// so the other steps of a run do not need the Controller.
+        /// </summary>
+        private static void OnUiThread(Action action)
+        {
+            Controller.Current.UiDispatcher.Invoke(action);
         }
     }
 }
