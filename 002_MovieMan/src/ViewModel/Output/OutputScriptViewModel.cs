@@ -169,6 +169,8 @@ namespace MovieMan.ViewModel.Output
     private readonly Guid scriptGuid;
 
     private bool isOpen;
+
+    private Window window;
     #endregion
     #region private properties
     /// <summary>
@@ -238,7 +240,7 @@ namespace MovieMan.ViewModel.Output
         // its "click to bring to front" message is removed instead.
         if (this.isOpen)
         {
-          Controller.Current.RequestCloseTopLevelWindow();
+          this.window.Close();
         }
         else
         {
@@ -258,7 +260,7 @@ namespace MovieMan.ViewModel.Output
     {
       if (this.isOpen)
       {
-        Controller.Current.RequestCloseTopLevelWindow();
+        this.window.Close();
         // The message carries scriptGuid as its Id so InnerChanged can remove it by that Guid on
         // completion, and clicking it reopens the window.
         Controller.Current.MessageQueue.AddMessage(new Message("Executing script. Click to bring it to the front.", () => this.ToForeground()) { Id = this.scriptGuid }, false);
@@ -276,7 +278,10 @@ namespace MovieMan.ViewModel.Output
     {
       if (!this.isOpen)
       {
-        Controller.Current.InitAndOpenRegisteredWindowKind(WindowKind.OutputExecutionWindow, false, this);
+        this.window = Controller.Current.InitRegisteredWindowKind(WindowKind.OutputExecutionWindow, this);
+        // However this window closes (finished, to background, by the user), the next run opens one.
+        this.window.Closed += (sender, args) => this.isOpen = false;
+        this.window.Show();
 
         // Set only after the window has been requested, so ToBackground and InnerChanged then
         // close the window instead of touching the queue.
