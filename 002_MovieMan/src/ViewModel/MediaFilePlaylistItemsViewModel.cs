@@ -44,6 +44,15 @@ namespace MovieMan.ViewModel
       public ObservableCollection<MediaFileListViewModel> SelectedItems { get; private set; }
 
       /// <summary>
+      /// Gets the output manager, whose saved scripts the context menu runs on the selected items.
+      /// Read when the menu first binds, so the scripts are not loaded while the window is built.
+      /// </summary>
+      public Output.OutputManagerViewModel OutputManager
+      {
+         get { return Output.OutputManagerViewModel.Current; }
+      }
+
+      /// <summary>
       /// Edits or plays the item (parameter), as the media file activation setting says.
       /// </summary>
       public InjectionCommand ActivateItemCommand { get; private set; }

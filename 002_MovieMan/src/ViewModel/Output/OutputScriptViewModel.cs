@@ -184,9 +184,8 @@ namespace MovieMan.ViewModel.Output
     /// </summary>
     public override void InitShell()
     {
-      // The parameter is cast with "as", so a parameter that is not a sequence of
-      // MediaFileListViewModel reaches Execute as null.
-      this.ExecuteCommand = new InjectionCommand((x) => this.Execute(x as IEnumerable<MediaFileListViewModel>));
+      // The parameter is the file list's SelectedItems, a plain IList of MediaFileListViewModel.
+      this.ExecuteCommand = new InjectionCommand((x) => this.Execute(((IEnumerable)x).Cast<MediaFileListViewModel>()));
       this.ToBackgroundCommand = new InjectionCommand((x) => this.ToBackground());
       this.ToForegroundCommand = new InjectionCommand((x) => this.ToForeground());
     }
@@ -217,8 +216,8 @@ namespace MovieMan.ViewModel.Output
         // action and is not per script.
         OutputActionBase.OutputDirectory = folder;
         // BeginExecute returns at once; progress comes back through the model's PropertyChanged
-        // events.
-        this.Inner.BeginExecute(from x in files select x.Inner); // executes async
+        // events. The worker gets a list taken here, on the UI thread, not the live selection.
+        this.Inner.BeginExecute((from x in files select x.Inner).ToList()); // executes async
         // The execution window opens after the work has started, so it shows the running script.
         this.ToForeground();
       }
