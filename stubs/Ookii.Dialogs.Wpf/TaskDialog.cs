@@ -71,6 +71,12 @@ namespace Ookii.Dialogs.Wpf
         /// otherwise null</returns>
         public TaskDialogButton ShowDialog()
         {
+            // Like the package, it can be called from a worker thread: the window is shown on the
+            // application's UI thread, and the clicked button comes back.
+            if (Application.Current != null && !Application.Current.Dispatcher.CheckAccess())
+            {
+                return Application.Current.Dispatcher.Invoke(() => ShowDialog());
+            }
             if (disposed)
             {
                 throw new ObjectDisposedException(GetType().Name);
