@@ -11,8 +11,10 @@ namespace MovieMan.Tests
     /// <summary>
     /// J40/J43-J46: output scripts run through OutputScript.BeginExecute on files in a temporary
     /// folder. No test reaches a prompt (targets are new, or OverwriteWithoutPrompt / Policy
-    /// answers), nor a RemoveEntry adjustment (MediaFileIndex, ProgramSettings).
+    /// answers), nor a RemoveEntry adjustment (MediaFileIndex, ProgramSettings). In the index
+    /// collection, as an index answering SeriesRequested would hide the test's series.
     /// </summary>
+    [Collection("Index")]
     public class OutputTests : IDisposable
     {
         private readonly string dir = Path.Combine(Path.GetTempPath(), "mm-output-" + Guid.NewGuid().ToString("N"));
@@ -108,6 +110,64 @@ namespace MovieMan.Tests
             Assert.True(File.Exists(moved));
             Assert.Equal(moved, second.CoverPaths[0]);
             Assert.Equal(cover, first.CoverPaths[0]);
+        }
+
+        [Fact]
+        public void WriteToTextFileWritesDurationAndDurationMinutes()
+        {
+            var script = new OutputScript();
+            script.WriteTextFileContainer.SingleOutputs.Add(new WriteToTextFileAction { FileName = Path.Combine("$rootdir", "d.txt"), Content = "$duration|$durationMinutes" });
+            var alien = Media("Alien.mkv", "Alien");
+            alien.Duration = new TimeSpan(1, 57, 5);
+            Run(script, alien);
+            Assert.Equal("1:57:05|117", File.ReadAllText(Path.Combine(OutputActionBase.OutputDirectory, "d.txt")).Trim());
+        }
+
+        [Fact]
+        public void DeleteWithoutANameDeletesTheFile()
+        {
+            var script = new OutputScript();
+            script.MediaFileContainer.SingleOutputs.Add(new FileTransferAction { Mode = FileTransferManner.Delete });
+            var file = Media("a.mkv", "A");
+            Run(script, file);
+            Assert.False(File.Exists(file.File));
+        }
+
+        [Fact]
+        public void RenameSeriesRenamesAnEpisodeToTheTemplatePath()
+        {
+            var show = new Series { Id = 4711, Name = "Show" };
+            EventHandler<SeriesRequestedEventArgs> handler = (s, a) => { if (a.Id == show.Id) a.Result = show; };
+            SeriesHelper.Instance.SeriesRequested += handler;
+            try
+            {
+                var file = Media("ep.mkv", "Pilot");
+                file.Type = MovieType.Series;
+                file.SeriesId = "4711";
+                file.Season = 1;
+                file.Episode = 5;
+                Run(OutputScripts.RenameSeries, file);
+                // The default template joins with '\', a folder separator on Windows only.
+                var target = OutputActionBase.OutputDirectory + "\\Series\\Show\\Season 1\\Show S1E05 - Pilot.mkv";
+                Assert.Equal(target, file.File);
+                Assert.Equal("Pilot", File.ReadAllText(target));
+            }
+            finally
+            {
+                SeriesHelper.Instance.SeriesRequested -= handler;
+            }
+        }
+
+        [Fact]
+        public void ASecondRunListsItsErrorsOnce()
+        {
+            var script = new OutputScript();
+            script.MediaFileContainer.SingleOutputs.Add(new FileTransferAction { Mode = FileTransferManner.Copy, NewFileName = "$rootdir" });
+            var missing = new MediaFile(Path.Combine(dir, "gone.mkv"));
+            Run(script, missing);
+            Run(script, missing);
+            // The container's list is what the script adds to the errors it shows.
+            Assert.Single(script.MediaFileContainer.Errors);
         }
 
         private MediaFile Media(string name, string filmName)
