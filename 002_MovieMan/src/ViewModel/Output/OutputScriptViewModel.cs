@@ -169,6 +169,8 @@ namespace MovieMan.ViewModel.Output
     private readonly Guid scriptGuid;
 
     private bool isOpen;
+
+    private Window window;
     #endregion
     #region private properties
     /// <summary>
@@ -182,9 +184,8 @@ namespace MovieMan.ViewModel.Output
     /// </summary>
     public override void InitShell()
     {
-      // The parameter is cast with "as", so a parameter that is not a sequence of
-      // MediaFileListViewModel reaches Execute as null.
-      this.ExecuteCommand = new InjectionCommand((x) => this.Execute(x as IEnumerable<MediaFileListViewModel>));
+      // The parameter is the file list's SelectedItems, a plain IList of MediaFileListViewModel.
+      this.ExecuteCommand = new InjectionCommand((x) => this.Execute(((IEnumerable)x).Cast<MediaFileListViewModel>()));
       this.ToBackgroundCommand = new InjectionCommand((x) => this.ToBackground());
       this.ToForegroundCommand = new InjectionCommand((x) => this.ToForeground());
     }
@@ -215,8 +216,8 @@ namespace MovieMan.ViewModel.Output
         // action and is not per script.
         OutputActionBase.OutputDirectory = folder;
         // BeginExecute returns at once; progress comes back through the model's PropertyChanged
-        // events.
-        this.Inner.BeginExecute(from x in files select x.Inner); // executes async
+        // events. The worker gets a list taken here, on the UI thread, not the live selection.
+        this.Inner.BeginExecute((from x in files select x.Inner).ToList()); // executes async
         // The execution window opens after the work has started, so it shows the running script.
         this.ToForeground();
       }
@@ -238,7 +239,7 @@ namespace MovieMan.ViewModel.Output
         // its "click to bring to front" message is removed instead.
         if (this.isOpen)
         {
-          Controller.Current.RequestCloseTopLevelWindow();
+          this.window.Close();
         }
         else
         {
@@ -258,7 +259,7 @@ namespace MovieMan.ViewModel.Output
     {
       if (this.isOpen)
       {
-        Controller.Current.RequestCloseTopLevelWindow();
+        this.window.Close();
         // The message carries scriptGuid as its Id so InnerChanged can remove it by that Guid on
         // completion, and clicking it reopens the window.
         Controller.Current.MessageQueue.AddMessage(new Message("Executing script. Click to bring it to the front.", () => this.ToForeground()) { Id = this.scriptGuid }, false);
@@ -276,7 +277,10 @@ namespace MovieMan.ViewModel.Output
     {
       if (!this.isOpen)
       {
-        Controller.Current.InitAndOpenRegisteredWindowKind(WindowKind.OutputExecutionWindow, false, this);
+        this.window = Controller.Current.InitRegisteredWindowKind(WindowKind.OutputExecutionWindow, this);
+        // However this window closes (finished, to background, by the user), the next run opens one.
+        this.window.Closed += (sender, args) => this.isOpen = false;
+        this.window.Show();
 
         // Set only after the window has been requested, so ToBackground and InnerChanged then
         // close the window instead of touching the queue.
