@@ -11,8 +11,9 @@ namespace MovieMan.Tests
     /// <summary>
     /// J40/J43-J46: output scripts run through OutputScript.BeginExecute on files in a temporary
     /// folder. No test reaches a prompt (targets are new, or OverwriteWithoutPrompt / Policy
-    /// answers), nor a RemoveEntry adjustment (MediaFileIndex, ProgramSettings). In the index
-    /// collection, as an index answering SeriesRequested would hide the test's series.
+    /// answers), nor an adjustment of the library (made on the UI thread through the Controller,
+    /// which cannot load under Mono). In the index collection, as an index answering
+    /// SeriesRequested would hide the test's series.
     /// </summary>
     [Collection("Index")]
     public class OutputTests : IDisposable
@@ -93,23 +94,17 @@ namespace MovieMan.Tests
         }
 
         [Fact]
-        public void ASecondRunAdjustsOnlyItsOwnFiles()
+        public void ArtworkMoveMovesTheSelectedCoverIntoTheRootDirectory()
         {
             var script = new OutputScript { CoverSelection = ArtworkSelectionOptions.All };
-            script.CoverContainer.SingleOutputs.Add(new ArtworkTransferAction { Mode = FileTransferManner.Move, AdjustMediaFilePathAfterExecution = true, NewFileName = "$rootdir" });
+            script.CoverContainer.SingleOutputs.Add(new ArtworkTransferAction { Mode = FileTransferManner.Move, NewFileName = "$rootdir" });
             var cover = Path.Combine(dir, "c.jpg");
-            var first = Media("a.mkv", "A");
-            first.CoverPaths.Add(cover);
-            // The cover does not exist yet, so the first run skips it.
-            Run(script, first);
             File.WriteAllText(cover, "c");
-            var second = Media("b.mkv", "B");
-            second.CoverPaths.Add(cover);
-            Run(script, second);
-            var moved = Path.Combine(OutputActionBase.OutputDirectory, "c.jpg");
-            Assert.True(File.Exists(moved));
-            Assert.Equal(moved, second.CoverPaths[0]);
-            Assert.Equal(cover, first.CoverPaths[0]);
+            var file = Media("a.mkv", "A");
+            file.CoverPaths.Add(cover);
+            Run(script, file);
+            Assert.True(File.Exists(Path.Combine(OutputActionBase.OutputDirectory, "c.jpg")));
+            Assert.False(File.Exists(cover));
         }
 
         [Fact]

@@ -195,10 +195,11 @@ namespace MovieMan.Model.Output
 
             // Actions in any container may ask to drop library entries or to change artwork paths
             // of the movies being processed. The listener of an earlier run is removed first, so
-            // each request is applied once, to this run's movies.
+            // each request is applied once, to this run's movies. The lists show the library, and
+            // WPF lets only the UI thread change them, so the requests are applied there.
             foreach (OutputContainer container in new[] { this.CoverContainer, this.FanartContainer, this.MediaFileContainer, this.WriteTextFileContainer })
                 container.UnListenOnRequestAdjustments(this.adjustmentListener);
-            this.adjustmentListener = (sender, args) => this.Adjustment(args, files);
+            this.adjustmentListener = (sender, args) => OnUiThread(() => this.Adjustment(args, files));
             this.CoverContainer.ListenOnRequestAdjustments(this.adjustmentListener);
             this.FanartContainer.ListenOnRequestAdjustments(this.adjustmentListener);
             this.MediaFileContainer.ListenOnRequestAdjustments(this.adjustmentListener);
@@ -252,8 +253,7 @@ namespace MovieMan.Model.Output
                     // OldValue holds the entry's GUID as text; an unknown GUID is ignored.
                     if (MediaFileIndex.CurrentlyUsed.TryGetMediaFileByGuid(out mediaToRemove, args.OldValue))
                     {
-                        // The lists show the index, and WPF lets only the UI thread change them.
-                        OnUiThread(() => MediaFileIndex.CurrentlyUsed.RemoveMediaFile(mediaToRemove));
+                        MediaFileIndex.CurrentlyUsed.RemoveMediaFile(mediaToRemove);
                     }
 
                     break;
@@ -295,7 +295,7 @@ namespace MovieMan.Model.Output
 
         /// <summary>
         /// Runs the action on the UI thread, as the script runs on a worker. A method of its own,
-        /// so the other steps of a run do not need the Controller.
+        /// so the steps of a run that request no adjustment do not need the Controller.
         /// </summary>
         private static void OnUiThread(Action action)
         {
