@@ -191,14 +191,16 @@ namespace MovieMan.Model.Monitoring
 			{
 				AccumulateNewFiles(new[] { MediaFileStructure.FromVideoTsFolder(args.FullPath) }, fileType);
 			}
-			else if (
-				this.ValidExtensions.Any(x => x.Equals(Path.GetExtension(args.FullPath), System.StringComparison.OrdinalIgnoreCase))
-				&& !this.ExistingFiles().Any(x => x.Contains(args.FullPath)))
+			else if (this.ValidExtensions.Any(x => x.Equals(Path.GetExtension(args.FullPath), System.StringComparison.OrdinalIgnoreCase)))
 			{
+				// Read once: each call asks the UI thread for the whole index.
 				var existing = this.ExistingFiles();
-				this.NewFiles.RemoveAll(x => existing.Any(e => e.Contains(x.MainFile)));
-				AccumulateNewFiles(new[] { new MediaFileStructure(args.FullPath) }, fileType);
-				this.PropagateMonitorStatus();
+				if (!existing.Any(x => x.Contains(args.FullPath)))
+				{
+					this.NewFiles.RemoveAll(x => existing.Any(e => e.Contains(x.MainFile)));
+					AccumulateNewFiles(new[] { new MediaFileStructure(args.FullPath) }, fileType);
+					this.PropagateMonitorStatus();
+				}
 			}
 		}
 
