@@ -366,13 +366,13 @@ namespace MovieMan.Model
 
         public void StartupMonitor()
         {
-            // The monitor reads the files the index holds when it needs them, on the UI thread that
-            // changes them, so files added later count as well. It reloads itself after a settings
-            // change.
+            // The monitor reads the files of the index in use when it needs them, on the UI thread
+            // that changes them, so files added later and an index reloaded later count as well. It
+            // reloads itself after a settings change.
             Monitor = new Monitoring.DirectoryMonitor
                       {
                           ExistingFiles = () => Controller.Current.UiDispatcher.Invoke(() =>
-                              AllFiles.Select(MediaFileStructure.FromMediaFile).ToList())
+                              CurrentlyUsed.AllFiles.Select(MediaFileStructure.FromMediaFile).ToList())
                       };
         }
 
