@@ -24,6 +24,7 @@ namespace MovieMan.ViewModel.Updater
         private string baseFolder;
         private ObservableCollection<object> hierarchicalData;
         private ThetvdbCachedSeries offlineSeries;
+        private ThetvdbCachedSeries onlineSeries;
 
         private bool useOnlineSeries;
 
@@ -323,9 +324,15 @@ namespace MovieMan.ViewModel.Updater
         {
             if (propertyName == "UseOnlineSeries")
             {
-                // Switching to online reassigns the websearcher's current selection to itself,
-                // which still raises SelectedSeries and lets ApplyProcessCommand re-evaluate.
-                this.SelectedSeries = this.UseOnlineSeries ? this.websearcher.SeriesItem.SelectedSeries : this.OfflineSeries;
+                // Switching to online restores the last online result, which raises SelectedSeries
+                // and lets ApplyProcessCommand re-evaluate.
+                this.SelectedSeries = this.UseOnlineSeries ? this.onlineSeries : this.OfflineSeries;
+            }
+            else if (propertyName == "SelectedSeries" && (this.UseOnlineSeries || this.SelectedSeries != this.OfflineSeries))
+            {
+                // Any selection that is not the cached choice is the online result, kept for
+                // switching back to online mode.
+                this.onlineSeries = this.SelectedSeries;
             }
             else if (propertyName == "OfflineSeries" && !this.UseOnlineSeries)
             {
@@ -395,11 +402,11 @@ namespace MovieMan.ViewModel.Updater
                 return;
             }
 
-            // Walks up from the first item's folder until it is a prefix of every item's folder.
-            // Example: C:\TV\Show\S01 and C:\TV\Show\S02 give C:\TV\Show. StartsWith is a plain
-            // string comparison, so C:\TV\Show also counts as a prefix of C:\TV\Show2.
+            // Walks up from the first item's folder until it contains every item's folder.
+            // Example: C:\TV\Show\S01 and C:\TV\Show\S02 give C:\TV\Show. The separator is compared
+            // too, so C:\TV\Show does not count as containing C:\TV\Show2.
             var parent = this.websearcher.SingleItems.First().Data.FileFolderPath;
-            while (this.websearcher.SingleItems.Any(x => !x.Data.FileFolderPath.StartsWith(parent)))
+            while (this.websearcher.SingleItems.Any(x => !(x.Data.FileFolderPath + Path.DirectorySeparatorChar).StartsWith(parent.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar)))
             {
                 // GetParent returns null at a drive root, so items on different drives would throw
                 // here.
@@ -466,8 +473,8 @@ namespace MovieMan.ViewModel.Updater
                 case "UiActionRequired":
                     property = "SeriesItemUiActionRequired";
                     break;
-                // Raising SelectedSeries here also re-runs the online/offline check in
-                // OnPropertyChanged, which has no effect for this name.
+                // Raising SelectedSeries here also lets OnPropertyChanged keep an online result
+                // from the search.
                 case "SelectedSeries":
                     property = "SelectedSeries";
                     break;
