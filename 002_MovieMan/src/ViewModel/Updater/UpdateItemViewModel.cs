@@ -72,7 +72,8 @@ namespace MovieMan.ViewModel.Updater
 		public MediaFileViewModel Data => new MediaFileViewModel(Inner.Data);
 		/// <summary>
 		/// Swapping the collection moves the CollectionChanged handler from the old instance to the
-		/// new one, so only the current collection feeds CoverData and FanartData.
+		/// new one and refills CoverData and FanartData from the new collection's images, so only
+		/// the current collection feeds them.
 		/// </summary>
 		public ObservableCollection<WebImage> ImageData
 		{
@@ -83,9 +84,14 @@ namespace MovieMan.ViewModel.Updater
 					ImageData.CollectionChanged -= ImageDataChanged;
 
 				Inner.ImageData = value;
+				CoverData.Clear();
+				FanartData.Clear();
 
 				if (value != null)
+				{
 					ImageData.CollectionChanged += ImageDataChanged;
+					ImageDataChanged(value, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, new List<WebImage>(value)));
+				}
 
 				OnPropertyChanged(nameof(ImageData));
 			}
@@ -580,7 +586,7 @@ namespace MovieMan.ViewModel.Updater
 
 		public override bool Equals(object obj)
 		{
-			return base.Equals(obj);
+			return Equals(obj as UpdateItemViewModel);
 		}
 
 		/// <summary>
