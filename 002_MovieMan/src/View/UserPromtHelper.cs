@@ -188,8 +188,8 @@ namespace MovieMan.View {
                     MessageBoxButton.YesNoCancel,
                     MessageBoxImage.Question );
 
-                // The message box cannot hide its No button, so in this branch Append can be
-                // returned even when canAppend is false.
+                // The message box cannot hide its No button, so No skips the file when canAppend
+                // is false.
                 switch (answer) {
                     case MessageBoxResult.None:
                     case MessageBoxResult.Cancel:
@@ -197,7 +197,7 @@ namespace MovieMan.View {
                     case MessageBoxResult.Yes:
                         return FileExistsBehaviour.Overwrite;
                     case MessageBoxResult.No:
-                        return FileExistsBehaviour.Append;
+                        return canAppend ? FileExistsBehaviour.Append : FileExistsBehaviour.Skip;
                     default:
                         // MessageBoxButton.YesNoCancel yields only the results handled above, so
                         // this line is reached only for an unexpected value.
