@@ -138,9 +138,10 @@ namespace MovieMan.ViewModel
         {
             base.DoLateCommandListeningInit();
 
-            // MoveCommand re-evaluates whether it can run whenever IsFileMissing changes, raised
-            // through the UI dispatcher.
+            // MoveCommand and DeleteFileCommand re-evaluate whether they can run whenever
+            // IsFileMissing changes, raised through the UI dispatcher.
             MoveCommand.ListenOn(this, x => x.IsFileMissing, Controller.Current.UiDispatcher);
+            DeleteFileCommand.ListenOn(this, x => x.IsFileMissing, Controller.Current.UiDispatcher);
         }
 
         /// <summary>
