@@ -63,6 +63,7 @@ namespace MovieMan.Model.Interop.Vlc
 				RegistryKey key = Registry.LocalMachine.OpenSubKey("Software\\VideoLAN\\VLC")
 					?? Registry.LocalMachine.OpenSubKey("Software\\Wow6432Node\\VideoLAN\\VLC");
 				string path = key == null ? string.Empty : (string)key.GetValue(null, string.Empty);
+				key?.Dispose();
 				if (string.IsNullOrEmpty(path))
 				{
 					return false;
@@ -232,6 +233,10 @@ namespace MovieMan.Model.Interop.Vlc
 				{
 					// A failed pass is logged, and the loop goes on to the next time point.
 					this.Error = e.Message;
+				}
+				finally
+				{
+					vlc.Dispose();
 				}
 			}
 
