@@ -47,7 +47,7 @@ namespace MovieMan.ViewModel
         {
             try
             {
-                var client = new WebClient();
+                using (var client = new WebClient())
                 using (var reader = new StreamReader(client.OpenRead(NewVersionUrl)))
                 {
                     var result = reader.ReadToEnd();
