@@ -9,7 +9,7 @@ namespace MovieMan.View.Converters
     public class DurationConverter : IValueConverter
     {
         public DurationConverter() {
-            Postfixes = new[] { " seconds", " minutes", " hours", " days" };
+            Postfixes = new[] { "seconds", "minutes", "hours", "days" };
         }
 
         /// <summary>
@@ -30,8 +30,7 @@ namespace MovieMan.View.Converters
             TimeSpan timeSpan = (TimeSpan) value;
             
             if (timeSpan.TotalMinutes < 1) {
-                // The format already puts a space before the unit, so the default postfixes, which
-                // start with a space, produce two spaces.
+                // The format puts the space before the unit, so postfixes carry none.
                 return String.Format("{0:0.0} {1}",timeSpan.TotalSeconds,Postfixes[0]);
             }
             else if (timeSpan.TotalHours < 1) {
