@@ -3,6 +3,7 @@ namespace MovieMan.ViewModel
 {
     using System;
     using System.Collections.Generic;
+    using System.Collections.Specialized;
     using System.Diagnostics;
     using System.Linq;
     using System.Windows;
@@ -25,21 +26,24 @@ namespace MovieMan.ViewModel
             Files = new WrapperObservableCollection<MediaFileListViewModel, MediaFile>(Inner.Files, new MediaFileListViewModelFactory());
             // Totals are computed from Inner, so any change to the wrapped file list must
             // re-announce both to bindings.
-            Files.CollectionChanged += (s, a) =>
+            NotifyCollectionChangedEventHandler totalsChanged = (s, a) =>
             {
                 OnPropertyChanged("TotalSize");
                 OnPropertyChanged("TotalDuration");
             };
+            Files.CollectionChanged += totalsChanged;
 
             ManualFileBaseList = new WrapperObservableCollection<MediaFileListViewModel, MediaFile>(Inner.ManualFileBaseList, new MediaFileListViewModelFactory());
 
             // When the model swaps its whole Files list, the old wrapper still points at the old
-            // list, so a fresh wrapper is built and announced.
+            // list, so a fresh wrapper is built, listened to and announced with its totals.
             Inner.PropertyChanged += (s, a) =>
             { 
                 if (a.PropertyName == "Files")
                 {
                     Files = new WrapperObservableCollection<MediaFileListViewModel, MediaFile>(Inner.Files, new MediaFileListViewModelFactory());
+                    Files.CollectionChanged += totalsChanged;
+                    totalsChanged(Files, null);
                     OnPropertyChanged("Files");
                 }
             };
