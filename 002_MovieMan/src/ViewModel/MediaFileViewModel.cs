@@ -1004,11 +1004,16 @@ namespace MovieMan.ViewModel
                 this.OnPropertyChanged("CodecUrl");
                 this.OnPropertyChanged("Countries");
                 this.OnPropertyChanged("CoverPaths");
+                this.OnPropertyChanged("DescribingName");
                 this.OnPropertyChanged("Duration");
                 this.OnPropertyChanged("Episode");
+                this.OnPropertyChanged("Error");
+                this.OnPropertyChanged("ExtendedDescribingName");
                 this.OnPropertyChanged("FanartPaths");
                 this.OnPropertyChanged("FavouriteCover");
+                this.OnPropertyChanged("FavouriteCoverPath");
                 this.OnPropertyChanged("FavouriteFanart");
+                this.OnPropertyChanged("FavouriteFanartPath");
                 this.OnPropertyChanged("File");
                 this.OnPropertyChanged("FileExtension");
                 this.OnPropertyChanged("FileFolderName");
@@ -1020,6 +1025,7 @@ namespace MovieMan.ViewModel
                 this.OnPropertyChanged("FilmName");
                 this.OnPropertyChanged("FormatProfile");
                 this.OnPropertyChanged("FormatUrl");
+                this.OnPropertyChanged("FrameRate");
                 this.OnPropertyChanged("Genres");
                 this.OnPropertyChanged("Height");
                 this.OnPropertyChanged("Homepage");
@@ -1035,9 +1041,12 @@ namespace MovieMan.ViewModel
                 this.OnPropertyChanged("Released");
                 this.OnPropertyChanged("Resolution");
                 this.OnPropertyChanged("Season");
+                this.OnPropertyChanged("Series");
+                this.OnPropertyChanged("SeriesId");
                 this.OnPropertyChanged("SeriesName");
                 this.OnPropertyChanged("Studios");
                 this.OnPropertyChanged("Tagline");
+                this.OnPropertyChanged("TellingResolution");
                 this.OnPropertyChanged("TmdbId");
                 this.OnPropertyChanged("TmdbUrl");
                 this.OnPropertyChanged("TrailerLink");
