@@ -226,8 +226,12 @@ namespace MovieMan.Updater
 
         private void SearchMovieClick(object sender, RoutedEventArgs e)
         {
-            // CurrentMovie must not be null here. Clicking search before any movie is selected
-            // throws.
+            // Without a selected movie (none selected yet, or the selected one removed) there is
+            // nothing to search for.
+            if (CurrentMovie == null)
+            {
+                return;
+            }
             CurrentMovie.NewEntry.EnteredKeyword = movieSearchComboBox.Text;  //Text have to be set this way or the textblock will not get updated because the update is initiated by the backing property.
             // The search restarts from the first step with the typed keyword, and the worker is
             // poked to pick the entry up.
@@ -255,7 +259,7 @@ namespace MovieMan.Updater
 
         private void ResultChooseClick(object sender, RoutedEventArgs e)
         {
-            if (movieResultComboBox.SelectedIndex != -1)
+            if (CurrentMovie != null && movieResultComboBox.SelectedIndex != -1)
             {
                 // The index into Suggestions matches the combo index because the combo's
                 // ItemsSource is bound to that same list.
@@ -302,6 +306,7 @@ namespace MovieMan.Updater
 
         private void StartMovieWorkClick(object sender, RoutedEventArgs e)
         {
+            updateHelper.PleaseStopDownloadingMovies = false;
             updateHelper.PokeMovieWorker();
         }
 
