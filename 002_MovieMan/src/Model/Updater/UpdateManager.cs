@@ -286,17 +286,13 @@ namespace MovieMan.Model.Updater
 
 		private void NextItemQueried(UpdateItem item, IUpdateWorker updateWorker)
 		{
-			// While work is stopped, a returning item stays in BusyItems and no next item is
-			// started. ToggleWork alone does not bring these items back.
-			if (stopWorking)
-			{
-				return;
-			}
-
 			// The worker hands the item back when its step is done. It returns to ReadyItems
-			// before the finish check, so Finish can take it out of both lists.
-			BusyItems.Remove(item);
-			ReadyItems.Add(item);
+			// before the finish check, so Finish can take it out of both lists. An item finished
+			// or removed meanwhile is no longer in BusyItems and does not return.
+			if (BusyItems.Remove(item))
+			{
+				ReadyItems.Add(item);
+			}
 
 			if (item.SeemsFinished)
 			{
@@ -305,6 +301,12 @@ namespace MovieMan.Model.Updater
 			if (item.HasIssue)
 			{
 				OnItemIssue(item);
+			}
+
+			// While work is stopped, no next item is started. Resuming pokes the workers.
+			if (stopWorking)
+			{
+				return;
 			}
 
 			// call appropriate UpdateWorker
@@ -414,9 +416,10 @@ namespace MovieMan.Model.Updater
 		private void ReInvokeWorkers(object sender, ItemChangedEventArgs e)
 		{
 			// A change to any of these properties can make an item eligible for a worker, so all
-			// idle workers are given another try. Other property changes are ignored.
-			string[] propNames = { "IsAnalyzeEnabled", "IsAnalyzeDone", "IsMovieWebsearchEnabled", "IsMovieWebsearchDone", "IsSeriesWebsearchEnabled", "IsSeriesWebsearchDone", "CanDoMovieArtworkDownload", "IsCoverDownloadDone", "MovieImageWebsearchStatus", "SeriesWebsearchStatus", "MovieImageWebsearchStatus" };
-			if (propNames.Contains(e.ChangedPropertyName))
+			// idle workers are given another try, unless work is stopped. Other property changes
+			// are ignored.
+			string[] propNames = { "IsAnalyzeEnabled", "IsAnalyzeDone", "IsMovieWebsearchEnabled", "IsMovieWebsearchDone", "IsSeriesWebsearchEnabled", "IsSeriesWebsearchDone", "CanDoMovieArtworkDownload", "IsCoverDownloadDone", "MovieImageWebsearchStatus", "SeriesWebsearchStatus", "IsCoverDownloadEnabled" };
+			if (!stopWorking && propNames.Contains(e.ChangedPropertyName))
 			{
 				Poke();
 			}
