@@ -199,8 +199,11 @@ namespace MovieMan.Model.Updater
                     }
                     break;
                 case NotifyCollectionChangedAction.Reset:
-                    // Clear() raises Reset, which does nothing here, so cleared items stay in the
-                    // internal lists.
+                    // Clear() raises Reset without the old items. Ready and issued items are
+                    // dropped, and busy ones are marked to be dropped when their step completes.
+                    ItemsToRemove.AddRange(BusyItems);
+                    ReadyItems.Clear();
+                    IssuedItems.Clear();
                     break;
                 default:
                     throw new NotSupportedException();
