@@ -2,6 +2,8 @@ using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Linq;
+using System.Reflection;
+using log4net;
 
 namespace MovieMan.Updater.WebSearch
 {
@@ -11,6 +13,8 @@ namespace MovieMan.Updater.WebSearch
     /// </summary>
     public class UpdateHelper
     {
+        private static readonly ILog Logger = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+
         public UpdateHelper()
         {
             MovieList = new ObservableCollection<MovieWebSearcher>();
@@ -87,8 +91,18 @@ namespace MovieMan.Updater.WebSearch
                 throw new System.ArgumentException("e.Argument");
             }
             // Runs on the worker thread; the step's result goes straight to SetNextStep, so the
-            // searcher changes state off the UI thread.
-            var result = search.PerformStep();
+            // searcher changes state off the UI thread. A step that throws, e.g. on a network
+            // failure, is logged and fails like a step that returns false.
+            bool result;
+            try
+            {
+                result = search.PerformStep();
+            }
+            catch (System.Exception ex)
+            {
+                Logger.ErrorFormat("Search step error: {0}", ex);
+                result = false;
+            }
             search.SetNextStep(result);
             e.Result = search;
         }

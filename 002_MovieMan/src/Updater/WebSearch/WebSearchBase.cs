@@ -221,9 +221,10 @@ namespace MovieMan.Updater.WebSearch
         /// </summary>
         public void SetNextStep(bool lastStepWasSuccesfull)
         {
-            // This advances the state machine. Failure routes to Error from Analyze, or to
-            // EnterKeyWord from keyword generation or search. EnterKeyWord and ResultChoose stay
-            // put on failure. Completed, Error and unlisted steps do not move.
+            // This advances the state machine. Failure routes to Error from Analyze or the
+            // information download, or to EnterKeyWord from keyword generation or search.
+            // EnterKeyWord and ResultChoose stay put on failure. Completed, Error and unlisted
+            // steps do not move.
             switch (CurrentStep)
             {
                 case SearchStep.Initialized:
@@ -269,7 +270,7 @@ namespace MovieMan.Updater.WebSearch
                     }
                     break;
                 case SearchStep.InformationDownload:
-                    CurrentStep = SearchStep.Completed;
+                    CurrentStep = lastStepWasSuccesfull ? SearchStep.Completed : SearchStep.Error;
                     break;
             }
         }
