@@ -747,7 +747,8 @@ namespace MovieMan.Model.Updater
 			{
 				this.selectedSeries = value;
 				this.OnPropertyChanged("SelectedSeries");
-				// Both derived flags read SelectedSeries. Setting it to null turns both false.
+				// The derived flags read SelectedSeries. Setting it to null turns the last two false.
+				this.OnPropertyChanged("CanChooseSeriesResult");
 				this.OnPropertyChanged("CanSelectSeasonAndEpisode");
 				this.OnPropertyChanged("CanDoSeriesDetailDownload");
 			}
