@@ -174,12 +174,19 @@ namespace MovieMan.Updater.WebSearch
                     Logger.ErrorFormat("Web client error: {0}", ex);
                     return false;
                 }
+                finally
+                {
+                    wc.Dispose();
+                }
 
                 var data = new XmlDocument();
                 // Setting XmlResolver to null stops the parser from fetching DTDs or external
                 // entities that the response names.
                 data.XmlResolver = null;
-                data.Load(dataS);
+                using (dataS)
+                {
+                    data.Load(dataS);
+                }
 
                 int tres;
                 // The first opensearch:totalResults element must exist, or indexing [0] throws a
@@ -245,7 +252,10 @@ namespace MovieMan.Updater.WebSearch
             // Get base information
             var data = new XmlDocument();
             data.XmlResolver = null;
-            data.Load(dataS);
+            using (dataS)
+            {
+                data.Load(dataS);
+            }
             // Only the first movie element is read; any later ones are ignored.
             var movie = data.GetElementsByTagName("movie")[0];
             foreach (XmlNode i in movie.ChildNodes)
@@ -421,7 +431,10 @@ namespace MovieMan.Updater.WebSearch
             // Get images paths
             var imagesV = new XmlDocument();
             imagesV.XmlResolver = null;
-            imagesV.Load(dataS);
+            using (dataS)
+            {
+                imagesV.Load(dataS);
+            }
             var posters = new System.Collections.Generic.List<string>();
             var backdrops = new System.Collections.Generic.List<string>();
             foreach (XmlNode i in imagesV.GetElementsByTagName("images")[0].ChildNodes)
