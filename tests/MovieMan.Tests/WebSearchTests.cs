@@ -7,7 +7,7 @@ using Xunit;
 namespace MovieMan.Tests
 {
     /// <summary>The updater window's film searches (WebSearchBase, UpdateHelper).</summary>
-    public class UpdateManagerTests
+    public class WebSearchTests
     {
         private class OfflineSearch : MovieWebSearcher
         {
