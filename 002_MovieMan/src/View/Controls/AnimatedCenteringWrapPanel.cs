@@ -43,7 +43,7 @@ namespace MovieMan.View.Controls {
 
         protected override Size MeasureOverride(Size availableSize) {
             // Sets the viewport before anything can validate offsets. With children present, a
-            // zero-size viewport makes ValidateOffset throw.
+            // zero-size viewport makes ValidateOffset leave the offsets unclamped.
             this.RefreshViewport(availableSize);
 
             if (this.Orientation == Orientation.Horizontal) {

@@ -320,11 +320,11 @@ namespace MovieMan.View.Controls {
         /// </summary>
         protected double ValidateOffset(double offset, bool isHorizontal) {
             var va = this.ViewportSize;
-            // An all-zero viewport with children means RefreshViewport has not run yet, so
-            // clamping would have nothing to measure against and this throws. It also throws when
-            // RefreshViewport itself is handed a zero size while children exist.
+            // An all-zero viewport with children means RefreshViewport has not run yet, or the
+            // panel is laid out at zero size, so clamping would have nothing to measure against
+            // and the offset is kept as it is until a real viewport arrives.
             if (va == new Size() && this.InternalChildren.Count > 0) {
-                throw new InvalidOperationException("A panel deriving from AnimatingScrollPanel must call the protected RefreshExtend method after at the end of its ArrangeOverride in order to enable valid scrolling results.");
+                return offset;
             }
 
             // Example with extent 1000 and viewport 400: -5 gives 0, 700 gives 600, 300 stays 300.
@@ -411,8 +411,8 @@ namespace MovieMan.View.Controls {
         /// </summary>
         /// <param name="viewPortSize"></param>
         protected void RefreshViewport(Size viewPortSize) {
-            // Same re-clamping as RefreshExtent, for a resized viewport. ValidateOffset throws if
-            // this gets an empty size while children exist.
+            // Same re-clamping as RefreshExtent, for a resized viewport. ValidateOffset keeps the
+            // offsets as they are if this gets an empty size while children exist.
             this.ViewportSize = viewPortSize;
 
             this.HorizontalOffset = this.ValidateOffset(this.HorizontalOffset, true);
