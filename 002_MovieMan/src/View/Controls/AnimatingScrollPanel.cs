@@ -28,6 +28,12 @@ namespace MovieMan.View.Controls {
 
         private readonly DoubleAnimation hanimation;
         /// <summary>
+        /// Clocks of the latest animations on X and Y. A replaced clock still completes, and only
+        /// the latest one may release its property.
+        /// </summary>
+        private AnimationClock hclock;
+        private AnimationClock vclock;
+        /// <summary>
         /// Scrolling moves the content through this translate transform instead of re-arranging
         /// children. X and Y hold the negated offsets, so a horizontal offset of 200 is X = -200,
         /// and child rects from arrange stay in unscrolled content coordinates.
@@ -57,8 +63,14 @@ namespace MovieMan.View.Controls {
             };
             // While animating, X changes without going through the offset setters, so the owner is
             // told only once the animation ends. Its scroll bars then jump to the final offset.
+            // The finished animation is released with X kept at its end value, so later offset
+            // sets move the content again.
             this.hanimation.Completed += (s, a) => {
-                this.scrollTransformation.ApplyAnimationClock(HorizontalAnimationOffsetProperty, null);
+                if (s == this.hclock) {
+                    var x = this.scrollTransformation.X;
+                    this.scrollTransformation.ApplyAnimationClock(TranslateTransform.XProperty, null);
+                    this.scrollTransformation.X = x;
+                }
                 this.NotifyScrollOwner();
             };
             this.vanimation = new DoubleAnimation {
@@ -67,7 +79,11 @@ namespace MovieMan.View.Controls {
                 Duration = new Duration(TimeSpan.FromSeconds(1.0d))
             };
             this.vanimation.Completed += (s, a) => {
-                this.scrollTransformation.ApplyAnimationClock(VerticalAnimationOffsetProperty, null);
+                if (s == this.vclock) {
+                    var y = this.scrollTransformation.Y;
+                    this.scrollTransformation.ApplyAnimationClock(TranslateTransform.YProperty, null);
+                    this.scrollTransformation.Y = y;
+                }
                 this.NotifyScrollOwner();
             };
         }
@@ -428,7 +444,7 @@ namespace MovieMan.View.Controls {
             if (this.VerifyAnimation(value, source, true)) {
                 this.AnimateHorizontalOffset(value);
             } else {
-                this.ApplyAnimationClock(HorizontalAnimationOffsetProperty, null);
+                this.scrollTransformation.ApplyAnimationClock(TranslateTransform.XProperty, null);
                 this.HorizontalOffset = value;
             }
         }
@@ -439,7 +455,7 @@ namespace MovieMan.View.Controls {
                 this.AnimateVerticalOffset(value);
             } else {
                 Debug.WriteLine("Cleared animation, setting to " + value);
-                this.ApplyAnimationClock(VerticalAnimationOffsetProperty, null);
+                this.scrollTransformation.ApplyAnimationClock(TranslateTransform.YProperty, null);
                 this.VerticalOffset = value;
             }
         }
@@ -492,11 +508,12 @@ namespace MovieMan.View.Controls {
             value = this.ValidateOffset(value, true);
 
             // Starting from the current effective X lets a new scroll continue from wherever a
-            // running one is, and BeginAnimation replaces the running animation on X. Both ends
+            // running one is, and the new clock replaces the running animation on X. Both ends
             // are negated to match the transform.
             this.hanimation.From = -this.HorizontalOffset;
             this.hanimation.To = -value;
-            this.scrollTransformation.BeginAnimation(TranslateTransform.XProperty, this.hanimation);
+            this.hclock = this.hanimation.CreateClock();
+            this.scrollTransformation.ApplyAnimationClock(TranslateTransform.XProperty, this.hclock);
         }
 
         /// <summary>
@@ -510,7 +527,8 @@ namespace MovieMan.View.Controls {
             // Same as the horizontal case, on Y.
             this.vanimation.From = -this.VerticalOffset;
             this.vanimation.To = -value;
-            this.scrollTransformation.BeginAnimation(TranslateTransform.YProperty, this.vanimation);
+            this.vclock = this.vanimation.CreateClock();
+            this.scrollTransformation.ApplyAnimationClock(TranslateTransform.YProperty, this.vclock);
             Debug.WriteLine("Animation started from " + this.VerticalOffset + " to " + -value);
         }
 
