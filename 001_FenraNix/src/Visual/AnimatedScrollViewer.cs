@@ -57,9 +57,12 @@ namespace FenraNix.Visual
             // added.
             animationfinish = OnAnimationfinish;
             // Scrolling done by other means is picked up here and recorded while no animation
-            // runs.
+            // runs. The descriptors hold the viewer while subscribed, so the handlers are removed
+            // when it is unloaded and added again when it is loaded.
             HorizontalDescriptor.AddValueChanged(this, HorizontalScrollChanged);
             VerticalDescriptor.AddValueChanged(this, VerticalScrollChanged);
+            Loaded += OnLoaded;
+            Unloaded += OnUnloaded;
         }
 
         #endregion
@@ -187,6 +190,21 @@ namespace FenraNix.Visual
                     ((DoubleAnimation)e.NewValue).Completed += ((AnimatedScrollViewer)d).animationfinish;
                 }
             }
+        }
+
+        private void OnLoaded(object s, RoutedEventArgs e)
+        {
+            // Removed first, so the handlers added by the constructor are not added twice.
+            HorizontalDescriptor.RemoveValueChanged(this, HorizontalScrollChanged);
+            VerticalDescriptor.RemoveValueChanged(this, VerticalScrollChanged);
+            HorizontalDescriptor.AddValueChanged(this, HorizontalScrollChanged);
+            VerticalDescriptor.AddValueChanged(this, VerticalScrollChanged);
+        }
+
+        private void OnUnloaded(object s, RoutedEventArgs e)
+        {
+            HorizontalDescriptor.RemoveValueChanged(this, HorizontalScrollChanged);
+            VerticalDescriptor.RemoveValueChanged(this, VerticalScrollChanged);
         }
 
         private static void HorizontalScrollChanged(object d, EventArgs e)
