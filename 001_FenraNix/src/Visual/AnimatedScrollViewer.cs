@@ -134,13 +134,20 @@ namespace FenraNix.Visual
                 // Starts from the offset last recorded while idle, not from the live offset.
                 animation.From = lastHOffset;
                 animation.To = offset;
-                if (animation.Duration == Duration.Automatic)
+                var automatic = animation.Duration == Duration.Automatic;
+                if (automatic)
                 {
                     // Duration is distance over speed: scrolling from 100 to 400, or back, at
                     // 150 units per second takes 2 seconds.
                     animation.Duration = TimeSpan.FromSeconds(Math.Abs(offset - lastHOffset) / UnitsPerSecond);
                 }
                 BeginAnimation(CurrentHorizontalOffsetProperty, animation);
+                if (automatic)
+                {
+                    // The started clock keeps its own copy, so the next scroll computes its own
+                    // duration again.
+                    animation.Duration = Duration.Automatic;
+                }
             }
             else
             {
@@ -161,11 +168,16 @@ namespace FenraNix.Visual
                 animating = true;
                 animation.From = lastVOffset;
                 animation.To = offset;
-                if (animation.Duration == Duration.Automatic)
+                var automatic = animation.Duration == Duration.Automatic;
+                if (automatic)
                 {
                     animation.Duration = TimeSpan.FromSeconds(Math.Abs(offset - lastVOffset) / UnitsPerSecond);
                 }
                 BeginAnimation(CurrentVerticalOffsetProperty, animation);
+                if (automatic)
+                {
+                    animation.Duration = Duration.Automatic;
+                }
             }
             else
             {
