@@ -225,6 +225,7 @@ namespace MovieMan.View.Controls {
         }
 
         private static void VisualImportantPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e) {
+            ((AnimatedCenteringWrapPanel)d).InvalidateMeasure();
             ((AnimatedCenteringWrapPanel)d).InvalidateVisual();
         }
 
