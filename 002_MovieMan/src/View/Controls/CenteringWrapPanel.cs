@@ -22,8 +22,7 @@ namespace MovieMan.View.Controls
         private readonly Dictionary<int, Rect> positions = new Dictionary<int, Rect>();
 
         /// <summary>
-        /// Changing this property calls InvalidateVisual, which redraws the panel. It does not by
-        /// itself ask for a new measure or arrange.
+        /// Changing this property asks for a new measure, arrange and redraw of the panel.
         /// </summary>
         public static readonly DependencyProperty OrientationProperty =
             DependencyProperty.Register(
@@ -225,6 +224,7 @@ namespace MovieMan.View.Controls
         }
 
         private static void VisualImportantPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e) {
+            ((CenteringWrapPanel) d).InvalidateMeasure();
             ((CenteringWrapPanel) d).InvalidateVisual();
         }
 
