@@ -89,8 +89,8 @@ namespace FenraNix.Interop
 
         private bool KeyExists(string name)
         {
-            // Contains compares names case-sensitively.
-            return GetBaseKey().GetValueNames().Contains(name);
+            // Registry value names are case-insensitive, so the names are compared that way.
+            return GetBaseKey().GetValueNames().Contains(name, StringComparer.OrdinalIgnoreCase);
         }
 
         private string GetKeyContent(string name)
