@@ -61,7 +61,7 @@ namespace FenraNix.Updater
         {
             try
             {
-                var client = new WebClient();
+                using (var client = new WebClient())
                 using (var reader = new StreamReader(client.OpenRead(GetVersionDocumentUrl())))
                 {
                     var str = reader.ReadToEnd();
