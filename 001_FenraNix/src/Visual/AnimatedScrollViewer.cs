@@ -57,9 +57,12 @@ namespace FenraNix.Visual
             // added.
             animationfinish = OnAnimationfinish;
             // Scrolling done by other means is picked up here and recorded while no animation
-            // runs.
+            // runs. The descriptors hold the viewer while subscribed, so the handlers are removed
+            // when it is unloaded and added again when it is loaded.
             HorizontalDescriptor.AddValueChanged(this, HorizontalScrollChanged);
             VerticalDescriptor.AddValueChanged(this, VerticalScrollChanged);
+            Loaded += OnLoaded;
+            Unloaded += OnUnloaded;
         }
 
         #endregion
@@ -131,13 +134,20 @@ namespace FenraNix.Visual
                 // Starts from the offset last recorded while idle, not from the live offset.
                 animation.From = lastHOffset;
                 animation.To = offset;
-                if (animation.Duration == Duration.Automatic)
+                var automatic = animation.Duration == Duration.Automatic;
+                if (automatic)
                 {
                     // Duration is distance over speed: scrolling from 100 to 400, or back, at
                     // 150 units per second takes 2 seconds.
                     animation.Duration = TimeSpan.FromSeconds(Math.Abs(offset - lastHOffset) / UnitsPerSecond);
                 }
                 BeginAnimation(CurrentHorizontalOffsetProperty, animation);
+                if (automatic)
+                {
+                    // The started clock keeps its own copy, so the next scroll computes its own
+                    // duration again.
+                    animation.Duration = Duration.Automatic;
+                }
             }
             else
             {
@@ -158,11 +168,16 @@ namespace FenraNix.Visual
                 animating = true;
                 animation.From = lastVOffset;
                 animation.To = offset;
-                if (animation.Duration == Duration.Automatic)
+                var automatic = animation.Duration == Duration.Automatic;
+                if (automatic)
                 {
                     animation.Duration = TimeSpan.FromSeconds(Math.Abs(offset - lastVOffset) / UnitsPerSecond);
                 }
                 BeginAnimation(CurrentVerticalOffsetProperty, animation);
+                if (automatic)
+                {
+                    animation.Duration = Duration.Automatic;
+                }
             }
             else
             {
@@ -187,6 +202,21 @@ namespace FenraNix.Visual
                     ((DoubleAnimation)e.NewValue).Completed += ((AnimatedScrollViewer)d).animationfinish;
                 }
             }
+        }
+
+        private void OnLoaded(object s, RoutedEventArgs e)
+        {
+            // Removed first, so the handlers added by the constructor are not added twice.
+            HorizontalDescriptor.RemoveValueChanged(this, HorizontalScrollChanged);
+            VerticalDescriptor.RemoveValueChanged(this, VerticalScrollChanged);
+            HorizontalDescriptor.AddValueChanged(this, HorizontalScrollChanged);
+            VerticalDescriptor.AddValueChanged(this, VerticalScrollChanged);
+        }
+
+        private void OnUnloaded(object s, RoutedEventArgs e)
+        {
+            HorizontalDescriptor.RemoveValueChanged(this, HorizontalScrollChanged);
+            VerticalDescriptor.RemoveValueChanged(this, VerticalScrollChanged);
         }
 
         private static void HorizontalScrollChanged(object d, EventArgs e)

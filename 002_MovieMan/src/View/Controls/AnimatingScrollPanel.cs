@@ -28,6 +28,12 @@ namespace MovieMan.View.Controls {
 
         private readonly DoubleAnimation hanimation;
         /// <summary>
+        /// Clocks of the latest animations on X and Y. A replaced clock still completes, and only
+        /// the latest one may release its property.
+        /// </summary>
+        private AnimationClock hclock;
+        private AnimationClock vclock;
+        /// <summary>
         /// Scrolling moves the content through this translate transform instead of re-arranging
         /// children. X and Y hold the negated offsets, so a horizontal offset of 200 is X = -200,
         /// and child rects from arrange stay in unscrolled content coordinates.
@@ -57,8 +63,14 @@ namespace MovieMan.View.Controls {
             };
             // While animating, X changes without going through the offset setters, so the owner is
             // told only once the animation ends. Its scroll bars then jump to the final offset.
+            // The finished animation is released with X kept at its end value, so later offset
+            // sets move the content again.
             this.hanimation.Completed += (s, a) => {
-                this.scrollTransformation.ApplyAnimationClock(HorizontalAnimationOffsetProperty, null);
+                if (s == this.hclock) {
+                    var x = this.scrollTransformation.X;
+                    this.scrollTransformation.ApplyAnimationClock(TranslateTransform.XProperty, null);
+                    this.scrollTransformation.X = x;
+                }
                 this.NotifyScrollOwner();
             };
             this.vanimation = new DoubleAnimation {
@@ -67,7 +79,11 @@ namespace MovieMan.View.Controls {
                 Duration = new Duration(TimeSpan.FromSeconds(1.0d))
             };
             this.vanimation.Completed += (s, a) => {
-                this.scrollTransformation.ApplyAnimationClock(VerticalAnimationOffsetProperty, null);
+                if (s == this.vclock) {
+                    var y = this.scrollTransformation.Y;
+                    this.scrollTransformation.ApplyAnimationClock(TranslateTransform.YProperty, null);
+                    this.scrollTransformation.Y = y;
+                }
                 this.NotifyScrollOwner();
             };
         }
@@ -320,11 +336,11 @@ namespace MovieMan.View.Controls {
         /// </summary>
         protected double ValidateOffset(double offset, bool isHorizontal) {
             var va = this.ViewportSize;
-            // An all-zero viewport with children means RefreshViewport has not run yet, so
-            // clamping would have nothing to measure against and this throws. It also throws when
-            // RefreshViewport itself is handed a zero size while children exist.
+            // An all-zero viewport with children means RefreshViewport has not run yet, or the
+            // panel is laid out at zero size, so clamping would have nothing to measure against
+            // and the offset is kept as it is until a real viewport arrives.
             if (va == new Size() && this.InternalChildren.Count > 0) {
-                throw new InvalidOperationException("A panel deriving from AnimatingScrollPanel must call the protected RefreshExtend method after at the end of its ArrangeOverride in order to enable valid scrolling results.");
+                return offset;
             }
 
             // Example with extent 1000 and viewport 400: -5 gives 0, 700 gives 600, 300 stays 300.
@@ -411,8 +427,8 @@ namespace MovieMan.View.Controls {
         /// </summary>
         /// <param name="viewPortSize"></param>
         protected void RefreshViewport(Size viewPortSize) {
-            // Same re-clamping as RefreshExtent, for a resized viewport. ValidateOffset throws if
-            // this gets an empty size while children exist.
+            // Same re-clamping as RefreshExtent, for a resized viewport. ValidateOffset keeps the
+            // offsets as they are if this gets an empty size while children exist.
             this.ViewportSize = viewPortSize;
 
             this.HorizontalOffset = this.ValidateOffset(this.HorizontalOffset, true);
@@ -428,7 +444,7 @@ namespace MovieMan.View.Controls {
             if (this.VerifyAnimation(value, source, true)) {
                 this.AnimateHorizontalOffset(value);
             } else {
-                this.ApplyAnimationClock(HorizontalAnimationOffsetProperty, null);
+                this.scrollTransformation.ApplyAnimationClock(TranslateTransform.XProperty, null);
                 this.HorizontalOffset = value;
             }
         }
@@ -439,7 +455,7 @@ namespace MovieMan.View.Controls {
                 this.AnimateVerticalOffset(value);
             } else {
                 Debug.WriteLine("Cleared animation, setting to " + value);
-                this.ApplyAnimationClock(VerticalAnimationOffsetProperty, null);
+                this.scrollTransformation.ApplyAnimationClock(TranslateTransform.YProperty, null);
                 this.VerticalOffset = value;
             }
         }
@@ -492,11 +508,12 @@ namespace MovieMan.View.Controls {
             value = this.ValidateOffset(value, true);
 
             // Starting from the current effective X lets a new scroll continue from wherever a
-            // running one is, and BeginAnimation replaces the running animation on X. Both ends
+            // running one is, and the new clock replaces the running animation on X. Both ends
             // are negated to match the transform.
             this.hanimation.From = -this.HorizontalOffset;
             this.hanimation.To = -value;
-            this.scrollTransformation.BeginAnimation(TranslateTransform.XProperty, this.hanimation);
+            this.hclock = this.hanimation.CreateClock();
+            this.scrollTransformation.ApplyAnimationClock(TranslateTransform.XProperty, this.hclock);
         }
 
         /// <summary>
@@ -510,7 +527,8 @@ namespace MovieMan.View.Controls {
             // Same as the horizontal case, on Y.
             this.vanimation.From = -this.VerticalOffset;
             this.vanimation.To = -value;
-            this.scrollTransformation.BeginAnimation(TranslateTransform.YProperty, this.vanimation);
+            this.vclock = this.vanimation.CreateClock();
+            this.scrollTransformation.ApplyAnimationClock(TranslateTransform.YProperty, this.vclock);
             Debug.WriteLine("Animation started from " + this.VerticalOffset + " to " + -value);
         }
 
