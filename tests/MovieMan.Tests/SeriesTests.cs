@@ -93,6 +93,11 @@ namespace MovieMan.Tests
                 Assert.Null(parser.Episodes[1][1]);
                 Assert.Equal("Chuck Versus the Sizzling Shrimp", parser.Episodes[1][2].EpisodeName);
                 Assert.Equal("Chuck Versus the First Date", parser.Episodes[2][0].EpisodeName);
+
+                File.WriteAllText(cached.RecordFile, Record.Substring(0, Record.IndexOf("<Episode>")) + "</Data>");
+                parser = ThetvdbCachedSeriesParser.FromCachedSeries(cached);
+                Assert.Equal("Chuck", parser.Series.Name);
+                Assert.Empty(parser.Episodes);
             }
             finally
             {

@@ -71,8 +71,8 @@ namespace MovieMan.Model.Updater.Thetvdb
                 episodesList.Add(XmlEpisode.FromXml((XmlElement)document.DocumentElement.ChildNodes[i]));
             }
 
-            // The record must hold at least one episode, because Max throws on an empty list.
-            int maxSeps = episodesList.Max(x => x.SeasonNumber);
+            // A record without episodes, such as a newly announced series, gives no seasons.
+            int maxSeps = episodesList.Count == 0 ? -1 : episodesList.Max(x => x.SeasonNumber);
             // Example: episodes S1E1, S1E3 and S2E2 give maxSeps 2 and eps [0, 3, 2]. Season 0
             // gets an empty array, and Episodes[1][1] stays null.
             int[] eps = new int[maxSeps + 1];
