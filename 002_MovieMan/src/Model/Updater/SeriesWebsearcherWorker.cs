@@ -255,17 +255,18 @@ namespace MovieMan.Model.Updater
 
             item.UiActionRequired = string.Empty;
             item.Status = "Obtaining series details";
-            ThetvdbMirror mirror = mirrorProvider.GetMirror(ThetvdbMirrorType.Zip);
-            string language = selection.Language.Code;
-
-            string finalUrl = ThetvdbConstants.SeriesDetailUrl
-                .Replace("<mirrorpath>", mirror.Path)
-                .Replace("<apikey>", ThetvdbConstants.ApiKey)
-                .Replace("<seriesid>", selection.Id)
-                .Replace("<language>", language);
 
             try
             {
+                ThetvdbMirror mirror = mirrorProvider.GetMirror(ThetvdbMirrorType.Zip);
+                string language = selection.Language.Code;
+
+                string finalUrl = ThetvdbConstants.SeriesDetailUrl
+                    .Replace("<mirrorpath>", mirror.Path)
+                    .Replace("<apikey>", ThetvdbConstants.ApiKey)
+                    .Replace("<seriesid>", selection.Id)
+                    .Replace("<language>", language);
+
                 WebClient wc = new WebClient();
                 using (MemoryStream ms = new MemoryStream())
                 {
