@@ -349,15 +349,20 @@ namespace MovieMan.Model.Updater
             item.Status = "Parsing information";
 
             // Parsing the full record is costly, so parsers are kept in a static cache keyed by
-            // series name. Two series with the same name share one entry.
-            if (!SeriesParserCache.ContainsKey(item.SelectedSeries.Name))
+            // series name. Two series with the same name share one entry. Workers share the cache,
+            // so it is locked while it is looked up and filled.
+            ThetvdbCachedSeriesParser seriesParser;
+            lock (SeriesParserCache)
             {
-                item.Status = "Init. This may take a while";
-                SeriesParserCache.Add(item.SelectedSeries.Name, ThetvdbCachedSeriesParser.FromCachedSeries(item.SelectedSeries));
-                item.Status = "Parsing information";
-            }
+                if (!SeriesParserCache.ContainsKey(item.SelectedSeries.Name))
+                {
+                    item.Status = "Init. This may take a while";
+                    SeriesParserCache.Add(item.SelectedSeries.Name, ThetvdbCachedSeriesParser.FromCachedSeries(item.SelectedSeries));
+                    item.Status = "Parsing information";
+                }
 
-            ThetvdbCachedSeriesParser seriesParser = SeriesParserCache[item.SelectedSeries.Name];
+                seriesParser = SeriesParserCache[item.SelectedSeries.Name];
+            }
 
             if (seriesParser.Episodes.Length <= item.SeasonNumber)
             {
