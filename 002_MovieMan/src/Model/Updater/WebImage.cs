@@ -57,9 +57,12 @@ namespace MovieMan.Model.Updater
 					WebRequest request = WebRequest.Create(ThumbUrl);
 					// Network and decode failures are caught below and only logged. In that case
 					// CachedThumbAddress keeps its old value and no change is announced.
-					HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-					var image = Image.FromStream(response.GetResponseStream());
-					image.Save(destPath);
+					using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+					using (Stream stream = response.GetResponseStream())
+					{
+						var image = Image.FromStream(stream);
+						image.Save(destPath);
+					}
 					CachedThumbAddress = destPath;
 					OnPropertyChanged("CachedThumbAddress");
 				}
