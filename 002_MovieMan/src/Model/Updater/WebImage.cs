@@ -59,8 +59,8 @@ namespace MovieMan.Model.Updater
 					// CachedThumbAddress keeps its old value and no change is announced.
 					using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
 					using (Stream stream = response.GetResponseStream())
+					using (var image = Image.FromStream(stream))
 					{
-						var image = Image.FromStream(stream);
 						image.Save(destPath);
 					}
 					CachedThumbAddress = destPath;
