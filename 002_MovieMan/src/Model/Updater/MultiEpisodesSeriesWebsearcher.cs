@@ -41,11 +41,11 @@ namespace MovieMan.Model.Updater
             ApplyNumberSuggestions = true;
             worker = new SeriesWebsearcherWorker { };
             AdditionalPathInformation = MultiEpisodeDataSuggestor.AdditionalParseInformation.None;
-            // The worker is re-triggered every 700 ms. Tick runs on the UI thread that builds the
-            // searcher, so the worker starts there and adds its results to the bound lists there.
+            // Once started, the worker is re-triggered every 700 ms. Tick runs on the UI thread that
+            // builds the searcher, so the worker starts there and adds its results to the bound
+            // lists there.
             pokeHelper = new DispatcherTimer { Interval = System.TimeSpan.FromMilliseconds(700) };
             pokeHelper.Tick += (sender, args) => Poke();
-            pokeHelper.Start();
 
             // Registers this instance globally, so only the most recently built searcher stays
             // reachable through the controller.
@@ -90,6 +90,8 @@ namespace MovieMan.Model.Updater
         public void InvokeCompleted()
         {
             var completed = _Completed;
+            // The episodes are handed over, so the search is not poked any further.
+            pokeHelper.Stop();
             // Assigns the chosen series again here and sets the status to InformationDownload, so
             // episodes are in the right state even if change notifications were missed.
             if (SeriesItem.SelectedSeries != null)
@@ -145,6 +147,7 @@ namespace MovieMan.Model.Updater
             {
                 started = true;
                 worker.BeginItemStepProcessing(SeriesItem);
+                pokeHelper.Start();
             }
         }
 
