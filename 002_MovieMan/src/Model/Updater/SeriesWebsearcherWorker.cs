@@ -255,17 +255,18 @@ namespace MovieMan.Model.Updater
 
             item.UiActionRequired = string.Empty;
             item.Status = "Obtaining series details";
-            ThetvdbMirror mirror = mirrorProvider.GetMirror(ThetvdbMirrorType.Zip);
-            string language = selection.Language.Code;
-
-            string finalUrl = ThetvdbConstants.SeriesDetailUrl
-                .Replace("<mirrorpath>", mirror.Path)
-                .Replace("<apikey>", ThetvdbConstants.ApiKey)
-                .Replace("<seriesid>", selection.Id)
-                .Replace("<language>", language);
 
             try
             {
+                ThetvdbMirror mirror = mirrorProvider.GetMirror(ThetvdbMirrorType.Zip);
+                string language = selection.Language.Code;
+
+                string finalUrl = ThetvdbConstants.SeriesDetailUrl
+                    .Replace("<mirrorpath>", mirror.Path)
+                    .Replace("<apikey>", ThetvdbConstants.ApiKey)
+                    .Replace("<seriesid>", selection.Id)
+                    .Replace("<language>", language);
+
                 WebClient wc = new WebClient();
                 using (MemoryStream ms = new MemoryStream())
                 {
@@ -348,15 +349,20 @@ namespace MovieMan.Model.Updater
             item.Status = "Parsing information";
 
             // Parsing the full record is costly, so parsers are kept in a static cache keyed by
-            // series name. Two series with the same name share one entry.
-            if (!SeriesParserCache.ContainsKey(item.SelectedSeries.Name))
+            // series name. Two series with the same name share one entry. Workers share the cache,
+            // so it is locked while it is looked up and filled.
+            ThetvdbCachedSeriesParser seriesParser;
+            lock (SeriesParserCache)
             {
-                item.Status = "Init. This may take a while";
-                SeriesParserCache.Add(item.SelectedSeries.Name, ThetvdbCachedSeriesParser.FromCachedSeries(item.SelectedSeries));
-                item.Status = "Parsing information";
-            }
+                if (!SeriesParserCache.ContainsKey(item.SelectedSeries.Name))
+                {
+                    item.Status = "Init. This may take a while";
+                    SeriesParserCache.Add(item.SelectedSeries.Name, ThetvdbCachedSeriesParser.FromCachedSeries(item.SelectedSeries));
+                    item.Status = "Parsing information";
+                }
 
-            ThetvdbCachedSeriesParser seriesParser = SeriesParserCache[item.SelectedSeries.Name];
+                seriesParser = SeriesParserCache[item.SelectedSeries.Name];
+            }
 
             if (seriesParser.Episodes.Length <= item.SeasonNumber)
             {
