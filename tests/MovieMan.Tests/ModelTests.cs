@@ -126,6 +126,20 @@ namespace MovieMan.Tests
         }
 
         [Fact]
+        public void AudioStreamsCompareAndCloneByValue()
+        {
+            var a = new AudioStream { Codec = "AC-3", Quality = AudioQuality.FiveDotOne };
+            var b = new AudioStream { Codec = "AC-3", Quality = AudioQuality.FiveDotOne };
+            Assert.True(a.Equals(b));
+            Assert.Equal(a.GetHashCode(), b.GetHashCode());
+            Assert.True(a == b);
+
+            var clone = a.DeepClone();
+            clone.Quality.SideSpeakers = 0;
+            Assert.Equal(2, a.Quality.SideSpeakers);
+        }
+
+        [Fact]
         public void FileNamesAreMendedAndChecked()
         {
             Assert.Equal("Who_ Me_", FileSystemHelper.Helper.ValidatePath("Who: Me?"));

@@ -166,5 +166,18 @@ namespace MovieMan.Model
 		{
 			return this.ToShortString();
 		}
+		/// <summary>
+		/// Equal when every speaker count matches, unlike CompareTo, which looks at the total only.
+		/// </summary>
+		public override bool Equals(object obj)
+		{
+			AudioQuality other = obj as AudioQuality;
+			return other != null && other.FrontSpeakers == this.FrontSpeakers && other.RearSpeakers == this.RearSpeakers
+				&& other.SideSpeakers == this.SideSpeakers && other.Subwoofers == this.Subwoofers;
+		}
+		public override int GetHashCode()
+		{
+			return ((this.FrontSpeakers * 397 ^ this.RearSpeakers) * 397 ^ this.SideSpeakers) * 397 ^ this.Subwoofers;
+		}
 	}
 }

@@ -80,7 +80,14 @@ namespace MovieMan.Model
             Codec = Codec,
             Format = Format,
             Language = Language,
-            Quality = Quality,
+            // A copy of its own, so changing the clone's speakers leaves this stream's alone.
+            Quality = Quality == null ? null : new AudioQuality
+            {
+               FrontSpeakers = Quality.FrontSpeakers,
+               RearSpeakers = Quality.RearSpeakers,
+               SideSpeakers = Quality.SideSpeakers,
+               Subwoofers = Quality.Subwoofers
+            },
             SamplingRate = SamplingRate
          };
          return c;
@@ -88,7 +95,7 @@ namespace MovieMan.Model
 
       #region Equals
 
-      public override bool Equals(object obj) { return base.Equals(obj); }
+      public override bool Equals(object obj) { return Equals(obj as AudioStream); }
 
       public bool Equals(AudioStream other)
       {
