@@ -29,6 +29,7 @@ namespace MovieMan.Tests
             Assert.Equal("same", rep.Plot);
             Assert.Null(rep.FilmName);
             Assert.Equal(media, rep.CommonFile);
+            Assert.Equal(media, new MultiMediaFileRepresentation(new[] { File(Path.Combine(media, "x", "c.mkv"), null, "C"), File(Path.Combine(media, "xy", "d.mkv"), null, "D") }).CommonFile);
 
             rep.Plot = "new plot";
             rep.CastActors = new List<string> { "Someone" };

@@ -1104,12 +1104,12 @@ namespace MovieMan.Model
                 TotalFileSize += (file.FileSize == -1 ? 0 : file.FileSize);
             }
 
-            // Walks up from the first file's folder until every folder path starts with it. For
-            // example, C:\Media\A and C:\Media\B give C:\Media. At a root, where GetParent returns
-            // null, the loop stops even if some paths still do not start with it, as with files on
-            // two drives.
+            // Walks up from the first file's folder until every folder lies in it, compared up to
+            // a separator. For example, C:\Media\A and C:\Media\B give C:\Media, and so do
+            // C:\Media\A and C:\Media\AB. At a root, where GetParent returns null, the loop stops
+            // even if some folders still do not lie in it, as with files on two drives.
             var commonPath = RepresentedFiles.First().FileFolderPath;
-            while (RepresentedFiles.Any(x => !x.FileFolderPath.StartsWith(commonPath)))
+            while (RepresentedFiles.Any(x => !(x.FileFolderPath + Path.DirectorySeparatorChar).StartsWith(commonPath.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar)))
             {
                 if (Directory.GetParent(commonPath) == null)
                 {
