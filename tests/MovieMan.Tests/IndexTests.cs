@@ -47,6 +47,23 @@ namespace MovieMan.Tests
         }
 
         [Fact]
+        public void AFailedLoadOrSaveKeepsTheLibrary()
+        {
+            var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
+            File.WriteAllText(path, "<MediaFileIndex><AllFiles>");
+            var index = MediaFileIndex.Load(path);
+            index.ApplyHardcodedPlaylists();
+            index.Save(path);
+            Assert.Equal("<MediaFileIndex><AllFiles>", File.ReadAllText(path + ".bak"));
+
+            index.AllFiles.Add(new MediaFile("/m/heat.mkv") { FilmName = "Heat" });
+            index.Save(path);
+            index.AllFiles.Add(new MediaFile("/m/bad.mkv") { FilmName = "Bad\ud800" });
+            Assert.False(index.Save(path));
+            Assert.Equal(new[] { "Heat" }, MediaFileIndex.Load(path).AllFiles.Select(x => x.FilmName));
+        }
+
+        [Fact]
         public void ImportedEpisodeBringsItsSeries()
         {
             var index = MediaFileIndex.Load(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml"));

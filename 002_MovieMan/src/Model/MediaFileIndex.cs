@@ -154,6 +154,10 @@ namespace MovieMan.Model
                 catch (Exception e)
                 {
                     Logger.Error("Error deserializing library:", e);
+                    // The empty index below is saved over this file later, so the unreadable
+                    // library is kept beside it.
+                    if (!silent)
+                        File.Copy(filename, filename + ".bak", true);
                 }
             }
 
@@ -176,7 +180,12 @@ namespace MovieMan.Model
 
         public static void RestoreCurrentIndex()
         {
-            CurrentlyUsed = Backup;
+            // The backup answers series lookups and automatic playlists again, not the index
+            // activated since.
+            if (Backup != null)
+                Backup.SetRepositoryForAccess();
+            else
+                CurrentlyUsed = null;
             Settings.ProgramSettings.Current.MediaIndexFileLocation = LocationBackup;
         }
 
@@ -192,11 +201,18 @@ namespace MovieMan.Model
         public bool Save(string filename)
         {
             Stream stream = null;
+            // The index is written beside the file and swapped in only when complete, so a failed
+            // save leaves the existing file as it was.
+            var temporary = filename + ".tmp";
             try
             {
-                // FileMode.Create overwrites an existing file.
-                stream = File.Open(filename, FileMode.Create);
+                stream = File.Open(temporary, FileMode.Create);
                 Serializer.Serialize(stream, this);
+                stream.Close();
+                if (File.Exists(filename))
+                    File.Replace(temporary, filename, null);
+                else
+                    File.Move(temporary, filename);
                 return true;
             }
             catch (Exception e)
