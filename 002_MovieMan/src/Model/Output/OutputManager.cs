@@ -81,6 +81,11 @@ namespace MovieMan.Model.Output
         /// </summary>
         private static readonly Type[] Actions = new []{ typeof(WriteToTextFileAction), typeof(FileTransferAction), typeof(ArtworkTransferAction) };
         /// <summary>
+        /// Built once on first use: each serializer built with extra types generates an assembly
+        /// that is never unloaded.
+        /// </summary>
+        private static XmlSerializer serializer;
+        /// <summary>
         ///     Loads the output scripts from the default location.
         /// </summary>
         public void Load()
@@ -91,7 +96,7 @@ namespace MovieMan.Model.Output
                 // A missing file leaves the current scripts unchanged and raises no message.
                 if (File.Exists(path))
                 {
-                    var ser = new XmlSerializer(typeof(ScriptList), Actions);
+                    var ser = serializer ?? (serializer = new XmlSerializer(typeof(ScriptList), Actions));
                     ScriptList doc;
                     using (var stream = File.Open(path, FileMode.Open, FileAccess.Read))
                     using (var reader = XmlReader.Create(stream, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null }))
@@ -128,7 +133,7 @@ namespace MovieMan.Model.Output
             {
                 var path = ReadonlyData.Data.ScriptPath;
 
-                var ser = new XmlSerializer(typeof (ScriptList), Actions);
+                var ser = serializer ?? (serializer = new XmlSerializer(typeof (ScriptList), Actions));
                 // FileMode.Create truncates the existing file, so a failure mid-write can leave a
                 // partial script file.
                 using (var stream = File.Open(path, FileMode.Create))
