@@ -29,6 +29,7 @@ namespace MovieMan.Tests
             Assert.Equal("same", rep.Plot);
             Assert.Null(rep.FilmName);
             Assert.Equal(media, rep.CommonFile);
+            Assert.Equal(media, new MultiMediaFileRepresentation(new[] { File(Path.Combine(media, "x", "c.mkv"), null, "C"), File(Path.Combine(media, "xy", "d.mkv"), null, "D") }).CommonFile);
 
             rep.Plot = "new plot";
             rep.CastActors = new List<string> { "Someone" };
@@ -123,6 +124,20 @@ namespace MovieMan.Tests
             Assert.Equal(a.GetHashCode(), b.GetHashCode());
             Assert.False(a == c);
             Assert.Single(new[] { a }.Except(new[] { b }).Concat(new[] { c }));
+        }
+
+        [Fact]
+        public void AudioStreamsCompareAndCloneByValue()
+        {
+            var a = new AudioStream { Codec = "AC-3", Quality = AudioQuality.FiveDotOne };
+            var b = new AudioStream { Codec = "AC-3", Quality = AudioQuality.FiveDotOne };
+            Assert.True(a.Equals(b));
+            Assert.Equal(a.GetHashCode(), b.GetHashCode());
+            Assert.True(a == b);
+
+            var clone = a.DeepClone();
+            clone.Quality.SideSpeakers = 0;
+            Assert.Equal(2, a.Quality.SideSpeakers);
         }
 
         [Fact]
