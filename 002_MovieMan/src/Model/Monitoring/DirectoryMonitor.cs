@@ -150,7 +150,8 @@ namespace MovieMan.Model.Monitoring
 						var watcher = new FileSystemWatcher(directory.Directory);
 						watcher.BeginInit();
 						watcher.IncludeSubdirectories = true;
-						watcher.NotifyFilter = NotifyFilters.FileName;
+						// DirectoryName reports a created VIDEO_TS folder.
+						watcher.NotifyFilter = NotifyFilters.FileName | NotifyFilters.DirectoryName;
 						watcher.EnableRaisingEvents = true;
 						watcher.Created +=
 							(sender, args) => this.NewFileNoticed(args, directory.AssociatedType);
@@ -190,6 +191,7 @@ namespace MovieMan.Model.Monitoring
 			if (Directory.Exists(args.FullPath) && args.FullPath.ToLower().EndsWith("video_ts"))
 			{
 				AccumulateNewFiles(new[] { MediaFileStructure.FromVideoTsFolder(args.FullPath) }, fileType);
+				this.PropagateMonitorStatus();
 			}
 			else if (this.ValidExtensions.Any(x => x.Equals(Path.GetExtension(args.FullPath), System.StringComparison.OrdinalIgnoreCase)))
 			{
