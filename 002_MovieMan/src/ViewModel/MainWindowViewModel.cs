@@ -562,7 +562,13 @@ namespace MovieMan.ViewModel
 			string text = string.Format("{0} new files found in observed directories. Click to add them", newFiles.Count);
 			Action action = delegate
 			{
-				this.OpenUpdaterWithNewFiles(newFiles);
+				// Copied under the monitor's lock, as its watcher threads go on appending to the list.
+				List<MediaFileSuggestion> files;
+				lock (newFiles)
+				{
+					files = newFiles.ToList();
+				}
+				this.OpenUpdaterWithNewFiles(files);
 			};
 			Controller.Current.MessageQueue.RemoveByGuid(MainWindowViewModel.MonitorMessageGuid);
 			Controller.Current.MessageQueue.AddMessage(new Message(text, action)

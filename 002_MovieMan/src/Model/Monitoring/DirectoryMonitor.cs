@@ -115,7 +115,10 @@ namespace MovieMan.Model.Monitoring
 			this.ValidExtensions = ProgramSettings.Current.MediaFileExtensions;
 			this.IsContinuousMonitoring = ProgramSettings.Current.IsMonitoringContinuous;
 			// Suggestions from earlier settings are dropped.
-			this.NewFiles.Clear();
+			lock (this.newFiles)
+			{
+				this.newFiles.Clear();
+			}
 			if (ProgramSettings.Current.IsMonitoringEnabled)
 			{
 				this.worker.RunWorkerAsync();
@@ -165,19 +168,28 @@ namespace MovieMan.Model.Monitoring
 					Thread.Sleep(10);
 				}
 
-				watchers.ForEach(x => x.Dispose());
+				// Under the lock PropagateMonitorStatus takes, so a watcher event still running
+				// afterwards sees the cancellation and does not report on the completed worker.
+				lock (this.newFiles)
+				{
+					watchers.ForEach(x => x.Dispose());
+				}
 			}
 		}
 
 		/// <summary>
-		/// Appends without checking for duplicates.
+		/// Appends without checking for duplicates. The worker and the watcher threads append, so
+		/// the list is changed under its own lock.
 		/// </summary>
 		private void AccumulateNewFiles(
 			IEnumerable<MediaFileStructure> files, MovieType type)
 		{
-			foreach (MediaFileStructure file in files)
+			lock (this.newFiles)
 			{
-				this.NewFiles.Add(new MediaFileSuggestion(file, type));
+				foreach (MediaFileStructure file in files)
+				{
+					this.newFiles.Add(new MediaFileSuggestion(file, type));
+				}
 			}
 		}
 
@@ -199,7 +211,11 @@ namespace MovieMan.Model.Monitoring
 				var existing = this.ExistingFiles();
 				if (!existing.Any(x => x.Contains(args.FullPath)))
 				{
-					this.NewFiles.RemoveAll(x => existing.Any(e => e.Contains(x.MainFile)));
+					lock (this.newFiles)
+					{
+						this.newFiles.RemoveAll(x => existing.Any(e => e.Contains(x.MainFile)));
+					}
+
 					AccumulateNewFiles(new[] { new MediaFileStructure(args.FullPath) }, fileType);
 					this.PropagateMonitorStatus();
 				}
@@ -208,8 +224,15 @@ namespace MovieMan.Model.Monitoring
 
 		private void PropagateMonitorStatus()
 		{
-			// Only the state string matters; it names the property to raise.
-			this.worker.ReportProgress(0, "NewFiles");
+			// Only the state string matters; it names the property to raise. A cancelled run reports
+			// nothing, as its worker may have completed.
+			lock (this.newFiles)
+			{
+				if (!this.worker.CancellationPending)
+				{
+					this.worker.ReportProgress(0, "NewFiles");
+				}
+			}
 		}
 
 		private void OnPropertyChanged(string propertyName)
