@@ -381,7 +381,7 @@ namespace MovieMan.Settings
                 // through, the file is left incomplete, and the next load will then recreate it
                 // from defaults.
                 using (Stream s = File.Create(settingsFile))
-                    Serializer.Serialize(s, Current);
+                    Serializer.Serialize(s, this);
             }
             catch (Exception e)
             {
