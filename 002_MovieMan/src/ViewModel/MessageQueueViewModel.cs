@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Timers;
+using System.Windows.Threading;
 using log4net;
 
 namespace MovieMan.ViewModel
@@ -32,6 +33,7 @@ namespace MovieMan.ViewModel
         private readonly Timer notificationTimer;
         private bool notificationPending;
         private int messageIndex;
+        private Dispatcher uiDispatcher;
 
         public Message CurrentMessage
         {
@@ -161,10 +163,18 @@ namespace MovieMan.ViewModel
                     AutoReset = false,
                     Interval = message.AutoDeleteTime.Value.TotalMilliseconds
                 };
-                // Each notice gets its own one-shot timer, which disposes itself after firing.
+                // Each notice gets its own one-shot timer, which disposes itself after firing. The
+                // removal runs on the UI thread once the commands have taken its dispatcher.
                 timer.Elapsed += (s, a) =>
                     {
-                        RemoveMessage(message);
+                        if (uiDispatcher == null)
+                        {
+                            RemoveMessage(message);
+                        }
+                        else
+                        {
+                            InjectionCommand.RunInDispatcher(uiDispatcher, () => RemoveMessage(message));
+                        }
                         ((Timer)s).Dispose();
                     };
                 timer.Start();
@@ -195,6 +205,7 @@ namespace MovieMan.ViewModel
 
         protected override void DoLateCommandListeningInit()
         {
+            uiDispatcher = Controller.Current.UiDispatcher;
             RemoveMessageCommand.ListenOn(
                 Messages,
                 x => x.Count,
