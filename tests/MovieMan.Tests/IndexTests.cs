@@ -96,5 +96,39 @@ namespace MovieMan.Tests
             Assert.True(followed);
             Assert.Empty(queue.Messages);
         }
+
+        [Fact]
+        public void MessageQueueKeepsTheCurrentNoticeWhenOthersAreRemoved()
+        {
+            var queue = new MessageQueueViewModel();
+            queue.InitShell();
+            var id = Guid.NewGuid();
+            var first = new Message("first") { Id = id };
+            var timed = new Message("saved") { AutoDeleteTime = TimeSpan.FromMilliseconds(300) };
+            var second = new Message("second");
+            var third = new Message("third");
+            foreach (var message in new[] { first, timed, second, third })
+            {
+                queue.AddMessage(message, true);
+            }
+
+            queue.NextMessageCommand.Execute(null);
+            queue.NextMessageCommand.Execute(null);
+            queue.NextMessageCommand.Execute(null);
+            var raised = new System.Collections.Concurrent.ConcurrentQueue<string>();
+            queue.PropertyChanged += (s, a) => raised.Enqueue(a.PropertyName);
+            for (var i = 0; i < 250 && !raised.Contains("HasMessages"); i++)
+            {
+                Thread.Sleep(20);
+            }
+
+            Assert.Same(second, queue.CurrentMessage);
+            queue.RemoveByGuid(id);
+            Assert.Same(second, queue.CurrentMessage);
+            var before = raised.Count;
+            queue.RemoveMessageCommand.Execute(null);
+            Assert.Same(third, queue.CurrentMessage);
+            Assert.Contains("CurrentMessage", raised.Skip(before));
+        }
     }
 }

@@ -108,11 +108,9 @@ namespace MovieMan.ViewModel
                     // Removes the notice being viewed; the index then points at the following one.
                     Messages.RemoveAt(MessageIndex);
 
-                    // Move back one index if we removed the last message in the current queue
-                    if (Messages.Count == MessageIndex)
-                    {
-                        MessageIndex--;
-                    }
+                    // Move back one index if we removed the last message in the current queue; set
+                    // either way, so the following notice is raised as the current one.
+                    MessageIndex = Messages.Count == MessageIndex ? MessageIndex - 1 : MessageIndex;
                 },
                 x =>
                 {
@@ -191,16 +189,15 @@ namespace MovieMan.ViewModel
             // Materialised with ToList so Messages is not changed while it is being enumerated;
             // every notice with the id is removed.
             var messagesToRemove = Messages.Where(x => x.Id == guid).ToList();
+            // Those before the current notice move the index back with it.
+            var removedBefore = Messages.Take(MessageIndex).Count(x => x.Id == guid);
             for (var i = 0; i < messagesToRemove.Count(); i++)
             {
                 Messages.Remove(messagesToRemove.ElementAt(i));
             }
 
             // Clamps the index to the last notice; on an empty list this gives -1.
-            if (MessageIndex >= Messages.Count - 1)
-            {
-                MessageIndex = Messages.Count - 1;
-            }
+            MessageIndex = Math.Min(MessageIndex - removedBefore, Messages.Count - 1);
         }
 
         protected override void DoLateCommandListeningInit()
@@ -228,11 +225,18 @@ namespace MovieMan.ViewModel
 
         private void RemoveMessage(Message msg)
         {
+            var index = Messages.IndexOf(msg);
             Messages.Remove(msg);
 
-            if (MessageIndex >= Messages.Count - 1)
+            // A notice before the current one moves the index back with it; when the current one
+            // goes, the following one (or the last) becomes current.
+            if (index >= 0 && index < MessageIndex)
             {
-                MessageIndex = Messages.Count - 1;
+                MessageIndex--;
+            }
+            else if (index == MessageIndex || MessageIndex >= Messages.Count - 1)
+            {
+                MessageIndex = Math.Min(MessageIndex, Messages.Count - 1);
             }
         }
 
