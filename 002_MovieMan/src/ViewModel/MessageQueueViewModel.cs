@@ -243,6 +243,8 @@ namespace MovieMan.ViewModel
         private void Notify()
         {
             NotificationPending = true;
+            // Start alone does not restart a running timer.
+            notificationTimer.Stop();
             notificationTimer.Start();
         }
 
