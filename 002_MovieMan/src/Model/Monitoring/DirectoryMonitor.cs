@@ -184,12 +184,12 @@ namespace MovieMan.Model.Monitoring
 		private void AccumulateNewFiles(
 			IEnumerable<MediaFileStructure> files, MovieType type)
 		{
+			// Taken before the lock: the scan's files are lazy and ask the UI thread for the index,
+			// which may itself be waiting for the lock.
+			var suggestions = files.Select(file => new MediaFileSuggestion(file, type)).ToList();
 			lock (this.newFiles)
 			{
-				foreach (MediaFileStructure file in files)
-				{
-					this.newFiles.Add(new MediaFileSuggestion(file, type));
-				}
+				this.newFiles.AddRange(suggestions);
 			}
 		}
 
