@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Timers;
+using System.Windows.Threading;
 using log4net;
 
 namespace MovieMan.ViewModel
@@ -32,6 +33,7 @@ namespace MovieMan.ViewModel
         private readonly Timer notificationTimer;
         private bool notificationPending;
         private int messageIndex;
+        private Dispatcher uiDispatcher;
 
         public Message CurrentMessage
         {
@@ -106,11 +108,9 @@ namespace MovieMan.ViewModel
                     // Removes the notice being viewed; the index then points at the following one.
                     Messages.RemoveAt(MessageIndex);
 
-                    // Move back one index if we removed the last message in the current queue
-                    if (Messages.Count == MessageIndex)
-                    {
-                        MessageIndex--;
-                    }
+                    // Move back one index if we removed the last message in the current queue; set
+                    // either way, so the following notice is raised as the current one.
+                    MessageIndex = Messages.Count == MessageIndex ? MessageIndex - 1 : MessageIndex;
                 },
                 x =>
                 {
@@ -161,10 +161,18 @@ namespace MovieMan.ViewModel
                     AutoReset = false,
                     Interval = message.AutoDeleteTime.Value.TotalMilliseconds
                 };
-                // Each notice gets its own one-shot timer, which disposes itself after firing.
+                // Each notice gets its own one-shot timer, which disposes itself after firing. The
+                // removal runs on the UI thread once the commands have taken its dispatcher.
                 timer.Elapsed += (s, a) =>
                     {
-                        RemoveMessage(message);
+                        if (uiDispatcher == null)
+                        {
+                            RemoveMessage(message);
+                        }
+                        else
+                        {
+                            InjectionCommand.RunInDispatcher(uiDispatcher, () => RemoveMessage(message));
+                        }
                         ((Timer)s).Dispose();
                     };
                 timer.Start();
@@ -181,20 +189,20 @@ namespace MovieMan.ViewModel
             // Materialised with ToList so Messages is not changed while it is being enumerated;
             // every notice with the id is removed.
             var messagesToRemove = Messages.Where(x => x.Id == guid).ToList();
+            // Those before the current notice move the index back with it.
+            var removedBefore = Messages.Take(MessageIndex).Count(x => x.Id == guid);
             for (var i = 0; i < messagesToRemove.Count(); i++)
             {
                 Messages.Remove(messagesToRemove.ElementAt(i));
             }
 
             // Clamps the index to the last notice; on an empty list this gives -1.
-            if (MessageIndex >= Messages.Count - 1)
-            {
-                MessageIndex = Messages.Count - 1;
-            }
+            MessageIndex = Math.Min(MessageIndex - removedBefore, Messages.Count - 1);
         }
 
         protected override void DoLateCommandListeningInit()
         {
+            uiDispatcher = Controller.Current.UiDispatcher;
             RemoveMessageCommand.ListenOn(
                 Messages,
                 x => x.Count,
@@ -217,17 +225,26 @@ namespace MovieMan.ViewModel
 
         private void RemoveMessage(Message msg)
         {
+            var index = Messages.IndexOf(msg);
             Messages.Remove(msg);
 
-            if (MessageIndex >= Messages.Count - 1)
+            // A notice before the current one moves the index back with it; when the current one
+            // goes, the following one (or the last) becomes current.
+            if (index >= 0 && index < MessageIndex)
             {
-                MessageIndex = Messages.Count - 1;
+                MessageIndex--;
+            }
+            else if (index == MessageIndex || MessageIndex >= Messages.Count - 1)
+            {
+                MessageIndex = Math.Min(MessageIndex, Messages.Count - 1);
             }
         }
 
         private void Notify()
         {
             NotificationPending = true;
+            // Start alone does not restart a running timer.
+            notificationTimer.Stop();
             notificationTimer.Start();
         }
 
