@@ -56,12 +56,17 @@ namespace MovieMan.Model.Updater
 
                 // Looks up, for each finished item, the cached series whose Id matches the item's
                 // SeriesId. Items with no match give null, which Distinct keeps once in the list.
-                // SingleOrDefault throws if two cached entries share an Id.
-                var series = (from item in items
+                // SingleOrDefault throws if two cached entries share an Id. The cache is read under
+                // the lock its workers fill it under.
+                List<Series> series;
+                lock (SeriesWebsearcherWorker.SeriesParserCache)
+                {
+                    series = (from item in items
                               select SeriesWebsearcherWorker.SeriesParserCache.Values
                                   .Select(x => x.Series)
                                   .SingleOrDefault(
                                   cachedSeries => cachedSeries.Id.ToString() == item.Data.SeriesId)).Distinct().ToList();
+                }
                 foreach (var item in items)
                 {
                     // Image downloads are queued only when the update is applied, not while items

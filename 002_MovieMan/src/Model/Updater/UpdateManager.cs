@@ -193,8 +193,12 @@ namespace MovieMan.Model.Updater
 
 				var requiredIds = finishedItems.Select(item => item.Data.SeriesId).Distinct();
 				// Only cached series whose Id, as text, matches a SeriesId of a finished item are
-				// passed on.
-				var requiredSeries = SeriesWebsearcherWorker.SeriesParserCache.Values.Select(x => x.Series).Where(x => requiredIds.Contains(x.Id.ToString())).ToList();
+				// passed on. The cache is read under the lock its workers fill it under.
+				List<Series> requiredSeries;
+				lock (SeriesWebsearcherWorker.SeriesParserCache)
+				{
+					requiredSeries = SeriesWebsearcherWorker.SeriesParserCache.Values.Select(x => x.Series).Where(x => requiredIds.Contains(x.Id.ToString())).ToList();
+				}
 
 				foreach (var updateItem in finishedItems)
 				{
