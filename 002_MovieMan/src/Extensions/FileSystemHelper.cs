@@ -107,6 +107,15 @@ namespace MovieMan.Extensions
       }
 
       /// <summary>
+      /// Whether folder is directory or lies in it, compared up to a separator, so C:\TV\Show
+      /// holds C:\TV\Show\S01 but not C:\TV\Show2.
+      /// </summary>
+      public bool IsInFolder(string folder, string directory)
+      {
+         return (folder + Path.DirectorySeparatorChar).StartsWith(directory.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar);
+      }
+
+      /// <summary>
       /// Whether path is a usable file name or path: not empty and nothing to replace.
       /// </summary>
       public bool IsValidFileNameOrPath(string path)

@@ -6,6 +6,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using MovieMan.Extensions;
 
 namespace MovieMan.Model
 {
@@ -1109,7 +1110,7 @@ namespace MovieMan.Model
             // C:\Media\A and C:\Media\AB. At a root, where GetParent returns null, the loop stops
             // even if some folders still do not lie in it, as with files on two drives.
             var commonPath = RepresentedFiles.First().FileFolderPath;
-            while (RepresentedFiles.Any(x => !(x.FileFolderPath + Path.DirectorySeparatorChar).StartsWith(commonPath.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar)))
+            while (RepresentedFiles.Any(x => !FileSystemHelper.Helper.IsInFolder(x.FileFolderPath, commonPath)))
             {
                 if (Directory.GetParent(commonPath) == null)
                 {

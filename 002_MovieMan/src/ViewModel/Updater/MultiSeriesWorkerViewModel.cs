@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using MovieMan.Extensions;
 using MovieMan.Model.Updater;
 using MovieMan.Model.Updater.Thetvdb;
 using static MovieMan.Model.Updater.MultiEpisodeDataSuggestor;
@@ -406,7 +407,7 @@ namespace MovieMan.ViewModel.Updater
             // Example: C:\TV\Show\S01 and C:\TV\Show\S02 give C:\TV\Show. The separator is compared
             // too, so C:\TV\Show does not count as containing C:\TV\Show2.
             var parent = this.websearcher.SingleItems.First().Data.FileFolderPath;
-            while (this.websearcher.SingleItems.Any(x => !(x.Data.FileFolderPath + Path.DirectorySeparatorChar).StartsWith(parent.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar)))
+            while (this.websearcher.SingleItems.Any(x => !FileSystemHelper.Helper.IsInFolder(x.Data.FileFolderPath, parent)))
             {
                 // GetParent returns null at a drive root, so items on different drives would throw
                 // here.
