@@ -225,19 +225,11 @@ namespace MovieMan.ViewModel
 
         private void RemoveMessage(Message msg)
         {
-            var index = Messages.IndexOf(msg);
+            // As in RemoveByGuid: a notice before the current one moves the index back with it;
+            // when the current one goes, the following one (or the last) becomes current.
+            var removedBefore = Messages.Take(MessageIndex).Contains(msg) ? 1 : 0;
             Messages.Remove(msg);
-
-            // A notice before the current one moves the index back with it; when the current one
-            // goes, the following one (or the last) becomes current.
-            if (index >= 0 && index < MessageIndex)
-            {
-                MessageIndex--;
-            }
-            else if (index == MessageIndex || MessageIndex >= Messages.Count - 1)
-            {
-                MessageIndex = Math.Min(MessageIndex, Messages.Count - 1);
-            }
+            MessageIndex = Math.Min(MessageIndex - removedBefore, Messages.Count - 1);
         }
 
         private void Notify()
