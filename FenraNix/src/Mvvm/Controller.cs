@@ -72,27 +72,27 @@ namespace FenraNix.Mvvm
         {
             add
             {
-                PropertyChangedEventHandler handler2;
-                PropertyChangedEventHandler propertyChanged = this.propertyChanged;
+                PropertyChangedEventHandler expected;
+                PropertyChangedEventHandler current = this.propertyChanged;
                 do
                 {
-                    handler2 = propertyChanged;
-                    PropertyChangedEventHandler value2 = (PropertyChangedEventHandler)Delegate.Combine(handler2, value);
-                    propertyChanged = Interlocked.CompareExchange<PropertyChangedEventHandler>(ref this.propertyChanged, value2, handler2);
+                    expected = current;
+                    PropertyChangedEventHandler combined = (PropertyChangedEventHandler)Delegate.Combine(expected, value);
+                    current = Interlocked.CompareExchange<PropertyChangedEventHandler>(ref this.propertyChanged, combined, expected);
                 }
-                while (propertyChanged != handler2);
+                while (current != expected);
             }
             remove
             {
-                PropertyChangedEventHandler handler2;
-                PropertyChangedEventHandler propertyChanged = this.propertyChanged;
+                PropertyChangedEventHandler expected;
+                PropertyChangedEventHandler current = this.propertyChanged;
                 do
                 {
-                    handler2 = propertyChanged;
-                    PropertyChangedEventHandler value2 = (PropertyChangedEventHandler)Delegate.Remove(handler2, value);
-                    propertyChanged = Interlocked.CompareExchange<PropertyChangedEventHandler>(ref this.propertyChanged, value2, handler2);
+                    expected = current;
+                    PropertyChangedEventHandler remaining = (PropertyChangedEventHandler)Delegate.Remove(expected, value);
+                    current = Interlocked.CompareExchange<PropertyChangedEventHandler>(ref this.propertyChanged, remaining, expected);
                 }
-                while (propertyChanged != handler2);
+                while (current != expected);
             }
         }
 
