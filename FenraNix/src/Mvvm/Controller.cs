@@ -33,7 +33,7 @@ namespace FenraNix.Mvvm
 
         private Dictionary<int, Type> registeredWindows;
         
-        private ViewToViewModelMatchingDictionary viewToViewDictionary;
+        private ViewToViewModelMatchingDictionary viewToViewModelDictionary;
 
         private static readonly ILog Logger = LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
@@ -154,8 +154,8 @@ namespace FenraNix.Mvvm
         /// </summary>
         protected ViewToViewModelMatchingDictionary ViewToViewModelDictionary
         {
-            get { return viewToViewDictionary; }
-            private set { viewToViewDictionary = value; }
+            get { return viewToViewModelDictionary; }
+            private set { viewToViewModelDictionary = value; }
         }
         #endregion
 
