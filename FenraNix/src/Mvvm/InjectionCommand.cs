@@ -3,7 +3,6 @@ using System.Windows.Input;
 using System.ComponentModel;
 using System.Linq.Expressions;
 using System.Windows.Threading;
-using System.Reflection;
 
 namespace FenraNix.Mvvm
 {
@@ -100,13 +99,10 @@ namespace FenraNix.Mvvm
         private string GetPropertyName<T, TProperty>(Expression<Func<T, TProperty>> expression)
             where T : INotifyPropertyChanged
         {
-            LambdaExpression lambda = expression;
-
-            MemberInfo memberInfo = GetmemberExpression(lambda).Member;
-            return memberInfo.Name;
+            return GetMemberExpression(expression).Member.Name;
         }
 
-        private MemberExpression GetmemberExpression(LambdaExpression lambda)
+        private MemberExpression GetMemberExpression(LambdaExpression lambda)
         {
             MemberExpression memberExpr;
             if (lambda.Body is UnaryExpression)
