@@ -55,7 +55,7 @@ namespace FenraNix.Visual
         {
             // Stored once so that the -= in AnimationChanged removes the same delegate the +=
             // added.
-            animationfinish = OnAnimationfinish;
+            animationFinished = OnAnimationFinished;
             // Scrolling done by other means is picked up here and recorded while no animation
             // runs. The descriptors hold the viewer while subscribed, so the handlers are removed
             // when it is unloaded and added again when it is loaded.
@@ -193,13 +193,13 @@ namespace FenraNix.Visual
             {
                 if (e.OldValue != null)
                 {
-                    ((DoubleAnimation)e.OldValue).Completed -= ((AnimatedScrollViewer)d).animationfinish;
+                    ((DoubleAnimation)e.OldValue).Completed -= ((AnimatedScrollViewer)d).animationFinished;
                 }
                 // Handlers cannot be added to a frozen animation, so frozen ones are left
                 // unsubscribed.
                 if (e.NewValue != null && !((Freezable)e.NewValue).IsFrozen)
                 {
-                    ((DoubleAnimation)e.NewValue).Completed += ((AnimatedScrollViewer)d).animationfinish;
+                    ((DoubleAnimation)e.NewValue).Completed += ((AnimatedScrollViewer)d).animationFinished;
                 }
             }
         }
@@ -268,7 +268,7 @@ namespace FenraNix.Visual
         /// the properties fall back to their local values, so later changes are no longer masked by
         /// the finished animation.
         /// </summary>
-        private void OnAnimationfinish(object s, EventArgs args)
+        private void OnAnimationFinished(object s, EventArgs args)
         {
             animating = false;
             ApplyAnimationClock(CurrentHorizontalOffsetProperty, null);
@@ -277,7 +277,7 @@ namespace FenraNix.Visual
 
         #endregion
 
-        private readonly EventHandler animationfinish;
+        private readonly EventHandler animationFinished;
         private bool animating;
         /// <summary>
         /// Offsets recorded only while no animation runs. They become the From of the next
