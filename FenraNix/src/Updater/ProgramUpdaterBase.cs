@@ -135,28 +135,28 @@ namespace FenraNix.Updater
             #endregion
             #region Constructors
 
-            public Version(int f, int s, int t, int four, char last)
+            public Version(int first, int second, int third, int fourth, char last)
             {
-                First = f;
-                Second = s;
-                Third = t;
-                Fourth = four;
+                First = first;
+                Second = second;
+                Third = third;
+                Fourth = fourth;
                 Last = last;
             }
             #endregion
             public static Version FromString(string s)
             {
-                string fs = new string(s.TakeWhile(x => Char.IsDigit(x)).ToArray());
+                string firstDigits = new string(s.TakeWhile(x => Char.IsDigit(x)).ToArray());
                 // With no dot left, IndexOf returns -1 and nothing is removed, so the same segment
                 // is read again.
                 s = s.Remove(0, s.IndexOf('.') + 1).Trim();
-                string ss = new string(s.TakeWhile(x => Char.IsDigit(x)).ToArray());
+                string secondDigits = new string(s.TakeWhile(x => Char.IsDigit(x)).ToArray());
                 s = s.Remove(0, s.IndexOf('.') + 1).Trim();
-                string ts = new string(s.TakeWhile(x => Char.IsDigit(x)).ToArray());
+                string thirdDigits = new string(s.TakeWhile(x => Char.IsDigit(x)).ToArray());
                 s = s.Remove(0, s.IndexOf('.') + 1).Trim();
-                string fos = new string(s.TakeWhile(x => Char.IsDigit(x)).ToArray());
+                string fourthDigits = new string(s.TakeWhile(x => Char.IsDigit(x)).ToArray());
                 var last = s.Last();
-                return new Version(int.Parse(fs), int.Parse(ss), int.Parse(ts), int.Parse(fos), last);
+                return new Version(int.Parse(firstDigits), int.Parse(secondDigits), int.Parse(thirdDigits), int.Parse(fourthDigits), last);
             }
 
             #region Overridden operators
