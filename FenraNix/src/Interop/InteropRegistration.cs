@@ -34,40 +34,40 @@ namespace FenraNix.Interop
         public void Register(string product, string value)
         {
             // Values that differ only in case count as equal, so no write happens for them.
-            if (!IsRegistered(product) || !GetKeyContent(product).ToLowerInvariant().Equals(value.ToLowerInvariant()))
+            if (!IsRegistered(product) || !GetValueContent(product).ToLowerInvariant().Equals(value.ToLowerInvariant()))
             {
-                WriteKey(product, value);
+                WriteValue(product, value);
             }
         }
 
 
         public bool IsRegistered(string product)
         {
-            return KeyExists(product);
+            return ValueExists(product);
         }
 
         public string GetRegistered(string product)
         {
-            return GetKeyContent(product);
+            return GetValueContent(product);
         }
 
         public void Unregister(string product)
         {
-            DeleteKey(product);
+            DeleteValue(product);
         }
 
         public void UnregisterAll()
         {
-            RegistryKey key = GetBaseKey();
+            RegistryKey baseKey = GetBaseKey();
             // Removes every value under the key, including ones this class never wrote. Subkeys
             // are kept.
-            foreach (string name in key.GetValueNames())
+            foreach (string name in baseKey.GetValueNames())
             {
-                DeleteKey(name);
+                DeleteValue(name);
             }
         }
 
-        private void WriteKey(string name, string value)
+        private void WriteValue(string name, string value)
         {
             try
             {
@@ -81,19 +81,19 @@ namespace FenraNix.Interop
             }
         }
 
-        private void DeleteKey(string name)
+        private void DeleteValue(string name)
         {
             // false makes deleting an absent value a no-op instead of an error.
             GetBaseKey().DeleteValue(name, false);
         }
 
-        private bool KeyExists(string name)
+        private bool ValueExists(string name)
         {
             // Registry value names are case-insensitive, so the names are compared that way.
             return GetBaseKey().GetValueNames().Contains(name, StringComparer.OrdinalIgnoreCase);
         }
 
-        private string GetKeyContent(string name)
+        private string GetValueContent(string name)
         {
             return GetBaseKey().GetValue(name) as string;
         }
