@@ -39,7 +39,7 @@ namespace MovieMan.Model
         #endregion
         #region Properties
 
-        private readonly EventHandler<SeriesRequestedEventArgs> Handler;
+        private readonly EventHandler<SeriesRequestedEventArgs> SeriesRequestedHandler;
         private readonly EventHandler ImageDownloadHandler;
 
         public static MediaFileIndex CurrentlyUsed { get; set; }
@@ -85,7 +85,7 @@ namespace MovieMan.Model
             // earlier index.
             Playlists.MediaFileGuidSerializer.CurrentRepository = this;
 
-            Handler = (sender, args) => SeriesRequested(args);
+            SeriesRequestedHandler = (sender, args) => SeriesRequested(args);
             ImageDownloadHandler = (sender, args) =>
             {
                 // The handler reacts only to this exact status text. It saves the index once, then
@@ -285,7 +285,7 @@ namespace MovieMan.Model
             if (CurrentlyUsed != null)
                 CurrentlyUsed.ClearRepository();
 
-            SeriesHelper.Instance.SeriesRequested += Handler;
+            SeriesHelper.Instance.SeriesRequested += SeriesRequestedHandler;
 
             CurrentlyUsed = this;
             // Automatic playlists evaluate their rules against this repository from now on.
@@ -588,7 +588,7 @@ namespace MovieMan.Model
         /// </summary>
         private void ClearRepository()
         {
-            SeriesHelper.Instance.SeriesRequested -= Handler;
+            SeriesHelper.Instance.SeriesRequested -= SeriesRequestedHandler;
         }
 
         private string SanitiseFileName(string fileName)
