@@ -540,7 +540,7 @@ namespace MovieMan.Model
                 {
                     if (playlist.Files.Contains(removedItem))
                     {
-                        playlist.Files.Remove((MediaFile)removedItem);
+                        playlist.Files.Remove(removedItem);
                     }
                 }
 
@@ -548,7 +548,7 @@ namespace MovieMan.Model
                 {
                     if (playlist.Files.Contains(removedItem))
                     {
-                        playlist.Files.Remove((MediaFile)removedItem);
+                        playlist.Files.Remove(removedItem);
                     }
                 }
 
@@ -556,7 +556,7 @@ namespace MovieMan.Model
                 {
                     if (playlist.Files.Contains(removedItem))
                     {
-                        playlist.Files.Remove((MediaFile)removedItem);
+                        playlist.Files.Remove(removedItem);
                     }
                 }
             }
