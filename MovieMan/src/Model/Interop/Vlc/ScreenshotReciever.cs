@@ -209,24 +209,24 @@ namespace MovieMan.Model.Interop.Vlc
 					// Matches ending in 00001.jpeg are passed over. The chosen file is renamed
 					// below to "suggestion_…", which no longer starts with the prefix, so later
 					// passes do not pick it again.
-					var file1 = Directory.GetFiles(ReadonlyData.Data.TemporaryScreenshotsLocation).Where(x => Path.GetFileName(x).StartsWith(prefix) && !x.EndsWith("00001.jpeg")).FirstOrDefault();
-					if (!string.IsNullOrEmpty(file1))
+					var screenshot = Directory.GetFiles(ReadonlyData.Data.TemporaryScreenshotsLocation).Where(x => Path.GetFileName(x).StartsWith(prefix) && !x.EndsWith("00001.jpeg")).FirstOrDefault();
+					if (!string.IsNullOrEmpty(screenshot))
 					{
 						int fileAppendix = 0;
-						string @new = string.Empty;
+						string newPath = string.Empty;
 						do
 						{
 							fileAppendix++;
-							@new = Path.ChangeExtension(
+							newPath = Path.ChangeExtension(
 								Path.Combine(
-										Path.GetDirectoryName(file1),
+										Path.GetDirectoryName(screenshot),
 										string.Format("suggestion_{0}_{1}", prefix, fileAppendix)),
-								Path.GetExtension(file1));
-							@new = MovieMan.Extensions.FileSystemHelper.Helper.ValidatePath(@new);
-						} while (File.Exists(@new));
+								Path.GetExtension(screenshot));
+							newPath = MovieMan.Extensions.FileSystemHelper.Helper.ValidatePath(newPath);
+						} while (File.Exists(newPath));
 
-						File.Move(file1, @new);
-						resultFiles.Add(@new);
+						File.Move(screenshot, newPath);
+						resultFiles.Add(newPath);
 					}
 				}
 				catch (Exception e)
