@@ -326,7 +326,7 @@ namespace MovieMan.Model
                 throw new ArgumentException("Flag is not member of an int-enum.");
             } 
 
-            int f = Convert.ToInt32(flag);
+            int mask = Convert.ToInt32(flag);
             foreach (var flagEnumValue in Enum.GetValues(typeof(T)))
             {
                 var value = (int) flagEnumValue;
@@ -336,7 +336,7 @@ namespace MovieMan.Model
                     continue;
                 }
 
-                if ((value & f) == value)
+                if ((value & mask) == value)
                 {
                     returnValue.Add((T)flagEnumValue);
                 }
