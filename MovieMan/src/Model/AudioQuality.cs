@@ -160,7 +160,7 @@ namespace MovieMan.Model
 		public double Score()
 		{
 			// Seven or more speakers score 1.0. Example: stereo scores 2/7, about 0.286.
-			return Math.Min((double)this.TotalSpeakers / 7.0, 1.0);
+			return Math.Min(this.TotalSpeakers / 7.0, 1.0);
 		}
 		public override string ToString()
 		{
