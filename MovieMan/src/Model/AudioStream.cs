@@ -75,7 +75,7 @@ namespace MovieMan.Model
 
       public AudioStream DeepClone()
       {
-         AudioStream c = new AudioStream
+         return new AudioStream
          {
             Codec = Codec,
             Format = Format,
@@ -90,7 +90,6 @@ namespace MovieMan.Model
             },
             SamplingRate = SamplingRate
          };
-         return c;
       }
 
       #region Equals

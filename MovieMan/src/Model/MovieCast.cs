@@ -248,7 +248,7 @@ namespace MovieMan.Model
         {
             // Each list is cloned separately, so changing a list on the clone leaves this instance
             // untouched.
-            MovieCast ret = new MovieCast
+            return new MovieCast
                             {
                                 Actors = Actors.DeepClone(),
                                 Camera = Camera.DeepClone(),
@@ -259,7 +259,6 @@ namespace MovieMan.Model
                                 Sound = Sound.DeepClone(),
                                 Writers = Writers.DeepClone()
                             };
-            return ret;
         }
     }
 }
