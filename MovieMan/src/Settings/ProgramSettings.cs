@@ -311,7 +311,7 @@ namespace MovieMan.Settings
         {
             // Properties marked XmlIgnore are copied as well, so a clone keeps the runtime save
             // flags.
-            ProgramSettings ret = new ProgramSettings
+            return new ProgramSettings
                                   {
                                       AutomaticallyDownloadImages = AutomaticallyDownloadImages,
                                       DoAnalyze = DoAnalyze,
@@ -340,7 +340,6 @@ namespace MovieMan.Settings
                                       HideRatingHelpTexts = HideRatingHelpTexts,
                                       IndexInReadonlyMode = IndexInReadonlyMode
                                   };
-            return ret;
         }
 
         /// <summary>
