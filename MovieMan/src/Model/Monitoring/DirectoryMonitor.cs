@@ -132,8 +132,8 @@ namespace MovieMan.Model.Monitoring
 				// Folders that do not exist are skipped in both passes.
 				if (Directory.Exists(directory.Directory))
 				{
-					var existingFinal = MovieMan.Extensions.FileSystemHelper.Helper.SearchMediaFilesRecursive(directory.Directory, true, true);
-					var diff = existingFinal.Except(this.ExistingFiles());
+					var foundFiles = MovieMan.Extensions.FileSystemHelper.Helper.SearchMediaFilesRecursive(directory.Directory, true, true);
+					var diff = foundFiles.Except(this.ExistingFiles());
 					if (diff.Count() > 0)
 					{
 						this.AccumulateNewFiles(diff, directory.AssociatedType);
