@@ -36,9 +36,9 @@ namespace MovieMan.Model.Updater.Thetvdb
                     case "actors":
                         // The value is pipe-separated and may have doubled or edge pipes; "|A||B|"
                         // adds only "A" and "B".
-                        foreach(string var in property.InnerText.Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries))
+                        foreach(string actor in property.InnerText.Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries))
                         {
-                            show.Actors.Add(var);
+                            show.Actors.Add(actor);
                         }
 
                         break;
@@ -56,9 +56,9 @@ namespace MovieMan.Model.Updater.Thetvdb
                         break;
 
                     case "genre":
-                        foreach(string var in property.InnerText.Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries))
+                        foreach(string genre in property.InnerText.Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries))
                         {
-                            show.Genres.Add(var);
+                            show.Genres.Add(genre);
                         }
 
                         break;
