@@ -106,80 +106,80 @@ namespace MovieMan.Model.Updater.Thetvdb
             // Every child node must be an element: a text or comment child fails the cast and
             // throws. Names are matched case-insensitively, and names not listed are skipped
             // without notice.
-            foreach (XmlElement serieElement in element.ChildNodes)
+            foreach (XmlElement property in element.ChildNodes)
             {
-                switch (serieElement.Name.ToLower())
+                switch (property.Name.ToLower())
                 {
                     case "id":
-                        episode.Id = serieElement.InnerText;
+                        episode.Id = property.InnerText;
                         break;
 
                     case "director":
                         // Names are pipe-separated, and empty entries from doubled or edge pipes
                         // are dropped, so "|A||B|" adds "A" and "B". A repeated element appends
                         // rather than replaces, and duplicates are kept.
-                        episode.Directors.AddRange(serieElement.InnerText.Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries));
+                        episode.Directors.AddRange(property.InnerText.Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries));
                         break;
 
                     case "episodenumber":
                         // -1 marks a missing episode number; non-numeric text throws a
                         // FormatException.
-                        episode.EpisodeNumber = !string.IsNullOrEmpty(serieElement.InnerText) ? Convert.ToInt32(serieElement.InnerText) : -1;
+                        episode.EpisodeNumber = !string.IsNullOrEmpty(property.InnerText) ? Convert.ToInt32(property.InnerText) : -1;
                         break;
 
                     case "episodename":
-                        episode.EpisodeName = serieElement.InnerText;
+                        episode.EpisodeName = property.InnerText;
                         break;
 
                     case "firstaired":
                         // An empty date leaves FirstAired at DateTime.MinValue. Non-empty text
                         // must match "yyyy-MM-dd" exactly, otherwise it throws.
-                        if (!string.IsNullOrEmpty(serieElement.InnerText))
+                        if (!string.IsNullOrEmpty(property.InnerText))
                         {
-                            episode.FirstAired = DateTime.ParseExact(serieElement.InnerText, "yyyy-MM-dd", null);
+                            episode.FirstAired = DateTime.ParseExact(property.InnerText, "yyyy-MM-dd", null);
                         }
 
                         break;
                     case "gueststars":
-                        episode.Guests.AddRange(serieElement.InnerText.Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries));
+                        episode.Guests.AddRange(property.InnerText.Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries));
                         break;
 
                     case "imdb_id":
-                        episode.ImdbId = serieElement.InnerText;
+                        episode.ImdbId = property.InnerText;
                         break;
 
                     case "overview":
-                        episode.Overview = serieElement.InnerText;
+                        episode.Overview = property.InnerText;
                         break;
 
                     case "productioncode":
-                        episode.ProductionCode = serieElement.InnerText;
+                        episode.ProductionCode = property.InnerText;
                         break;
 
                     case "rating":
                         // A missing episode rating is stored as -1.0, whereas the series parser
                         // uses NaN for the same case.
-                        episode.Rating = !string.IsNullOrEmpty(serieElement.InnerText) ? Convert.ToDouble(serieElement.InnerText, CultureInfo.InvariantCulture) : -1.0d;
+                        episode.Rating = !string.IsNullOrEmpty(property.InnerText) ? Convert.ToDouble(property.InnerText, CultureInfo.InvariantCulture) : -1.0d;
                         break;
 
                     case "seasonnumber":
                         // -1 marks a missing season number, the same marker as for the episode
                         // number.
-                        episode.SeasonNumber = !string.IsNullOrEmpty(serieElement.InnerText) ? Convert.ToInt32(serieElement.InnerText) : -1;
+                        episode.SeasonNumber = !string.IsNullOrEmpty(property.InnerText) ? Convert.ToInt32(property.InnerText) : -1;
                         break;
 
                     case "writer":
-                        episode.Writers.AddRange(serieElement.InnerText.Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries));
+                        episode.Writers.AddRange(property.InnerText.Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries));
                         break;
 
                     case "filename":
-                        episode.ImagePath = serieElement.InnerText;
+                        episode.ImagePath = property.InnerText;
                         break;
                     case "seriesid":
-                        episode.SeriesId = serieElement.InnerText;
+                        episode.SeriesId = property.InnerText;
                         break;
                     case "seasonid":
-                        episode.SeasonId = serieElement.InnerText;
+                        episode.SeasonId = property.InnerText;
                         break;
                 }
             }
