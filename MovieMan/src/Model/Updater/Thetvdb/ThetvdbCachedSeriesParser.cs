@@ -72,19 +72,19 @@ namespace MovieMan.Model.Updater.Thetvdb
             }
 
             // A record without episodes, such as a newly announced series, gives no seasons.
-            int maxSeps = episodesList.Count == 0 ? -1 : episodesList.Max(x => x.SeasonNumber);
-            // Example: episodes S1E1, S1E3 and S2E2 give maxSeps 2 and eps [0, 3, 2]. Season 0
+            int maxSeason = episodesList.Count == 0 ? -1 : episodesList.Max(x => x.SeasonNumber);
+            // Example: episodes S1E1, S1E3 and S2E2 give maxSeason 2 and maxEpisodes [0, 3, 2]. Season 0
             // gets an empty array, and Episodes[1][1] stays null.
-            int[] eps = new int[maxSeps + 1];
+            int[] maxEpisodes = new int[maxSeason + 1];
             foreach (XmlEpisode xmlEpisode in episodesList)
             {
-                eps[xmlEpisode.SeasonNumber] = Math.Max(eps[xmlEpisode.SeasonNumber], xmlEpisode.EpisodeNumber);
+                maxEpisodes[xmlEpisode.SeasonNumber] = Math.Max(maxEpisodes[xmlEpisode.SeasonNumber], xmlEpisode.EpisodeNumber);
             }
 
-            Episodes = new XmlEpisode[maxSeps + 1][];
+            Episodes = new XmlEpisode[maxSeason + 1][];
             for (int i = 0; i < Episodes.Length; i++)
             {
-                Episodes[i] = new XmlEpisode[eps[i]];
+                Episodes[i] = new XmlEpisode[maxEpisodes[i]];
             }
 
             foreach (XmlEpisode xmlEpisode in episodesList)
