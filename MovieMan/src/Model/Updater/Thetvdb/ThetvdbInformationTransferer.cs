@@ -61,9 +61,9 @@ namespace MovieMan.Model.Updater.Thetvdb
                     ? targetItem.Data.FileName
                     : information.EpisodeName);
 
-                Action<string> action = str =>
+                Action<string> action = path =>
                 {
-                    targetItem.Data.FanartPaths.Add(str);
+                    targetItem.Data.FanartPaths.Add(path);
                     // The newly added path becomes the favourite. Example: with two paths already
                     // present, FavouriteFanart becomes 2.
                     targetItem.Data.FavouriteFanart = targetItem.Data.FanartPaths.Count - 1;
