@@ -130,14 +130,14 @@ namespace MovieMan.Model.Updater.Thetvdb
         {
             seriesName = FileSystemHelper.Helper.ValidatePath(seriesName);
             string filename = string.IsNullOrEmpty(detailKind) ? $"{fileFrontName}.txt" : $"{fileFrontName}.{detailKind}.txt";
-            string fn = Path.ChangeExtension(Path.Combine(Settings.ReadonlyData.Data.ThetvdbCacheLocation, seriesName, filename), extension);
+            string cachePath = Path.ChangeExtension(Path.Combine(Settings.ReadonlyData.Data.ThetvdbCacheLocation, seriesName, filename), extension);
 
-            if(deleteIfExists && File.Exists(fn))
+            if(deleteIfExists && File.Exists(cachePath))
             {
-                File.Delete(fn);
+                File.Delete(cachePath);
             }
 
-            return fn;
+            return cachePath;
         }
 
         /// <summary>
