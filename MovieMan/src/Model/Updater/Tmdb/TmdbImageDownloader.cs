@@ -41,20 +41,20 @@ namespace MovieMan.Model.Updater.Tmdb
         {
             try
             {
-                FileInfo unicodeXml = new FileInfo(Path.Combine(Data.AppDataDirectory, "tmdb_config.xml"));
+                FileInfo configFile = new FileInfo(Path.Combine(Data.AppDataDirectory, "tmdb_config.xml"));
                 // The cached config is reused only if it was written within the last 24 hours.
                 // Otherwise a fresh config is fetched and overwrites the file.
-                if (unicodeXml.Exists && unicodeXml.LastWriteTimeUtc >= DateTime.UtcNow.AddDays(-1))
+                if (configFile.Exists && configFile.LastWriteTimeUtc >= DateTime.UtcNow.AddDays(-1))
                 {
                     // The file is read as UTF-16 to match the encoding used when it was written
                     // below. The two must stay in step.
-                    string xml = File.ReadAllText(unicodeXml.FullName, Encoding.Unicode);
+                    string xml = File.ReadAllText(configFile.FullName, Encoding.Unicode);
 
                     XmlDocument xmlDocument = new XmlDocument();
                     xmlDocument.LoadXml(xml);
                     XmlSerializer xmlSerializer = new XmlSerializer(typeof(TMDbConfig));
-                    var o = (TMDbConfig)xmlSerializer.Deserialize(new XmlNodeReader(xmlDocument.DocumentElement));
-                    tmdbClient.SetConfig(o);
+                    var config = (TMDbConfig)xmlSerializer.Deserialize(new XmlNodeReader(xmlDocument.DocumentElement));
+                    tmdbClient.SetConfig(config);
                 }
                 else
                 {
@@ -62,7 +62,7 @@ namespace MovieMan.Model.Updater.Tmdb
                     tmdbClient.GetConfig();
                     Logger.Info("Storing config");
                     XmlSerializer xmlSerializer = new XmlSerializer(typeof(TMDbConfig));
-                    using (StreamWriter sw = new StreamWriter(unicodeXml.FullName, false, Encoding.Unicode))
+                    using (StreamWriter sw = new StreamWriter(configFile.FullName, false, Encoding.Unicode))
                         xmlSerializer.Serialize(sw, tmdbClient.Config);
                 }
             }
