@@ -175,24 +175,24 @@ namespace MovieMan.Model.Updater.Tmdb
 
                 try
                 {
-                    var polymorphicImages = tmdbClient.GetMovieImagesAsync(int.Parse(item.Data.TmdbId)).Result;
+                    var movieImages = tmdbClient.GetMovieImagesAsync(int.Parse(item.Data.TmdbId)).Result;
 
                     // Images are sorted by descending vote average, so the "first" and "two"
                     // selection settings favour the highest-rated images. Backdrops are reported
                     // before posters.
-                    foreach (var backdrop in polymorphicImages.Backdrops.OrderBy(x => -x.VoteAverage))
+                    foreach (var backdrop in movieImages.Backdrops.OrderBy(x => -x.VoteAverage))
                     {
                         var image = new WebImage();
-                        var posterSizes = tmdbClient.Config.Images.BackdropSizes;
+                        var backdropSizes = tmdbClient.Config.Images.BackdropSizes;
                         // Size indexes are picked by a quarter of the list length. With 6 sizes,
-                        // tmp is 1.5, so Small uses index 1 and Mid uses index ceil(3.0) = 3. With
+                        // quarter is 1.5, so Small uses index 1 and Mid uses index ceil(3.0) = 3. With
                         // 4 sizes, Small uses index 1 and Mid uses index 2. Thumb is always the
                         // first size and Original is always the last.
-                        double tmp = posterSizes.Count / 4.0;
-                        image.ThumbUrl = tmdbClient.GetImageUrl(posterSizes.First(), backdrop.FilePath, true).ToString();
-                        image.SmallUrl = tmdbClient.GetImageUrl(posterSizes[(int)Math.Floor(tmp)], backdrop.FilePath, true).ToString();
-                        image.MidUrl = tmdbClient.GetImageUrl(posterSizes[(int)Math.Ceiling(tmp * 2)], backdrop.FilePath, true).ToString();
-                        image.OriginalUrl = tmdbClient.GetImageUrl(posterSizes.Last(), backdrop.FilePath, true).ToString();
+                        double quarter = backdropSizes.Count / 4.0;
+                        image.ThumbUrl = tmdbClient.GetImageUrl(backdropSizes.First(), backdrop.FilePath, true).ToString();
+                        image.SmallUrl = tmdbClient.GetImageUrl(backdropSizes[(int)Math.Floor(quarter)], backdrop.FilePath, true).ToString();
+                        image.MidUrl = tmdbClient.GetImageUrl(backdropSizes[(int)Math.Ceiling(quarter * 2)], backdrop.FilePath, true).ToString();
+                        image.OriginalUrl = tmdbClient.GetImageUrl(backdropSizes.Last(), backdrop.FilePath, true).ToString();
                         image.IsCover = false;
                         // The image is handed to the ProgressChanged handler rather than added
                         // here, so the list is only changed from the event handler and not from
@@ -200,16 +200,16 @@ namespace MovieMan.Model.Updater.Tmdb
                         worker.ReportProgress(42, new KeyValuePair<UpdateItem, WebImage>(item, image));
                     }
 
-                    foreach (var poster in polymorphicImages.Posters.OrderBy(x => -x.VoteAverage))
+                    foreach (var poster in movieImages.Posters.OrderBy(x => -x.VoteAverage))
                     {
                         var image = new WebImage();
                         var posterSizes = tmdbClient.Config.Images.PosterSizes;
                         // Poster sizes use the same quarter split as backdrops, but over the
                         // poster size list from the same config.
-                        double tmp = posterSizes.Count / 4.0;
+                        double quarter = posterSizes.Count / 4.0;
                         image.ThumbUrl = tmdbClient.GetImageUrl(posterSizes.First(), poster.FilePath, true).ToString();
-                        image.SmallUrl = tmdbClient.GetImageUrl(posterSizes[(int)Math.Floor(tmp)], poster.FilePath, true).ToString();
-                        image.MidUrl = tmdbClient.GetImageUrl(posterSizes[(int)Math.Ceiling(tmp * 2)], poster.FilePath, true).ToString();
+                        image.SmallUrl = tmdbClient.GetImageUrl(posterSizes[(int)Math.Floor(quarter)], poster.FilePath, true).ToString();
+                        image.MidUrl = tmdbClient.GetImageUrl(posterSizes[(int)Math.Ceiling(quarter * 2)], poster.FilePath, true).ToString();
                         image.OriginalUrl = tmdbClient.GetImageUrl(posterSizes.Last(), poster.FilePath, true).ToString();
                         image.IsCover = true;
                         worker.ReportProgress(42, new KeyValuePair<UpdateItem, WebImage>(item, image));
@@ -325,16 +325,16 @@ namespace MovieMan.Model.Updater.Tmdb
 
                 // The action runs with the saved path once the queued job completes. It appends
                 // the path to the matching list.
-                Action<string> action = (str) => { /* noop */ };
+                Action<string> action = (path) => { /* noop */ };
                 if (image.IsCover == true)
                 {
-                    action = (str =>
+                    action = (path =>
                     {
                         if (item.Data.CoverPaths == null)
                         {
                             item.Data.CoverPaths = new System.Collections.ObjectModel.ObservableCollection<string>();
                         }
-                        item.Data.CoverPaths.Add(str);
+                        item.Data.CoverPaths.Add(path);
 
                         // The first path added becomes the favourite at index 0. Later paths leave
                         // the favourite unchanged.
@@ -346,13 +346,13 @@ namespace MovieMan.Model.Updater.Tmdb
                 }
                 else if (image.IsCover == false)
                 {
-                    action = (str =>
+                    action = (path =>
                     {
                         if (item.Data.FanartPaths == null)
                         {
                             item.Data.FanartPaths = new System.Collections.ObjectModel.ObservableCollection<string>();
                         }
-                        item.Data.FanartPaths.Add(str);
+                        item.Data.FanartPaths.Add(path);
 
                         if (item.Data.FanartPaths.Count == 1)
                         {
