@@ -72,9 +72,9 @@ namespace MovieMan.Model.Updater
                     // Any UserState that is not a cached-series pair is taken to be a search
                     // result pair. A new progress payload type needs its own branch above this
                     // one.
-                    KeyValuePair<UpdateItem, SeriesWebsearchResult> results =
+                    KeyValuePair<UpdateItem, SeriesWebsearchResult> pair =
                         (KeyValuePair<UpdateItem, SeriesWebsearchResult>)args.UserState;
-                    results.Key.SeriesWebsearchResults.Add(results.Value);
+                    pair.Key.SeriesWebsearchResults.Add(pair.Value);
                 }
             };
         }
@@ -189,8 +189,8 @@ namespace MovieMan.Model.Updater
                     .Replace("<seriesname>", Uri.EscapeDataString(suggestion))
                     .Replace("<language>", ProgramSettings.Current.SeriesWebsearchLocale);
 
-                WebClient ftp = new WebClient();
-                using (Stream xmlStream = ftp.OpenRead(finalUrl))
+                WebClient client = new WebClient();
+                using (Stream xmlStream = client.OpenRead(finalUrl))
                 {
                     XmlDocument document = new XmlDocument();
                     // With no resolver, no external DTDs or entities are fetched while the
