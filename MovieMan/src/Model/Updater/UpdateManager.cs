@@ -76,22 +76,22 @@ namespace MovieMan.Model.Updater
 		#region Methods
 		public void AddNewItem(MovieType type, MediaFileStructure file)
 		{
-			var mf = file.ToMediaFile(type);
-			var ui = new UpdateItem(mf)
+			var mediaFile = file.ToMediaFile(type);
+			var updateItem = new UpdateItem(mediaFile)
 			{
 				IsAnalyzeEnabled = DoAnalyzeOnNewItems,
 				IsMovieWebsearchEnabled = DoWebsearchOnNewItems && (type == MovieType.Cinema),
 				IsSeriesWebsearchEnabled = DoWebsearchOnNewItems && (type == MovieType.Series),
 				IsCoverDownloadEnabled = DoImagesearchOnNewItems
 			};
-			AllItems.Add(ui);
+			AllItems.Add(updateItem);
 		}
-		public void AddOldItem(MediaFile item, bool doAnalyze, bool doWebsearch, bool doImageSearch)
+		public void AddOldItem(MediaFile mediaFile, bool doAnalyze, bool doWebsearch, bool doImageSearch)
 		{
 			// A deep clone is edited, so the library entry stays unchanged until the ChangedItems
 			// are applied.
-			var clone = item.DeepClone();
-			var ui = new UpdateItem(clone)
+			var clone = mediaFile.DeepClone();
+			var updateItem = new UpdateItem(clone)
 			{
 				IsAnalyzeEnabled = doAnalyze,
 				IsMovieWebsearchEnabled = doWebsearch && (clone.Type == MovieType.Cinema),
@@ -99,7 +99,7 @@ namespace MovieMan.Model.Updater
 				IsCoverDownloadEnabled = doImageSearch,
 				IsNew = false
 			};
-			AllItems.Add(ui);
+			AllItems.Add(updateItem);
 		}
 		public void AddNewItemsRange(string directory, MovieType type)
 		{
@@ -229,30 +229,30 @@ namespace MovieMan.Model.Updater
 
 		private void AllItemsChanged(object sender, NotifyCollectionChangedEventArgs e)
 		{
-			UpdateItem tmpItem;
+			UpdateItem updateItem;
 			switch (e.Action)
 			{
 				case NotifyCollectionChangedAction.Add:
 				case NotifyCollectionChangedAction.Replace:
 					foreach (var item in e.NewItems)
 					{
-						tmpItem = (UpdateItem)item;
-						ReadyItems.Add(tmpItem);
+						updateItem = (UpdateItem)item;
+						ReadyItems.Add(updateItem);
 					}
 					break;
 				case NotifyCollectionChangedAction.Remove:
 					foreach (var item in e.OldItems)
 					{
-						tmpItem = (UpdateItem)item;
+						updateItem = (UpdateItem)item;
 						// A removed item is in either ReadyItems or BusyItems, so it is removed
 						// from whichever one holds it.
-						if (ReadyItems.Contains(tmpItem))
+						if (ReadyItems.Contains(updateItem))
 						{
-							ReadyItems.Remove(tmpItem);
+							ReadyItems.Remove(updateItem);
 						}
 						else
 						{
-							BusyItems.Remove(tmpItem);
+							BusyItems.Remove(updateItem);
 						}
 					}
 					break;
