@@ -71,9 +71,9 @@ namespace MovieMan.Model.Updater
                 {
                     // Image downloads are queued only when the update is applied, not while items
                     // are still being worked on.
-                    foreach (var thumbnail in item.Images)
+                    foreach (var image in item.Images)
                     {
-                        thumbnail.AddToQueue();
+                        image.AddToQueue();
                     }
                 }
                 var updateEvent = new UpdateItemsEventArgs
@@ -283,10 +283,10 @@ namespace MovieMan.Model.Updater
             AllItems.Add(updateItem);
         }
 
-        public void AddOldItem(MediaFile item, bool doAnalyze, bool doWebsearch, bool doImageSearch)
+        public void AddOldItem(MediaFile mediaFile, bool doAnalyze, bool doWebsearch, bool doImageSearch)
         {
             // Works on a deep copy, so library data changes only when the update is applied.
-            var data = item.DeepClone();
+            var data = mediaFile.DeepClone();
             var updateItem = new UpdateItem(data)
             {
                 IsAnalyzeEnabled = doAnalyze,
