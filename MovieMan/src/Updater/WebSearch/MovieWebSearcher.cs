@@ -125,8 +125,8 @@ namespace MovieMan.Updater.WebSearch
             {
                 // The converter works on NewEntry.MediaFile, so the analysis never touches the
                 // original entry; any exception is logged and the step reports failure.
-                var anaC = new AnalyzeConverter(NewEntry.MediaFile);
-                anaC.Convert();
+                var converter = new AnalyzeConverter(NewEntry.MediaFile);
+                converter.Convert();
 
                 return true;
             }
@@ -141,13 +141,13 @@ namespace MovieMan.Updater.WebSearch
         private bool PerformGenerateKeyWordStep()
         {
             // Search for possible words in filename
-            var getter = new MovieKeyWordHelper(OriginalEntry);
-            var l = getter.GetKeyWordsClassified();
+            var keyWordHelper = new MovieKeyWordHelper(OriginalEntry);
+            var keyWords = keyWordHelper.GetKeyWordsClassified();
 
             // An empty keyword list fails the step, and NewEntry.Keywords is then left as it was.
-            if (l.Count > 0)
+            if (keyWords.Count > 0)
             {
-                NewEntry.Keywords = l;
+                NewEntry.Keywords = keyWords;
                 return true;
             }
             return false;
@@ -155,19 +155,19 @@ namespace MovieMan.Updater.WebSearch
 
         private bool PerformFirstSearchStep()
         {
-            var source = NewEntry.GetMostImportantKeyWord();
+            var keyword = NewEntry.GetMostImportantKeyWord();
             // An empty keyword skips the query, and the step fails.
-            if (source != string.Empty)
+            if (keyword != string.Empty)
             {
                 var wc = new WebClient();
                 // The keyword is put into the URL path unencoded, so characters such as '/' or '?'
                 // in it change the request.
-                var query = SearchUrl.Replace("APIKEY", ApiKey).Replace("SEARCHTAG", source).Replace("LOCALE", ProgramSettings.Current.WebsearchLocale);
+                var query = SearchUrl.Replace("APIKEY", ApiKey).Replace("SEARCHTAG", keyword).Replace("LOCALE", ProgramSettings.Current.WebsearchLocale);
 
-                System.IO.Stream dataS;
+                System.IO.Stream dataStream;
                 try
                 {
-                    dataS = wc.OpenRead(new Uri(query));
+                    dataStream = wc.OpenRead(new Uri(query));
                 }
                 catch (Exception ex)
                 {
@@ -183,19 +183,19 @@ namespace MovieMan.Updater.WebSearch
                 // Setting XmlResolver to null stops the parser from fetching DTDs or external
                 // entities that the response names.
                 data.XmlResolver = null;
-                using (dataS)
+                using (dataStream)
                 {
-                    data.Load(dataS);
+                    data.Load(dataStream);
                 }
 
-                int tres;
+                int totalResults;
                 // The first opensearch:totalResults element must exist, or indexing [0] throws a
                 // NullReferenceException that is not caught here.
-                if (int.TryParse(data.GetElementsByTagName("opensearch:totalResults")[0].InnerText, out tres))
+                if (int.TryParse(data.GetElementsByTagName("opensearch:totalResults")[0].InnerText, out totalResults))
                 {
                     // A count of zero, or a count that is not a number, fails the step and adds no
                     // suggestions.
-                    if (tres != 0)
+                    if (totalResults != 0)
                     {
                         var movies = data.GetElementsByTagName("movie");
                         // Suggestions are appended to what NewEntry already holds, so running this
@@ -215,33 +215,33 @@ namespace MovieMan.Updater.WebSearch
         {
             // Every movie element must have name and id children; a missing one makes [0] return
             // null and throws.
-            var sug = new MovieSuggestion
+            var suggestion = new MovieSuggestion
             {
                 Name = movie.GetElementsByTagName("name")[0].InnerText,
                 Id = movie.GetElementsByTagName("id")[0].InnerText
             };
 
-            var altN = movie.GetElementsByTagName("alternative_name");
+            var alternativeNames = movie.GetElementsByTagName("alternative_name");
 
-            if (altN.Count != 0)
+            if (alternativeNames.Count != 0)
             {
-                sug.AlternativeName = altN[0].InnerText;
+                suggestion.AlternativeName = alternativeNames[0].InnerText;
             }
 
-            return sug;
+            return suggestion;
         }
 
         private bool PerformInformationDownloadStep()
         {
             var wc = new WebClient();
-            System.IO.Stream dataS;
+            System.IO.Stream dataStream;
             // Replace("ID", ...) also matches "ID" anywhere else in the template; the rest of the
             // URL is upper case only in APIKEY, and that token has already been replaced by then.
             var queryUri = new Uri(InformationUrl.Replace("APIKEY", ApiKey).Replace("ID", NewEntry.SearchTmdId).Replace("LOCALE", ProgramSettings.Current.WebsearchLocale));
 
             try
             {
-                dataS = wc.OpenRead(queryUri);
+                dataStream = wc.OpenRead(queryUri);
             }
             catch (Exception ex)
             {
@@ -252,9 +252,9 @@ namespace MovieMan.Updater.WebSearch
             // Get base information
             var data = new XmlDocument();
             data.XmlResolver = null;
-            using (dataS)
+            using (dataStream)
             {
-                data.Load(dataS);
+                data.Load(dataStream);
             }
             // Only the first movie element is read; any later ones are ignored.
             var movie = data.GetElementsByTagName("movie")[0];
@@ -275,28 +275,28 @@ namespace MovieMan.Updater.WebSearch
                         NewEntry.MediaFile.TmdbUrl = i.InnerText;
                         break; //tmdb movie url
                     case "rating":
-                        double tmp;
+                        double rating;
                         // The rating is parsed with the current culture, so a decimal point may be
                         // misread under a culture that uses a comma; an unparsable rating keeps
                         // the earlier value.
-                        if (double.TryParse(i.InnerText, out tmp))
+                        if (double.TryParse(i.InnerText, out rating))
                         {
-                            NewEntry.MediaFile.OnlineRating = tmp;
+                            NewEntry.MediaFile.OnlineRating = rating;
                         }
                         break;
                     case "overview":
                         NewEntry.MediaFile.Plot = i.InnerText;
                         break;
                     case "released":
-                        int y, m, d;
+                        int year, month, day;
                         // Expects "yyyy-mm-dd"; for "2004-07-15", Remove(4) gives "2004",
                         // Remove(7).Remove(0,5) gives "07" and Remove(0,8) gives "15". Any string
                         // shorter than 8 characters throws ArgumentOutOfRangeException.
-                        if (i.InnerText != string.Empty && int.TryParse(i.InnerText.Remove(4), out y) &&
-                            int.TryParse(i.InnerText.Remove(7).Remove(0, 5), out m) &&
-                            int.TryParse(i.InnerText.Remove(0, 8), out d))
+                        if (i.InnerText != string.Empty && int.TryParse(i.InnerText.Remove(4), out year) &&
+                            int.TryParse(i.InnerText.Remove(7).Remove(0, 5), out month) &&
+                            int.TryParse(i.InnerText.Remove(0, 8), out day))
                         {
-                            NewEntry.MediaFile.Released = new DateTime(y, m, d);
+                            NewEntry.MediaFile.Released = new DateTime(year, month, day);
                         }
                         break;
                     case "popularity":
@@ -420,7 +420,7 @@ namespace MovieMan.Updater.WebSearch
             {
                 // The same WebClient is used again for the image request, and it is never disposed
                 // in this method.
-                dataS = wc.OpenRead(queryImg);
+                dataStream = wc.OpenRead(queryImg);
             }
             catch (Exception ex)
             {
@@ -429,15 +429,15 @@ namespace MovieMan.Updater.WebSearch
             }
 
             // Get images paths
-            var imagesV = new XmlDocument();
-            imagesV.XmlResolver = null;
-            using (dataS)
+            var imagesData = new XmlDocument();
+            imagesData.XmlResolver = null;
+            using (dataStream)
             {
-                imagesV.Load(dataS);
+                imagesData.Load(dataStream);
             }
             var posters = new System.Collections.Generic.List<string>();
             var backdrops = new System.Collections.Generic.List<string>();
-            foreach (XmlNode i in imagesV.GetElementsByTagName("images")[0].ChildNodes)
+            foreach (XmlNode i in imagesData.GetElementsByTagName("images")[0].ChildNodes)
             {
                 if (i.Name == "poster")
                 {
@@ -456,12 +456,12 @@ namespace MovieMan.Updater.WebSearch
             }
 
             // Download only two
-            var p = DownloadUris(posters.Take(2).ToList(), true);
-            var ft = DownloadUris(backdrops.Take(2).ToList(), false);
-            NewEntry.MediaFile.CoverPaths = new System.Collections.ObjectModel.ObservableCollection<string>(p);
-            NewEntry.MediaFile.FanartPaths = new System.Collections.ObjectModel.ObservableCollection<string>(ft);
+            var coverPaths = DownloadUris(posters.Take(2).ToList(), true);
+            var fanartPaths = DownloadUris(backdrops.Take(2).ToList(), false);
+            NewEntry.MediaFile.CoverPaths = new System.Collections.ObjectModel.ObservableCollection<string>(coverPaths);
+            NewEntry.MediaFile.FanartPaths = new System.Collections.ObjectModel.ObservableCollection<string>(fanartPaths);
             // The cover index is 0 when at least one poster was saved, and -1 when none was.
-            NewEntry.MediaFile.FavouriteCover = (p.Count > 0 ? 0 : -1);
+            NewEntry.MediaFile.FavouriteCover = (coverPaths.Count > 0 ? 0 : -1);
 
             return true;
         }
@@ -470,10 +470,10 @@ namespace MovieMan.Updater.WebSearch
         {
             var result = new System.Collections.Generic.List<string>();
 
-            System.Net.WebClient c = null;
+            System.Net.WebClient client = null;
             try
             {
-                c = new System.Net.WebClient();
+                client = new System.Net.WebClient();
 
                 // Every path comes from the artwork-location setting; an unknown value throws here
                 // before anything is downloaded.
@@ -485,7 +485,7 @@ namespace MovieMan.Updater.WebSearch
                     System.IO.Directory.CreateDirectory(folderToDownload);
                 }
 
-                var ci = 0;
+                var downloadNumber = 0;
                 foreach (var uri in uris)
                 {
                     var filename = GetFileNameFromUri(uri);
@@ -496,8 +496,8 @@ namespace MovieMan.Updater.WebSearch
                     {
                         // The counter counts attempts rather than successes, so it still advances
                         // after a failed download.
-                        StatusString = string.Format("Bilddownload {0} von {1}", ++ci, uris.Count);
-                        c.DownloadFile(uri, fullpath);
+                        StatusString = string.Format("Bilddownload {0} von {1}", ++downloadNumber, uris.Count);
+                        client.DownloadFile(uri, fullpath);
                         // Only files that downloaded without an exception are returned; a failure
                         // is logged and the loop goes on.
                         result.Add(fullpath);
@@ -511,9 +511,9 @@ namespace MovieMan.Updater.WebSearch
             }
             finally
             {
-                if (c != null)
+                if (client != null)
                 {
-                    c.Dispose();
+                    client.Dispose();
                 }
             }
 
