@@ -258,87 +258,87 @@ namespace MovieMan.Updater.WebSearch
             }
             // Only the first movie element is read; any later ones are ignored.
             var movie = data.GetElementsByTagName("movie")[0];
-            foreach (XmlNode i in movie.ChildNodes)
+            foreach (XmlNode node in movie.ChildNodes)
             {
-                switch (i.Name)
+                switch (node.Name)
                 {
                     case "name":
-                        NewEntry.MediaFile.FilmName = i.InnerText;
+                        NewEntry.MediaFile.FilmName = node.InnerText;
                         break; //movie name
                     case "alternative_name":
-                        NewEntry.MediaFile.AlternativeName = i.InnerText;
+                        NewEntry.MediaFile.AlternativeName = node.InnerText;
                         break; //alternative movie name
                     case "id":
-                        NewEntry.MediaFile.TmdbId = i.InnerText;
+                        NewEntry.MediaFile.TmdbId = node.InnerText;
                         break; //tmdb movie id
                     case "url":
-                        NewEntry.MediaFile.TmdbUrl = i.InnerText;
+                        NewEntry.MediaFile.TmdbUrl = node.InnerText;
                         break; //tmdb movie url
                     case "rating":
                         double rating;
                         // The rating is parsed with the current culture, so a decimal point may be
                         // misread under a culture that uses a comma; an unparsable rating keeps
                         // the earlier value.
-                        if (double.TryParse(i.InnerText, out rating))
+                        if (double.TryParse(node.InnerText, out rating))
                         {
                             NewEntry.MediaFile.OnlineRating = rating;
                         }
                         break;
                     case "overview":
-                        NewEntry.MediaFile.Plot = i.InnerText;
+                        NewEntry.MediaFile.Plot = node.InnerText;
                         break;
                     case "released":
                         int year, month, day;
                         // Expects "yyyy-mm-dd"; for "2004-07-15", Remove(4) gives "2004",
                         // Remove(7).Remove(0,5) gives "07" and Remove(0,8) gives "15". Any string
                         // shorter than 8 characters throws ArgumentOutOfRangeException.
-                        if (i.InnerText != string.Empty && int.TryParse(i.InnerText.Remove(4), out year) &&
-                            int.TryParse(i.InnerText.Remove(7).Remove(0, 5), out month) &&
-                            int.TryParse(i.InnerText.Remove(0, 8), out day))
+                        if (node.InnerText != string.Empty && int.TryParse(node.InnerText.Remove(4), out year) &&
+                            int.TryParse(node.InnerText.Remove(7).Remove(0, 5), out month) &&
+                            int.TryParse(node.InnerText.Remove(0, 8), out day))
                         {
                             NewEntry.MediaFile.Released = new DateTime(year, month, day);
                         }
                         break;
                     case "popularity":
-                        NewEntry.MediaFile.Popularity = i.InnerText;
+                        NewEntry.MediaFile.Popularity = node.InnerText;
                         break;
                     case "translated":
                         break;
                     case "tagline":
-                        NewEntry.MediaFile.Tagline = i.InnerText;
+                        NewEntry.MediaFile.Tagline = node.InnerText;
                         break; //the tagline …
                     case "certification":
                         break; //fsk
                     case "revenue":
-                        NewEntry.MediaFile.Income = i.InnerText;
+                        NewEntry.MediaFile.Income = node.InnerText;
                         break; //land income
                     case "homepage":
-                        NewEntry.MediaFile.Homepage = i.InnerText;
+                        NewEntry.MediaFile.Homepage = node.InnerText;
                         break; //website
                     case "trailer":
-                        NewEntry.MediaFile.TrailerLink = i.InnerText;
+                        NewEntry.MediaFile.TrailerLink = node.InnerText;
                         break; //trailer
                     case "categories":
                         // Each child must have a name attribute, or .Value throws on null; the
                         // same holds for studios, countries and cast.
-                        NewEntry.MediaFile.Genres = new string[i.ChildNodes.Count];
-                        for (var j = 0; j < i.ChildNodes.Count; j++)
+                        NewEntry.MediaFile.Genres = new string[node.ChildNodes.Count];
+                        for (var j = 0; j < node.ChildNodes.Count; j++)
                         {
-                            NewEntry.MediaFile.Genres[j] = i.ChildNodes[j].Attributes["name"].Value;
+                            NewEntry.MediaFile.Genres[j] = node.ChildNodes[j].Attributes["name"].Value;
                         }
                         break;
                     case "studios":
-                        NewEntry.MediaFile.Studios = new string[i.ChildNodes.Count];
-                        for (var j = 0; j < i.ChildNodes.Count; j++)
+                        NewEntry.MediaFile.Studios = new string[node.ChildNodes.Count];
+                        for (var j = 0; j < node.ChildNodes.Count; j++)
                         {
-                            NewEntry.MediaFile.Studios[j] = i.ChildNodes[j].Attributes["name"].Value;
+                            NewEntry.MediaFile.Studios[j] = node.ChildNodes[j].Attributes["name"].Value;
                         }
                         break;
                     case "countries":
-                        NewEntry.MediaFile.Countries = new string[i.ChildNodes.Count];
-                        for (var j = 0; j < i.ChildNodes.Count; j++)
+                        NewEntry.MediaFile.Countries = new string[node.ChildNodes.Count];
+                        for (var j = 0; j < node.ChildNodes.Count; j++)
                         {
-                            NewEntry.MediaFile.Countries[j] = i.ChildNodes[j].Attributes["name"].Value;
+                            NewEntry.MediaFile.Countries[j] = node.ChildNodes[j].Attributes["name"].Value;
                         }
                         break;
                     case "cast":
@@ -351,30 +351,30 @@ namespace MovieMan.Updater.WebSearch
                         var camera = new System.Collections.Generic.List<string>();
                         var edit = new System.Collections.Generic.List<string>();
                         // Crew from any department not listed below is dropped without a message.
-                        for (var j = 0; j < i.ChildNodes.Count; j++)
+                        for (var j = 0; j < node.ChildNodes.Count; j++)
                         {
-                            switch (i.ChildNodes[j].Attributes["department"].Value)
+                            switch (node.ChildNodes[j].Attributes["department"].Value)
                             {
                                 case "Directing":
-                                    directors.Add(i.ChildNodes[j].Attributes["name"].Value);
+                                    directors.Add(node.ChildNodes[j].Attributes["name"].Value);
                                     break; //directors
                                 case "Production":
-                                    producers.Add(i.ChildNodes[j].Attributes["name"].Value);
+                                    producers.Add(node.ChildNodes[j].Attributes["name"].Value);
                                     break; //producers
                                 case "Writing":
-                                    writers.Add(i.ChildNodes[j].Attributes["name"].Value);
+                                    writers.Add(node.ChildNodes[j].Attributes["name"].Value);
                                     break; //writers
                                 case "Actors":
-                                    actors.Add(i.ChildNodes[j].Attributes["name"].Value);
+                                    actors.Add(node.ChildNodes[j].Attributes["name"].Value);
                                     break; //actors
                                 case "Sound":
-                                    sound.Add(i.ChildNodes[j].Attributes["name"].Value);
+                                    sound.Add(node.ChildNodes[j].Attributes["name"].Value);
                                     break; //crew sound
                                 case "Camera":
-                                    camera.Add(i.ChildNodes[j].Attributes["name"].Value);
+                                    camera.Add(node.ChildNodes[j].Attributes["name"].Value);
                                     break; //crew camera
                                 case "Editing":
-                                    edit.Add(i.ChildNodes[j].Attributes["name"].Value);
+                                    edit.Add(node.ChildNodes[j].Attributes["name"].Value);
                                     break; //crew editing
                             }
                         }
@@ -409,7 +409,7 @@ namespace MovieMan.Updater.WebSearch
                     // Only unknown element names are logged; every known field that is not stored
                     // is listed above, so it causes no log entry.
                     default:
-                        Logger.InfoFormat("Unknown entry in tmdb movie properties; propertyName: {0}", i.Name);
+                        Logger.InfoFormat("Unknown entry in tmdb movie properties; propertyName: {0}", node.Name);
                         break;
                 }
             }
@@ -437,19 +437,19 @@ namespace MovieMan.Updater.WebSearch
             }
             var posters = new System.Collections.Generic.List<string>();
             var backdrops = new System.Collections.Generic.List<string>();
-            foreach (XmlNode i in imagesData.GetElementsByTagName("images")[0].ChildNodes)
+            foreach (XmlNode node in imagesData.GetElementsByTagName("images")[0].ChildNodes)
             {
-                if (i.Name == "poster")
+                if (node.Name == "poster")
                 {
                     // Only the "original" size is kept for each image, so each poster or backdrop
                     // adds at most one URL per original entry.
-                    posters.AddRange(from XmlNode quality in i.ChildNodes
+                    posters.AddRange(from XmlNode quality in node.ChildNodes
                                      where quality.Attributes["size"].Value == "original"
                                      select quality.Attributes["url"].Value);
                 }
-                else if (i.Name == "backdrop")
+                else if (node.Name == "backdrop")
                 {
-                    backdrops.AddRange(from XmlNode quality in i.ChildNodes
+                    backdrops.AddRange(from XmlNode quality in node.ChildNodes
                                        where quality.Attributes["size"].Value == "original"
                                        select quality.Attributes["url"].Value);
                 }
