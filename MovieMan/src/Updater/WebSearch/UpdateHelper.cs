@@ -78,9 +78,9 @@ namespace MovieMan.Updater.WebSearch
         {
             // DoneList is replaced rather than updated, so anything bound to the old instance does
             // not see the change.
-            var tempDoneList = MovieList.Where(x => x.CurrentStep == SearchStep.Completed);
-            var tempDoneList2 = SeriesList.Where(x => x.CurrentStep == SearchStep.Completed);
-            DoneList = new ObservableCollection<WebSearchBase>(tempDoneList.Concat(tempDoneList2));
+            var doneMovies = MovieList.Where(x => x.CurrentStep == SearchStep.Completed);
+            var doneSeries = SeriesList.Where(x => x.CurrentStep == SearchStep.Completed);
+            DoneList = new ObservableCollection<WebSearchBase>(doneMovies.Concat(doneSeries));
         }
 
         private void MovieStepWorkerWorkMethod(object sender, DoWorkEventArgs e)
