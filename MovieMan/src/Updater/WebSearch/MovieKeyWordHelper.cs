@@ -35,13 +35,13 @@ namespace MovieMan.Updater.WebSearch
             // holding the file.
             List<string> keyWordList = new List<string>();
 
-            string name1 = file.FileName;
+            string fileName = file.FileName;
 
-            keyWordList.Add(name1);
+            keyWordList.Add(fileName);
 
-            string name2 = file.FileFolderName;
+            string folderName = file.FileFolderName;
 
-            keyWordList.Add(name2);
+            keyWordList.Add(folderName);
 
             // The list always has two entries. Neither is checked for null or empty, and
             // duplicates are kept.
