@@ -335,11 +335,11 @@ namespace MovieMan.View.Controls {
         /// Validates a offset, ensuring that it cannot move out of the panel bounds.
         /// </summary>
         protected double ValidateOffset(double offset, bool isHorizontal) {
-            var va = this.ViewportSize;
+            var viewport = this.ViewportSize;
             // An all-zero viewport with children means RefreshViewport has not run yet, or the
             // panel is laid out at zero size, so clamping would have nothing to measure against
             // and the offset is kept as it is until a real viewport arrives.
-            if (va == new Size() && this.InternalChildren.Count > 0) {
+            if (viewport == new Size() && this.InternalChildren.Count > 0) {
                 return offset;
             }
 
