@@ -61,7 +61,7 @@ namespace MovieMan.View.Controls
                 double availableLineWidth = availableSize.Width;
                 double currentLineWidth = 0;
 
-                int linestartindex = 0;
+                int lineChildrenCount = 0;
                 double thislineheight = 0;
                 double totalwidth = 0;
                 double totalheight = 0;
@@ -73,19 +73,19 @@ namespace MovieMan.View.Controls
                     child.Measure(availableSize);
 
                     // if does not fit, and not only child, close the line, update and start with new line
-                    if (availableLineWidth - currentLineWidth < child.DesiredSize.Width && linestartindex > 0) {
+                    if (availableLineWidth - currentLineWidth < child.DesiredSize.Width && lineChildrenCount > 0) {
                         totalwidth = Math.Max(currentLineWidth, totalwidth);
                         currentLineWidth = child.DesiredSize.Width;
                         // The child that caused the break is already the first item on the new
                         // line, so the count restarts at 1.
-                        linestartindex = 1;
+                        lineChildrenCount = 1;
                         totalheight += thislineheight;
                         thislineheight = child.DesiredSize.Height;
                     }
                     else {
                         currentLineWidth += child.DesiredSize.Width;
                         // Size of a line is the width of all children and the height of the tallest child
-                        linestartindex++;
+                        lineChildrenCount++;
                         thislineheight = Math.Max(thislineheight, child.DesiredSize.Height);
                     }
                 }
@@ -100,8 +100,8 @@ namespace MovieMan.View.Controls
                 double availableLineHeight = availableSize.Height;
                 double currentLineHeight = 0;
 
-                int linestartindex = 0;
-                double xoffset = 0;
+                int lineChildrenCount = 0;
+                double thislinewidth = 0;
                 double totalwidth = 0;
                 double totalheight = 0;
                 int count = InternalChildren.Count;
@@ -110,23 +110,23 @@ namespace MovieMan.View.Controls
                     child.Measure(availableSize);
 
                     // if does not fit, and not only child, close the line, update and start with new line
-                    if (availableLineHeight - currentLineHeight < child.DesiredSize.Height && linestartindex > 0) {
+                    if (availableLineHeight - currentLineHeight < child.DesiredSize.Height && lineChildrenCount > 0) {
                         totalheight = Math.Max(currentLineHeight, totalheight);
                         currentLineHeight = child.DesiredSize.Height;
-                        linestartindex = 1;
-                        totalwidth += xoffset;
-                        xoffset = child.DesiredSize.Width;
+                        lineChildrenCount = 1;
+                        totalwidth += thislinewidth;
+                        thislinewidth = child.DesiredSize.Width;
                     }
                     else {
                         currentLineHeight += child.DesiredSize.Height;
                         // Size of a line is the height of all children and the width of the widest child
-                        linestartindex++;
-                        xoffset = Math.Max(xoffset, child.DesiredSize.Width);
+                        lineChildrenCount++;
+                        thislinewidth = Math.Max(thislinewidth, child.DesiredSize.Width);
                     }
                 }
 
                 totalheight = Math.Max(currentLineHeight, totalheight);
-                totalwidth += xoffset;
+                totalwidth += thislinewidth;
 
                 return new Size(totalwidth, totalheight);
             }
