@@ -31,11 +31,11 @@ namespace MovieMan.View.Converters
 
             // After the first division the GCD is 1, so the loop exits on its next check. If both
             // values are 0, the GCD is 0 and the division throws.
-            int gcommonDivisor = GetGreatestCommonDivisor(x,y);
-            while (gcommonDivisor != 1) {
-                x /= gcommonDivisor;
-                y /= gcommonDivisor;
-                gcommonDivisor = GetGreatestCommonDivisor(x,y);
+            int greatestCommonDivisor = GetGreatestCommonDivisor(x,y);
+            while (greatestCommonDivisor != 1) {
+                x /= greatestCommonDivisor;
+                y /= greatestCommonDivisor;
+                greatestCommonDivisor = GetGreatestCommonDivisor(x,y);
             }
 
             // Shows a ratio like 8:5 as 16:10.
