@@ -15,21 +15,21 @@ namespace MovieMan.View.Converters
 
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            double result = System.Convert.ToDouble(value);
+            double size = System.Convert.ToDouble(value);
 
             // -1 means the size is unknown.
-            if (result == -1)
+            if (size == -1)
                 return "n/a";
 
-            int pf = 0;
+            int postfixIndex = 0;
             // Stops at the last postfix, so very large sizes stay in TB. Worked example: 1536
             // gives "1.5 KB", while exactly 1024 stays "1024.0 B".
-            while (result > 1024 && pf < Postfixes.Length - 1) {                
-                result /=1024;
-                pf++;
+            while (size > 1024 && postfixIndex < Postfixes.Length - 1) {                
+                size /=1024;
+                postfixIndex++;
             }
 
-            return String.Format("{0:0.0} {1}",result,Postfixes[pf]);
+            return String.Format("{0:0.0} {1}",size,Postfixes[postfixIndex]);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) {
