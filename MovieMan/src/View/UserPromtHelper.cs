@@ -142,20 +142,17 @@ namespace MovieMan.View {
                 using (TaskDialog dialog = new TaskDialog())
                 {
                     //Create the three buttons
-                    TaskDialogButton replaceButton = new TaskDialogButton("Append");
-                    // The variable names are swapped: replaceButton has the caption "Append" and
-                    // appendButton has the caption "Overwrite". The checks below compare by
-                    // instance, so each caption still maps to the matching result.
-                    TaskDialogButton appendButton = new TaskDialogButton("Overwrite");
+                    TaskDialogButton appendButton = new TaskDialogButton("Append");
+                    TaskDialogButton overwriteButton = new TaskDialogButton("Overwrite");
                     TaskDialogButton skipButton = new TaskDialogButton("Skip");
                     //add the both first buttons
                     dialog.Buttons.Add(skipButton);
-                    dialog.Buttons.Add(appendButton);
+                    dialog.Buttons.Add(overwriteButton);
                     //if the action is allowed to append add this answer
                     if (canAppend) {
                         // The Append button is only added when canAppend is true, so Append can
                         // only come back from this branch when the caller allows it.
-                        dialog.Buttons.Add(replaceButton);
+                        dialog.Buttons.Add(appendButton);
                     }
 
                     //configure the rest of the dialog
@@ -167,11 +164,11 @@ namespace MovieMan.View {
                     // through to Skip.
                     TaskDialogButton result = dialog.ShowDialog();
                     //get the clicked button
-                    if ( result == replaceButton ) {
+                    if ( result == appendButton ) {
                         //if its the append button, append
                         return FileExistsBehaviour.Append;
                     }
-                    if ( result == appendButton ) {
+                    if ( result == overwriteButton ) {
                         //if its the overwrite button, overwrite
                         return FileExistsBehaviour.Overwrite;
                     }
