@@ -947,9 +947,9 @@ namespace MovieMan.ViewModel
                 return false;
             }
 
-            MediaFileViewModel newObj = obj as MediaFileViewModel;
+            MediaFileViewModel other = obj as MediaFileViewModel;
 
-            return this.Id == newObj.Id;
+            return this.Id == other.Id;
         }
 
         /// <summary>
