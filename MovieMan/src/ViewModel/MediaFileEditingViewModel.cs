@@ -267,25 +267,25 @@ namespace MovieMan.ViewModel
             }
         }
 
-        private void BrowseMediaFile(object obj)
+        private void BrowseMediaFile(object param)
         {
-            List<string> file;
+            List<string> files;
             Dictionary<string, string> filter = new Dictionary<string, string>
             {
                 {"All files", "*.*"}
             };
 
-            if (UserPromtHelper.Current.PromptOpenFile(out file, false, "Select the location of the media file.", filter))
+            if (UserPromtHelper.Current.PromptOpenFile(out files, false, "Select the location of the media file.", filter))
             {
                 // Only the first returned path is used.
-                File = file[0];
+                File = files[0];
             }
         }
 
-        private void VisitLink(object obj)
+        private void VisitLink(object param)
         {
             // The command parameter must be a string, otherwise the cast throws before the try.
-            string link = (string)obj;
+            string link = (string)param;
 
             try
             {
