@@ -232,8 +232,8 @@ namespace MovieMan.ViewModel
         /// </summary>
         private void ChangeArtwork(string param)
         {
-            int i;
-            if (int.TryParse(param, out i))
+            int artworkKind;
+            if (int.TryParse(param, out artworkKind))
             {
                 // Keys are the names shown in the dialog; values are semicolon-separated file
                 // patterns.
@@ -243,7 +243,7 @@ namespace MovieMan.ViewModel
                     {"All files", "*.*"}
                 };
 
-                if (i == 1)
+                if (artworkKind == 1)
                 {
                     List<string> files;
                     // The path is taken only if the prompt was confirmed and the file exists. It
@@ -251,13 +251,13 @@ namespace MovieMan.ViewModel
                     if (UserPromtHelper.Current.PromptOpenFile(out files, false, "Select a new poster.", filter) && File.Exists(files[0]))
                         PosterPath = files[0];
                 }
-                else if (i == 2)
+                else if (artworkKind == 2)
                 {
                     List<string> files;
                     if (UserPromtHelper.Current.PromptOpenFile(out files, false, "Select a new fanart.", filter) && File.Exists(files[0]))
                         FanartPath = files[0];
                 }
-                else if (i == 3)
+                else if (artworkKind == 3)
                 {
                     List<string> files;
                     if (UserPromtHelper.Current.PromptOpenFile(out files, false, "Select a new banner.", filter) && File.Exists(files[0]))
