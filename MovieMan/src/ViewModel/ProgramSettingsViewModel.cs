@@ -693,10 +693,10 @@ namespace MovieMan.ViewModel
 
     private void DetectVlc()
     {
-      ScreenshotReciever r = new ScreenshotReciever();
+      ScreenshotReciever receiver = new ScreenshotReciever();
 
       // When detection fails, the user browses for the executable by hand instead.
-      if (!r.DetectVlc())
+      if (!receiver.DetectVlc())
       {
         this.BrowseVlc();
       }
