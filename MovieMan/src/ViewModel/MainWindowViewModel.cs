@@ -460,26 +460,26 @@ namespace MovieMan.ViewModel
 				".jpg"
 			}, false, true)
 			select x.MainFile;
-			int num = 0;
+			int failedCount = 0;
 			// Except compares paths as exact strings, so a used path written with different casing
 			// or separators counts as unused. The list is taken before deleting, so the counts
 			// below still see the deleted files.
-			IEnumerable<string> enumerable = existingPaths.Except(usedPaths).ToList();
-			foreach (string current in enumerable)
+			IEnumerable<string> unusedPaths = existingPaths.Except(usedPaths).ToList();
+			foreach (string unusedPath in unusedPaths)
 			{
 				try
 				{
-					File.Delete(current);
+					File.Delete(unusedPath);
 				}
 				catch (Exception)
 				{
-					num++;
+					failedCount++;
 				}
 			}
 			// Example: 10 unused files where 2 deletes fail gives "8 unused images deleted. 2
 			// could not be deleted."
-			string text = (num <= 0) ? string.Format("{0} unused images deleted.", enumerable.Count<string>()) : string.Format("{0} unused images deleted. {1} could not be deleted.", enumerable.Count<string>() - num, num);
-			Controller.Current.MessageQueue.AddMessage(new Message(text)
+			string messageText = (failedCount <= 0) ? string.Format("{0} unused images deleted.", unusedPaths.Count<string>()) : string.Format("{0} unused images deleted. {1} could not be deleted.", unusedPaths.Count<string>() - failedCount, failedCount);
+			Controller.Current.MessageQueue.AddMessage(new Message(messageText)
 			{
 				AutoDeleteTime = new TimeSpan?(TimeSpan.FromSeconds(5.0))
 			}, false);
