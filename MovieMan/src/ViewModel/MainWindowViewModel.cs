@@ -489,22 +489,21 @@ namespace MovieMan.ViewModel
 			// Only the top level of the cache directory is cleared, and subfolders are left alone.
 			// A missing directory throws here, before any deletion is attempted.
 			string[] files = Directory.GetFiles(ReadonlyData.Data.CacheDirectory);
-			int num = 0;
-			string[] array = files;
-			for (int i = 0; i < array.Length; i++)
+			int failedCount = 0;
+			for (int i = 0; i < files.Length; i++)
 			{
-				string path = array[i];
+				string path = files[i];
 				try
 				{
 					File.Delete(path);
 				}
 				catch (Exception)
 				{
-					num++;
+					failedCount++;
 				}
 			}
-			string text = (num <= 0) ? string.Format("{0} unused images deleted.", files.Count<string>()) : string.Format("{0} unused images deleted. {1} errors occured.", files.Count<string>() - num, num);
-			Controller.Current.MessageQueue.AddMessage(new Message(text)
+			string messageText = (failedCount <= 0) ? string.Format("{0} unused images deleted.", files.Count<string>()) : string.Format("{0} unused images deleted. {1} errors occured.", files.Count<string>() - failedCount, failedCount);
+			Controller.Current.MessageQueue.AddMessage(new Message(messageText)
 			{
 				AutoDeleteTime = new TimeSpan?(TimeSpan.FromSeconds(5.0))
 			}, false);
