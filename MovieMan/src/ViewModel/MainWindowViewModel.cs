@@ -558,7 +558,7 @@ namespace MovieMan.ViewModel
 		/// </summary>
 		private void MonitorChanged(List<MediaFileSuggestion> newFiles)
 		{
-			string text = string.Format("{0} new files found in observed directories. Click to add them", newFiles.Count);
+			string messageText = string.Format("{0} new files found in observed directories. Click to add them", newFiles.Count);
 			Action action = delegate
 			{
 				// Copied under the monitor's lock, as its watcher threads go on appending to the list.
@@ -570,7 +570,7 @@ namespace MovieMan.ViewModel
 				this.OpenUpdaterWithNewFiles(files);
 			};
 			Controller.Current.MessageQueue.RemoveByGuid(MainWindowViewModel.MonitorMessageGuid);
-			Controller.Current.MessageQueue.AddMessage(new Message(text, action)
+			Controller.Current.MessageQueue.AddMessage(new Message(messageText, action)
 			{
 				Id = MainWindowViewModel.MonitorMessageGuid
 			}, false);
