@@ -595,9 +595,9 @@ namespace MovieMan.ViewModel
 		}
 		private void ImportIndex(object obj)
 		{
-			List<string> list;
+			List<string> fileNames;
 			// Only the first selected file is used.
-			if (UserPromtHelper.Current.PromptOpenFile(out list, false, "Select an index to import", new Dictionary<string, string>
+			if (UserPromtHelper.Current.PromptOpenFile(out fileNames, false, "Select an index to import", new Dictionary<string, string>
 			{
 				{
 					"Index files",
@@ -609,13 +609,13 @@ namespace MovieMan.ViewModel
 				}
 			}))
 			{
-				MediaFileIndex mediaFileIndex = MediaFileIndex.Load(list[0], true);
+				MediaFileIndex mediaFileIndex = MediaFileIndex.Load(fileNames[0], true);
 				MediaFileIndexViewModel mediaFileIndexViewModel = new MediaFileIndexViewModel(mediaFileIndex);
 				ChooseMediaFilesViewModel chooseMediaFilesViewModel = new ChooseMediaFilesViewModel();
-				foreach (MediaFileListViewModel current in mediaFileIndexViewModel.AllFiles)
+				foreach (MediaFileListViewModel file in mediaFileIndexViewModel.AllFiles)
 				{
 					// The cast throws if an entry is not a MediaFileViewModel.
-					chooseMediaFilesViewModel.AllFiles.Add((MediaFileViewModel)current);
+					chooseMediaFilesViewModel.AllFiles.Add((MediaFileViewModel)file);
 				}
 				// Files are merged only when the selection window returns true.
 				if (Controller.Current.InitAndOpenRegisteredWindowKind(WindowKind.SelectFilesWindow, true, new ViewModelBase[]
@@ -629,8 +629,8 @@ namespace MovieMan.ViewModel
 		}
 		private void ExportIndex(object obj)
 		{
-			string text;
-			if (UserPromtHelper.Current.PromptFileSave(out text, "Save your index", new Dictionary<string, string>
+			string fileName;
+			if (UserPromtHelper.Current.PromptFileSave(out fileName, "Save your index", new Dictionary<string, string>
 			{
 				{
 					"Index files",
@@ -642,7 +642,7 @@ namespace MovieMan.ViewModel
 				}
 			}))
 			{
-				Controller.Current.IndexViewModel.Save(text);
+				Controller.Current.IndexViewModel.Save(fileName);
 			}
 		}
 		private void EmptyLog(object obj)
