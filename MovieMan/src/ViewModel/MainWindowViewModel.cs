@@ -614,8 +614,7 @@ namespace MovieMan.ViewModel
 				ChooseMediaFilesViewModel chooseMediaFilesViewModel = new ChooseMediaFilesViewModel();
 				foreach (MediaFileListViewModel file in mediaFileIndexViewModel.AllFiles)
 				{
-					// The cast throws if an entry is not a MediaFileViewModel.
-					chooseMediaFilesViewModel.AllFiles.Add((MediaFileViewModel)file);
+					chooseMediaFilesViewModel.AllFiles.Add(file);
 				}
 				// Files are merged only when the selection window returns true.
 				if (Controller.Current.InitAndOpenRegisteredWindowKind(WindowKind.SelectFilesWindow, true, new ViewModelBase[]
