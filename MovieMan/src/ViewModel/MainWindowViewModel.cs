@@ -427,7 +427,7 @@ namespace MovieMan.ViewModel
 				{
 					Controller.Current.MessageQueue.AddMessage(new Message("MovieExplorer is not installed. Click to download. If you already did, execute it once.", delegate
 					{
-						Process.Start("http://downloads.example/download.php?file=me.msi");
+						Process.Start(ProgramUpdater.ExplorerUrl);
 					}), false);
 				}
 			}
