@@ -354,7 +354,7 @@ namespace MovieMan.ViewModel
 				}
 				else
 				{
-					id = new int?((int)x);
+					id = (int)x;
 				}
 				this.OpenExplorer(id);
 			});
@@ -481,7 +481,7 @@ namespace MovieMan.ViewModel
 			string messageText = (failedCount <= 0) ? string.Format("{0} unused images deleted.", unusedPaths.Count<string>()) : string.Format("{0} unused images deleted. {1} could not be deleted.", unusedPaths.Count<string>() - failedCount, failedCount);
 			Controller.Current.MessageQueue.AddMessage(new Message(messageText)
 			{
-				AutoDeleteTime = new TimeSpan?(TimeSpan.FromSeconds(5.0))
+				AutoDeleteTime = TimeSpan.FromSeconds(5.0)
 			}, false);
 		}
 		private void ClearCache()
@@ -505,7 +505,7 @@ namespace MovieMan.ViewModel
 			string messageText = (failedCount <= 0) ? string.Format("{0} unused images deleted.", files.Count<string>()) : string.Format("{0} unused images deleted. {1} errors occured.", files.Count<string>() - failedCount, failedCount);
 			Controller.Current.MessageQueue.AddMessage(new Message(messageText)
 			{
-				AutoDeleteTime = new TimeSpan?(TimeSpan.FromSeconds(5.0))
+				AutoDeleteTime = TimeSpan.FromSeconds(5.0)
 			}, false);
 		}
 		/// <summary>
@@ -548,7 +548,7 @@ namespace MovieMan.ViewModel
 				// are replaced.
 				if (downloadStatus == "Image download completed.")
 				{
-					message.AutoDeleteTime = new TimeSpan?(TimeSpan.FromSeconds(7.0));
+					message.AutoDeleteTime = TimeSpan.FromSeconds(7.0);
 				}
 				Controller.Current.MessageQueue.AddMessage(message, true);
 			}
