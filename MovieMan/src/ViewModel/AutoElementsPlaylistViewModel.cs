@@ -252,8 +252,8 @@ namespace MovieMan.ViewModel
             
             // A dialog result of true means accepted, so it is negated into "revert"; false or
             // null both keep the changes instead of reverting.
-            bool success = !view.ShowDialog() ?? false;
-            this.EndEdit(success);
+            bool revertChanges = !view.ShowDialog() ?? false;
+            this.EndEdit(revertChanges);
 		}
     }
 }
