@@ -255,12 +255,12 @@ namespace MovieMan.ViewModel
         /// Takes object because it serves both the command and drag and drop, which hands over
         /// untyped data.
         /// </summary>
-        private void AddMediaFileCollection(object obj)
+        private void AddMediaFileCollection(object data)
         {
             // An empty sequence passes the check and adds nothing.
-            if (obj is IEnumerable<MediaFileViewModel>)
+            if (data is IEnumerable<MediaFileViewModel>)
             {
-                foreach (var item in obj as IEnumerable<MediaFileViewModel>)
+                foreach (var item in data as IEnumerable<MediaFileViewModel>)
                 {
                     // Duplicates are not filtered, so the same file can be added to the playlist
                     // more than once.
