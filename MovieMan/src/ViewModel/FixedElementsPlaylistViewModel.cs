@@ -204,12 +204,12 @@ namespace MovieMan.ViewModel
         /// <summary>
         /// Removes the specified files from the playlist
         /// </summary>
-        /// <param name="list"></param>
-        public void RemoveMediaFiles(IEnumerable<MediaFileListViewModel> list)
+        /// <param name="files"></param>
+        public void RemoveMediaFiles(IEnumerable<MediaFileListViewModel> files)
         {
             // Removes by the wrapped MediaFile, so files missing from the playlist are skipped
             // and, if a file appears more than once, only its first occurrence is removed.
-            foreach (var item in list)
+            foreach (var item in files)
             {
                 // Removing from the model is enough; the wrapper collection follows it and raises
                 // the total notifications.
