@@ -38,8 +38,8 @@ namespace MovieMan.ViewModel
                 comparsionListBackEnd = inner.ComparsionList.Last();
                 // Masking with the indexed flags extracts Any or All from the first entry; if
                 // neither is set, Any is the default.
-                var temp = inner.ComparsionList[0] & ComparsionMethods.IndexedComparsion;
-                comparsionListFrontEnd = temp == 0 ? ComparsionMethod.Any : temp;
+                var indexedComparsion = inner.ComparsionList[0] & ComparsionMethods.IndexedComparsion;
+                comparsionListFrontEnd = indexedComparsion == 0 ? ComparsionMethod.Any : indexedComparsion;
                 // Routed through the override below to compute CurrentComparsionType and
                 // PossibleComparsions for the initial properties.
                 OnPropertyChanged("PropertyList");
@@ -148,27 +148,27 @@ namespace MovieMan.ViewModel
                 if (propertyName == "ComparsionListBackEnd" || propertyName == "ComparsionListFrontEnd")
                 {
                     bool isIndexed = ComparsionHelper.GetIsIndexedFromPropertyNameList(PropertyList);
-                    var temp = new List<ComparsionMethod>();
+                    var comparsions = new List<ComparsionMethod>();
                     // Layout: one front entry per property step except the last, one more if the
                     // final property is indexed, then the back entry. Example: two properties with
                     // an indexed final one give [front, front, back].
                     for (int i = 0; i < PropertyList.Count - 1; i++)
                     {
-                        temp.Add(ComparsionListFrontEnd);
+                        comparsions.Add(ComparsionListFrontEnd);
                     }
                     if (isIndexed)
                     {
-                        temp.Add(comparsionListFrontEnd);
+                        comparsions.Add(comparsionListFrontEnd);
                     }
-                    temp.Add(ComparsionListBackEnd);
+                    comparsions.Add(ComparsionListBackEnd);
                     // The setter raises "ComparsionList" once and the next line raises it again.
                     // Neither call matches a branch here, so there is no recursion.
-                    ComparsionList = new ObservableCollection<ComparsionMethod>(temp);
+                    ComparsionList = new ObservableCollection<ComparsionMethod>(comparsions);
                     OnPropertyChanged("ComparsionList");
                 }
                 if (propertyName == "PropertyList")
                 {
-                    var pi = ComparsionHelper.GetPropertyInfoFromNameList(PropertyList);
+                    var propertyInfo = ComparsionHelper.GetPropertyInfoFromNameList(PropertyList);
                     // An empty list clears the type but leaves the previous PossibleComparsions in
                     // place.
                     if (PropertyList.Count == 0)
@@ -179,9 +179,9 @@ namespace MovieMan.ViewModel
                     {
                         // An indexed property is compared by its element type; any other property
                         // is compared by its own type.
-                        CurrentComparsionType = ComparsionHelper.GetAttributeFromPropertyInfo(pi).IsIndexed
-                            ? ComparsionHelper.GetAttributeFromPropertyInfo(pi).InnerType
-                            : pi.PropertyType;
+                        CurrentComparsionType = ComparsionHelper.GetAttributeFromPropertyInfo(propertyInfo).IsIndexed
+                            ? ComparsionHelper.GetAttributeFromPropertyInfo(propertyInfo).InnerType
+                            : propertyInfo.PropertyType;
                         PossibleComparsions = new ObservableCollection<ComparsionMethod>(ComparsionHelper.GetPossibleComparsionsList(CurrentComparsionType));
                         if (!PossibleComparsions.Contains(ComparsionListBackEnd))
                         {
