@@ -79,12 +79,12 @@ namespace MovieMan.ViewModel
         /// </summary>
         public class Version : IComparable
         {
-            public Version(int f, int s, int t, int four, char last)
+            public Version(int first, int second, int third, int fourth, char last)
             {
-                First = f;
-                Second = s;
-                Third = t;
-                Fourth = four;
+                First = first;
+                Second = second;
+                Third = third;
+                Fourth = fourth;
                 Last = last;
             }
 
@@ -104,10 +104,10 @@ namespace MovieMan.ViewModel
                 s = s.Remove(0, s.IndexOf('.') + 1).Trim();
                 var third = new string(s.TakeWhile(x => char.IsDigit(x)).ToArray());
                 s = s.Remove(0, s.IndexOf('.') + 1).Trim();
-                var four = new string(s.TakeWhile(x => char.IsDigit(x)).ToArray());
+                var fourth = new string(s.TakeWhile(x => char.IsDigit(x)).ToArray());
                 var last = s.Last();
                 // A part without digits makes int.Parse throw, and PerformCheck catches it.
-                return new Version(int.Parse(first), int.Parse(second), int.Parse(third), int.Parse(four), last);
+                return new Version(int.Parse(first), int.Parse(second), int.Parse(third), int.Parse(fourth), last);
             }
 
             public static bool operator >(Version first, Version second)
