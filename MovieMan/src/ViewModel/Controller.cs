@@ -149,9 +149,9 @@ namespace MovieMan.ViewModel
       }
     }
 
-    public bool InitAndOpenRegisteredWindowKind(WindowKind window, bool isDialog, params ViewModelBase[] viewModels)
+    public bool InitAndOpenRegisteredWindowKind(WindowKind windowKind, bool isDialog, params ViewModelBase[] viewModels)
     {
-      Window windowToInitialize = this.GetInitializedWindow(window, viewModels);
+      Window windowToInitialize = this.GetInitializedWindow(windowKind, viewModels);
 
       if(isDialog)
       {
@@ -167,9 +167,9 @@ namespace MovieMan.ViewModel
       }
     }
 
-    public Window InitRegisteredWindowKind(WindowKind window, params ViewModelBase[] viewModels)
+    public Window InitRegisteredWindowKind(WindowKind windowKind, params ViewModelBase[] viewModels)
     {
-      return GetInitializedWindow(window, viewModels);
+      return GetInitializedWindow(windowKind, viewModels);
     }
 
     /// <summary>
@@ -232,10 +232,10 @@ namespace MovieMan.ViewModel
         PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
     }
 
-    private Window GetInitializedWindow(WindowKind window, params ViewModelBase[] viewModels)
+    private Window GetInitializedWindow(WindowKind windowKind, params ViewModelBase[] viewModels)
     {
       // Throws KeyNotFoundException for a window kind that RegisterWindows does not add.
-      Type targetType = this.registeredWindows[window];
+      Type targetType = this.registeredWindows[windowKind];
       if(!typeof(Window).IsAssignableFrom(targetType))
       {
         throw new InvalidOperationException("A window was registered but it's not a window...");
