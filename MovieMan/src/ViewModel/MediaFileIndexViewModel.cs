@@ -172,10 +172,10 @@ namespace MovieMan.ViewModel
       /// </summary>
       public void SupplyNewMediaFilesViaViewModel(IEnumerable<MediaFileViewModel> files, IEnumerable<Series> series)
       {
-         FixedElementsPlaylist list = Inner.ImportFiles(files.Select(x => x.Inner).ToList(), series);
+         FixedElementsPlaylist importedPlaylist = Inner.ImportFiles(files.Select(x => x.Inner).ToList(), series);
          // The view model holds its own playlist objects. The one that wraps the Imported list is
          // selected, so the imported files are shown right away.
-         Controller.Current.ItemsViewModel.CurrentPlaylist = FixedPlaylists.First(x => x.IsWrapping(list));
+         Controller.Current.ItemsViewModel.CurrentPlaylist = FixedPlaylists.First(x => x.IsWrapping(importedPlaylist));
       }
 
       private void CreateDumbPlaylist()
