@@ -204,12 +204,12 @@ namespace MovieMan.ViewModel
         /// <summary>
         /// Removes the specified files from the playlist
         /// </summary>
-        /// <param name="list"></param>
-        public void RemoveMediaFiles(IEnumerable<MediaFileListViewModel> list)
+        /// <param name="files"></param>
+        public void RemoveMediaFiles(IEnumerable<MediaFileListViewModel> files)
         {
             // Removes by the wrapped MediaFile, so files missing from the playlist are skipped
             // and, if a file appears more than once, only its first occurrence is removed.
-            foreach (var item in list)
+            foreach (var item in files)
             {
                 // Removing from the model is enough; the wrapper collection follows it and raises
                 // the total notifications.
@@ -255,12 +255,12 @@ namespace MovieMan.ViewModel
         /// Takes object because it serves both the command and drag and drop, which hands over
         /// untyped data.
         /// </summary>
-        private void AddMediaFileCollection(object obj)
+        private void AddMediaFileCollection(object data)
         {
             // An empty sequence passes the check and adds nothing.
-            if (obj is IEnumerable<MediaFileViewModel>)
+            if (data is IEnumerable<MediaFileViewModel>)
             {
-                foreach (var item in obj as IEnumerable<MediaFileViewModel>)
+                foreach (var item in data as IEnumerable<MediaFileViewModel>)
                 {
                     // Duplicates are not filtered, so the same file can be added to the playlist
                     // more than once.

@@ -354,7 +354,7 @@ namespace MovieMan.ViewModel
 				}
 				else
 				{
-					id = new int?((int)x);
+					id = (int)x;
 				}
 				this.OpenExplorer(id);
 			});
@@ -427,7 +427,7 @@ namespace MovieMan.ViewModel
 				{
 					Controller.Current.MessageQueue.AddMessage(new Message("MovieExplorer is not installed. Click to download. If you already did, execute it once.", delegate
 					{
-						Process.Start("http://downloads.example/download.php?file=me.msi");
+						Process.Start(ProgramUpdater.ExplorerUrl);
 					}), false);
 				}
 			}
@@ -460,28 +460,28 @@ namespace MovieMan.ViewModel
 				".jpg"
 			}, false, true)
 			select x.MainFile;
-			int num = 0;
+			int failedCount = 0;
 			// Except compares paths as exact strings, so a used path written with different casing
 			// or separators counts as unused. The list is taken before deleting, so the counts
 			// below still see the deleted files.
-			IEnumerable<string> enumerable = existingPaths.Except(usedPaths).ToList();
-			foreach (string current in enumerable)
+			IEnumerable<string> unusedPaths = existingPaths.Except(usedPaths).ToList();
+			foreach (string unusedPath in unusedPaths)
 			{
 				try
 				{
-					File.Delete(current);
+					File.Delete(unusedPath);
 				}
 				catch (Exception)
 				{
-					num++;
+					failedCount++;
 				}
 			}
 			// Example: 10 unused files where 2 deletes fail gives "8 unused images deleted. 2
 			// could not be deleted."
-			string text = (num <= 0) ? string.Format("{0} unused images deleted.", enumerable.Count<string>()) : string.Format("{0} unused images deleted. {1} could not be deleted.", enumerable.Count<string>() - num, num);
-			Controller.Current.MessageQueue.AddMessage(new Message(text)
+			string messageText = (failedCount <= 0) ? string.Format("{0} unused images deleted.", unusedPaths.Count<string>()) : string.Format("{0} unused images deleted. {1} could not be deleted.", unusedPaths.Count<string>() - failedCount, failedCount);
+			Controller.Current.MessageQueue.AddMessage(new Message(messageText)
 			{
-				AutoDeleteTime = new TimeSpan?(TimeSpan.FromSeconds(5.0))
+				AutoDeleteTime = TimeSpan.FromSeconds(5.0)
 			}, false);
 		}
 		private void ClearCache()
@@ -489,24 +489,23 @@ namespace MovieMan.ViewModel
 			// Only the top level of the cache directory is cleared, and subfolders are left alone.
 			// A missing directory throws here, before any deletion is attempted.
 			string[] files = Directory.GetFiles(ReadonlyData.Data.CacheDirectory);
-			int num = 0;
-			string[] array = files;
-			for (int i = 0; i < array.Length; i++)
+			int failedCount = 0;
+			for (int i = 0; i < files.Length; i++)
 			{
-				string path = array[i];
+				string path = files[i];
 				try
 				{
 					File.Delete(path);
 				}
 				catch (Exception)
 				{
-					num++;
+					failedCount++;
 				}
 			}
-			string text = (num <= 0) ? string.Format("{0} unused images deleted.", files.Count<string>()) : string.Format("{0} unused images deleted. {1} errors occured.", files.Count<string>() - num, num);
-			Controller.Current.MessageQueue.AddMessage(new Message(text)
+			string messageText = (failedCount <= 0) ? string.Format("{0} unused images deleted.", files.Count<string>()) : string.Format("{0} unused images deleted. {1} errors occured.", files.Count<string>() - failedCount, failedCount);
+			Controller.Current.MessageQueue.AddMessage(new Message(messageText)
 			{
-				AutoDeleteTime = new TimeSpan?(TimeSpan.FromSeconds(5.0))
+				AutoDeleteTime = TimeSpan.FromSeconds(5.0)
 			}, false);
 		}
 		/// <summary>
@@ -549,7 +548,7 @@ namespace MovieMan.ViewModel
 				// are replaced.
 				if (downloadStatus == "Image download completed.")
 				{
-					message.AutoDeleteTime = new TimeSpan?(TimeSpan.FromSeconds(7.0));
+					message.AutoDeleteTime = TimeSpan.FromSeconds(7.0);
 				}
 				Controller.Current.MessageQueue.AddMessage(message, true);
 			}
@@ -559,7 +558,7 @@ namespace MovieMan.ViewModel
 		/// </summary>
 		private void MonitorChanged(List<MediaFileSuggestion> newFiles)
 		{
-			string text = string.Format("{0} new files found in observed directories. Click to add them", newFiles.Count);
+			string messageText = string.Format("{0} new files found in observed directories. Click to add them", newFiles.Count);
 			Action action = delegate
 			{
 				// Copied under the monitor's lock, as its watcher threads go on appending to the list.
@@ -571,7 +570,7 @@ namespace MovieMan.ViewModel
 				this.OpenUpdaterWithNewFiles(files);
 			};
 			Controller.Current.MessageQueue.RemoveByGuid(MainWindowViewModel.MonitorMessageGuid);
-			Controller.Current.MessageQueue.AddMessage(new Message(text, action)
+			Controller.Current.MessageQueue.AddMessage(new Message(messageText, action)
 			{
 				Id = MainWindowViewModel.MonitorMessageGuid
 			}, false);
@@ -596,9 +595,9 @@ namespace MovieMan.ViewModel
 		}
 		private void ImportIndex(object obj)
 		{
-			List<string> list;
+			List<string> fileNames;
 			// Only the first selected file is used.
-			if (UserPromtHelper.Current.PromptOpenFile(out list, false, "Select an index to import", new Dictionary<string, string>
+			if (UserPromtHelper.Current.PromptOpenFile(out fileNames, false, "Select an index to import", new Dictionary<string, string>
 			{
 				{
 					"Index files",
@@ -610,13 +609,12 @@ namespace MovieMan.ViewModel
 				}
 			}))
 			{
-				MediaFileIndex mediaFileIndex = MediaFileIndex.Load(list[0], true);
+				MediaFileIndex mediaFileIndex = MediaFileIndex.Load(fileNames[0], true);
 				MediaFileIndexViewModel mediaFileIndexViewModel = new MediaFileIndexViewModel(mediaFileIndex);
 				ChooseMediaFilesViewModel chooseMediaFilesViewModel = new ChooseMediaFilesViewModel();
-				foreach (MediaFileListViewModel current in mediaFileIndexViewModel.AllFiles)
+				foreach (MediaFileListViewModel file in mediaFileIndexViewModel.AllFiles)
 				{
-					// The cast throws if an entry is not a MediaFileViewModel.
-					chooseMediaFilesViewModel.AllFiles.Add((MediaFileViewModel)current);
+					chooseMediaFilesViewModel.AllFiles.Add(file);
 				}
 				// Files are merged only when the selection window returns true.
 				if (Controller.Current.InitAndOpenRegisteredWindowKind(WindowKind.SelectFilesWindow, true, new ViewModelBase[]
@@ -630,8 +628,8 @@ namespace MovieMan.ViewModel
 		}
 		private void ExportIndex(object obj)
 		{
-			string text;
-			if (UserPromtHelper.Current.PromptFileSave(out text, "Save your index", new Dictionary<string, string>
+			string fileName;
+			if (UserPromtHelper.Current.PromptFileSave(out fileName, "Save your index", new Dictionary<string, string>
 			{
 				{
 					"Index files",
@@ -643,7 +641,7 @@ namespace MovieMan.ViewModel
 				}
 			}))
 			{
-				Controller.Current.IndexViewModel.Save(text);
+				Controller.Current.IndexViewModel.Save(fileName);
 			}
 		}
 		private void EmptyLog(object obj)
