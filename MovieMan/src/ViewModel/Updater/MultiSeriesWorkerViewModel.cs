@@ -352,12 +352,12 @@ namespace MovieMan.ViewModel.Updater
 
         /// <summary>
         /// Removes the first node equal to item anywhere in the tree. Each branch breaks right
-        /// after modifying baseitem, since continuing the foreach over a changed
+        /// after modifying nodes, since continuing the foreach over a changed
         /// ObservableCollection would throw.
         /// </summary>
-        private void HierarchicalRemove(object item, ObservableCollection<object> baseitem)
+        private void HierarchicalRemove(object item, ObservableCollection<object> nodes)
         {
-            foreach (var child in baseitem)
+            foreach (var child in nodes)
             {
                 if (child is MultiUpdatePathViewModel)
                 {
@@ -378,14 +378,14 @@ namespace MovieMan.ViewModel.Updater
                             this.Items.Remove(updateItem);
                         }
 
-                        baseitem.Remove(child);
+                        nodes.Remove(child);
                         break;
                     }
                 }
                 else if (child is UpdateItem && item == child)
                 {
                     this.Items.Remove((UpdateItem)child);
-                    baseitem.Remove(child);
+                    nodes.Remove(child);
                     break;
                 }
             }
